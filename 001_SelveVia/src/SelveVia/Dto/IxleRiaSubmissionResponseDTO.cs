@@ -1,0 +1,9 @@
+namespace SelveVia.Dto
+{
+    /// <summary>
+    /// Carries no fields of its own; everything comes from the shared submission response.
+    /// </summary>
+    public class IxleRiaSubmissionResponseDTO : SelveVia.DTOs.TicketBaseSubmissionResponseDto
+    {
+    }
+}

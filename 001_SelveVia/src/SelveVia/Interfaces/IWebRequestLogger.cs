@@ -1,0 +1,13 @@
+using SelveVia.ErrorHandling;
+using SelveVia.Remote;
+
+namespace SelveVia.Interfaces
+{
+    /// <summary>
+    /// The result reports whether the log entry was stored.
+    /// </summary>
+    public interface IWebRequestLogger
+    {
+        GeneralResponse InsertRequestLog(WebServiceRequestLog requestLog);
+    }
+}

@@ -1,0 +1,166 @@
+using System.Collections.Generic;
+using Xamarin.Forms;
+
+namespace SelveVia.Views
+{
+    /// <summary>
+    /// Draws a connector made of straight black BoxView pieces from (X1, Y1) to (X2, Y2), with an
+    /// optional circle image at the end point. Call CreateVisuals once before UpdateLinePositions
+    /// or RemoveFromParent.
+    /// </summary>
+    public class DiagramLineLogic
+    {
+        private const double MinLineLength = 9;
+        private const double LineWidth = 2;
+
+        public AbsoluteLayout AbsoluteLayout { get; set; }
+        public double X1 { get; set; }
+        public double Y1 { get; set; }
+        public double X2 { get; set; }
+        public double Y2 { get; set; }
+        public Direction StartingDirection { get; set; }
+        public bool ShouldDisplayCircle { get; set; }
+
+        private List<BoxView> linePieces;
+        private Image circleImage;
+
+        public void CreateVisuals()
+        {
+            List<Point> points = GetLinePoints();
+
+            linePieces = new List<BoxView>();
+            // There is one piece per segment, so one fewer than the number of points, which gives
+            // 2 or 3 pieces. The count is fixed here, so later position updates must keep
+            // producing the same number of points.
+            for (int i = 0, count = points.Count - 1; i < count; i++)
+            {
+                var boxView = new BoxView();
+                boxView.Color = Color.Black;
+
+                linePieces.Add(boxView);
+
+                AbsoluteLayout.Children.Add(boxView);
+            }
+
+            if (ShouldDisplayCircle)
+            {
+                circleImage = new Image();
+                circleImage.Source = ImageSource.FromResource("SelveVia.Resources.embedded.TankVolumeCutoutDiagram.ValveCircle.png");
+                circleImage.SizeChanged += HandleCircleSizeChanged;
+
+                AbsoluteLayout.Children.Add(circleImage);
+            }
+        }
+
+        private void HandleCircleSizeChanged(object sender, System.EventArgs e)
+        {
+            if (ShouldDisplayCircle)
+            {
+                // The image size is known only after layout, so the circle is centred on (X2, Y2)
+                // when the size arrives, for example a 20x20 image at (100, 50) is placed at (90,
+                // 40).
+                var rect = new Rectangle(X2 - circleImage.Width / 2, Y2 - circleImage.Height / 2, AbsoluteLayout.AutoSize, AbsoluteLayout.AutoSize);
+                AbsoluteLayout.SetLayoutBounds(circleImage, rect);
+            }
+        }
+
+        /// <summary>
+        /// Gets the points of the straight lines required to represent the diagram lines decided by the enclosing class.
+        /// </summary>
+        /// <returns>The line points.</returns>
+        private List<Point> GetLinePoints()
+        {
+            var points = new List<Point>();
+
+            // First point is the starting location
+            points.Add(new Point(X1, Y1));
+
+            // An equal height would give a zero-length final segment.
+            if (Y2 == Y1)
+            {
+                throw new System.NotSupportedException("Start and end points at the same height are not supported.");
+            }
+
+            if (StartingDirection == Direction.Right)
+            {
+                // When the end is behind or less than MinLineLength ahead of the start, the line
+                // first goes out 9 units, then drops vertically, then runs back horizontally. For
+                // example, X1 0 and X2 4 give corners at x 9.
+                if (X2 < X1 + MinLineLength)
+                {
+                    points.Add(new Point(X1 + MinLineLength, Y1));
+                    points.Add(new Point(X1 + MinLineLength, Y2));
+                }
+                else
+                {
+                    points.Add(new Point(X2, Y1));
+                }
+            }
+            else
+            {
+                if (X2 > X1 - MinLineLength)
+                {
+                    points.Add(new Point(X1 - MinLineLength, Y1));
+                    points.Add(new Point(X1 - MinLineLength, Y2));
+                }
+                else
+                {
+                    points.Add(new Point(X2, Y1));
+                }
+            }
+
+            points.Add(new Point(X2, Y2));
+
+            return points;
+        }
+
+        public void UpdateLinePositions()
+        {
+            var linePoints = GetLinePoints();
+
+            for (int i = 0; i < linePieces.Count; i++)
+            {
+                var linePiece = linePieces[i];
+
+                var min1 = System.Math.Min(linePoints[i].X, linePoints[i + 1].X);
+                var max1 = System.Math.Max(linePoints[i].X, linePoints[i + 1].X);
+                var min2 = System.Math.Min(linePoints[i].Y, linePoints[i + 1].Y);
+                var max2 = System.Math.Max(linePoints[i].Y, linePoints[i + 1].Y);
+
+                // Every segment is either horizontal or vertical, so it is drawn as a rectangle
+                // LineWidth thick, centred on the segment.
+                var isHorizontal = min2 == max2;
+
+                Rectangle bounds = default(Rectangle);
+                if (isHorizontal)
+                {
+                    bounds.Left = min1;
+                    bounds.Width = max1 - min1;
+                    bounds.Top = min2 - LineWidth / 2;
+                    bounds.Height = LineWidth;
+                } else
+                {
+                    bounds.Top = min2;
+                    bounds.Height = max2 - min2;
+                    bounds.Left = min1 - LineWidth / 2;
+                    bounds.Width = LineWidth;
+                }
+
+                AbsoluteLayout.SetLayoutBounds(linePiece, bounds);
+            }
+        }
+
+        public void RemoveFromParent()
+        {
+            foreach (var linePiece in linePieces)
+            {
+                AbsoluteLayout.Children.Remove(linePiece);
+
+            }
+            if (circleImage != null)
+            {
+                AbsoluteLayout.Children.Remove(circleImage);
+            }
+        }
+    }
+}

@@ -1,0 +1,11 @@
+namespace WaterTicket.Flows
+{
+    /// <summary>
+    /// An unset field defaults to Beginning (0).
+    /// </summary>
+    public enum WellTankMeterSelectionStartLocation
+    {
+        Beginning = 0,
+        LeaseInfoPage = 1
+    }
+}

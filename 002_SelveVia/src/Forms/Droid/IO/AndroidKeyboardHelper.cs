@@ -1,0 +1,26 @@
+using Android.App;
+using Android.Content;
+using Android.Views.InputMethods;
+using Android.Widget;
+using SelveVia.Forms.BackgroundService.Droid;
+
+namespace SelveVia.Forms.Droid.IO
+{
+    public class AndroidKeyboardHelper : IKeyboard
+    {
+        public void HideKeyboard()
+        {
+            var context = Application.Context;
+            var inputMethodManager = context.GetSystemService(Context.InputMethodService) as InputMethodManager;
+            // Nothing is hidden unless the context is an Activity.
+            if (inputMethodManager != null && context is Activity)
+            {
+                var activity = context as Activity;
+                // With no focused view the token is null.
+                var token = (context as Activity).CurrentFocus?.WindowToken;
+                inputMethodManager.HideSoftInputFromWindow(token, HideSoftInputFlags.None);
+                activity.Window.DecorView.ClearFocus();
+            }
+        }
+    }
+}
