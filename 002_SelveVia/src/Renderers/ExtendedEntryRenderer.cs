@@ -7,7 +7,6 @@ using Android.Views.InputMethods;
 using Android.Runtime;
 using SelveVia.Forms;
 using SelveVia.Forms.Views;
-using SelveVia.Forms.Models;
 using SelveVia.Renderers;
 using Xamarin.Forms;
 using Xamarin.Forms.Internals;

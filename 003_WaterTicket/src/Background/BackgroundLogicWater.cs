@@ -1,20 +1,17 @@
 using SelveVia;
 using SelveVia.Background;
 using SelveVia.DataAccess;
-using SelveVia.DataSyncing;
 using SelveVia.Enums;
 using SelveVia.ErrorHandling;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
 using SelveVia.Remote;
-using SelveVia.StorageService;
 using IxleRia.Models;
 using System;
 using System.Linq;
 using System.Threading;
 using System.Threading.Tasks;
-using Utilities;
 using WaterTicket.DataAccess;
 using WaterTicket.Models;
 

@@ -6,7 +6,6 @@ using SelveVia.Models;
 using System;
 using System.Collections.Generic;
 using System.Resources;
-using SelveVia.Resx;
 
 namespace WaterTicket.Converters
 {

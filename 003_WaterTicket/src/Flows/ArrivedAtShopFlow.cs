@@ -104,7 +104,7 @@ namespace WaterTicket.Flows
 		{
 			var arrivalEvent = new RecordedTimedEvent ()
 			{
-				EventType = TimedEventType.WaterTicketArrivedAtShop,
+				EventType = TimedEventType.ArrivedAtShop,
 				EventTimeUtc = timeEntryViewModel.CombinedDateTime.ToUniversalTime (),
 				RecordMode = RecordMode.Manual,
 				WhenRecordedUtc = DateTime.UtcNow
@@ -208,7 +208,7 @@ namespace WaterTicket.Flows
 			// Removes the first arrival event of that type, which may be an older one than the
 			// event just added.
 			var arrivalEvent = currentTicket.RecordedTimedEvents.FirstOrDefault (
-				item => item.EventType == TimedEventType.WaterTicketArrivedAtShop);
+				item => item.EventType == TimedEventType.ArrivedAtShop);
 			currentTicket.RecordedTimedEvents.Remove (arrivalEvent);
 
 			await Container.Get<LocalDataWater> ().SaveUserCreatedData ();

@@ -8,16 +8,12 @@ using WaterTicket.Flows;
 using System.Threading.Tasks;
 using WaterTicket.ViewModels;
 using Xamarin.Forms;
-using SelveVia.Managers.Extensions;
 using SelveVia.Models;
 using SelveVia.Printing;
 using SelveVia.Interfaces;
-using SelveVia.Api;
-using SelveVia.Api.Requests;
 using SelveVia.DataAccess;
 using SelveVia.Popups;
 using WaterTicket.Printing;
-using SelveVia.Ui;
 
 namespace WaterTicket.Flows
 {

@@ -11,24 +11,12 @@ using SelveVia.Dto;
 using SelveVia.Models;
 using SelveVia.ViewModels;
 using System;
-using SelveVia.Extensions;
-using SelveVia.ExceptionHandling;
 using SelveVia.Managers;
 using SelveVia.ErrorHandling;
 using SelveVia.Popups;
-using WaterTicket.PopUps;
-using ImageAndAudio.Plugin.FlyoutMenu.Interfaces;
-using static SelveVia.Dto.EventLogDocumentTypeExtensions;
-using SelveVia.Extensions.Events;
-using SelveVia.Pages.SignaturePages;
 using SelveVia.ViewModels.DocumentSubmission;
-using SelveVia.Controls.ImagePicker;
 using System.Linq;
-using SelveVia.LoadConfigurations;
-using SelveVia.Data;
 using WaterTicket.Remote;
-using WaterTicket.Remote.WeatherAPI;
-using WaterTicket.Remote.WeatherAPI.Modal;
 using SelveVia.Utilities;
 
 namespace WaterTicket.Flows

@@ -9,8 +9,6 @@ using Xamarin.Forms;
 using SelveVia.Interfaces;
 using SelveVia.Printing;
 using SelveVia.Managers;
-using SelveVia.Api;
-using SelveVia.Api.Requests;
 using SelveVia.DataAccess;
 using SelveVia.Models;
 using WaterTicket.Managers;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SelveVia;
-using SelveVia.CommonInterfaces;
 using SelveVia.DataAccess;
 using SelveVia.Flows;
 using SelveVia.Interfaces;

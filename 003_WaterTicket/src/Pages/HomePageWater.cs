@@ -4,7 +4,6 @@ using SelveVia.Forms.Cells;
 using SelveVia.Forms.Views;
 using SelveVia.ViewModels;
 using SelveVia.Pages;
-using SelveVia.Syncing;
 using WaterTicket.Cells;
 using WaterTicket.Syncing;
 using WaterTicket.ViewModels;

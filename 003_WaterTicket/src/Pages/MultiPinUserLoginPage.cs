@@ -1,6 +1,5 @@
 using SelveVia.Managers;
 using SelveVia.Pages;
-using SelveVia.Requests;
 using WaterTicket.ViewModels;
 using SelveVia.Interfaces;
 using Container = SelveVia.Container;

@@ -42,20 +42,20 @@ namespace WaterTicket.Pages
             AddTestConnectionButton();
             AddGap();
             var buttonBack = AddBackButton();
-            buttonBack.SetBinding(Button.TextProperty, nameof(SettingsPageWaterViewModel.BackButtonText));
+            buttonBack.SetBinding(Button.TextProperty, nameof(SettingsPageViewModelWater.BackButtonText));
         }
 
         void AddLanguagePicker()
         {
             languageSelector = new LanguageSelector();
-            languageSelector.SetBinding(SelveVia.Views.LanguageSelector.SelectedLanguageProperty, nameof(SettingsPageWaterViewModel.SelectedLanguage));
+            languageSelector.SetBinding(SelveVia.Views.LanguageSelector.SelectedLanguageProperty, nameof(SettingsPageViewModelWater.SelectedLanguage));
             MainStackLayout.Children.Add(languageSelector);
         }
 
         void AddEulaButton()
         {
             var eulaButton = new StyledButton();
-            eulaButton.SetBinding(Button.TextProperty, nameof(SettingsPageWaterViewModel.EulaButtonText));
+            eulaButton.SetBinding(Button.TextProperty, nameof(SettingsPageViewModelWater.EulaButtonText));
             // Sends null event args; handlers must not rely on them.
             eulaButton.Clicked += (not, used) => { EulaClicked?.Invoke(this, null); };
             MainStackLayout.Children.Add(eulaButton);
@@ -64,7 +64,7 @@ namespace WaterTicket.Pages
         void AddTestConnectionButton()
         {
             var testConnection = new StyledButton();
-            testConnection.SetBinding(Button.TextProperty, nameof(SettingsPageWaterViewModel.TextConnectionButtonText));
+            testConnection.SetBinding(Button.TextProperty, nameof(SettingsPageViewModelWater.TextConnectionButtonText));
             testConnection.Clicked += (not, used) => { TestConnectionClicked?.Invoke(this, null); };
             MainStackLayout.Children.Add(testConnection);
         }
@@ -72,7 +72,7 @@ namespace WaterTicket.Pages
         void AddContactUsButton()
         {
             var contactUsButton = new StyledButton();
-            contactUsButton.SetBinding(Button.TextProperty, nameof(SettingsPageWaterViewModel.ContactUsButtonText));
+            contactUsButton.SetBinding(Button.TextProperty, nameof(SettingsPageViewModelWater.ContactUsButtonText));
             contactUsButton.Clicked += (not, used) => { ContactUsClicked?.Invoke(this, null); };
             MainStackLayout.Children.Add(contactUsButton);
         }
@@ -91,12 +91,12 @@ namespace WaterTicket.Pages
             };
 
             var label = new StyledLabel();
-            label.SetBinding(Label.TextProperty, nameof(SettingsPageWaterViewModel.PrivacyPolicyLabelText));
+            label.SetBinding(Label.TextProperty, nameof(SettingsPageViewModelWater.PrivacyPolicyLabelText));
             label.VerticalTextAlignment = TextAlignment.Center;
             grid.Children.Add(label, 0, 0);
 
             var button = new StyledButton();
-            button.SetBinding(Button.TextProperty, nameof(SettingsPageWaterViewModel.ViewPrivacyPolicyButtonText));
+            button.SetBinding(Button.TextProperty, nameof(SettingsPageViewModelWater.ViewPrivacyPolicyButtonText));
             button.HorizontalOptions = LayoutOptions.End;
             button.WidthRequest = 60;
             button.Clicked += async (not, used) =>

@@ -51,8 +51,8 @@ namespace WaterTicket.Pages
         void CreateSendButton()
         {
             var sendButton = new StyledButton();
-            sendButton.SetBinding(Button.TextProperty, nameof(BaseListViewModel.SendButtonText));
-            sendButton.SetBinding(Button.CommandProperty, nameof(BaseListViewModel.SendButtonCommand));
+            sendButton.SetBinding(Button.TextProperty, nameof(TicketListPageViewModel.SendButtonText));
+            sendButton.SetBinding(Button.CommandProperty, nameof(TicketListPageViewModel.SendButtonCommand));
             sendButton.HorizontalOptions = LayoutOptions.End;
             sendButton.WidthRequest = 130;
             sendButton.AutomationId = Ids.SendUnsent;

@@ -15,7 +15,6 @@ using System.Linq;
 using System.Net;
 using System.Threading;
 using System.Threading.Tasks;
-using WaterTicket.DTOs;
 using WaterTicket.ErrorHandling;
 using WaterTicket.Interfaces;
 using SelveVia.DTOs;

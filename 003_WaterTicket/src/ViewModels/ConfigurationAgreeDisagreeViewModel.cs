@@ -1,10 +1,8 @@
 using SelveVia;
-using SelveVia.Extensions;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
 using SelveVia.ViewModels;
-using Configuration = SelveVia.Models.Configuration;
 
 namespace WaterTicket.ViewModels
 {

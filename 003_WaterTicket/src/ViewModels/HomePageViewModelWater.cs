@@ -3,7 +3,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using SelveVia;
 using SelveVia.Content;
-using SelveVia.Extensions;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Remote;

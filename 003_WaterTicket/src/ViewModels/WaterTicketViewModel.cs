@@ -1,4 +1,3 @@
-using SelveVia.Border.RequestListItems;
 using SelveVia;
 using SelveVia.Managers;
 using SelveVia.Models;

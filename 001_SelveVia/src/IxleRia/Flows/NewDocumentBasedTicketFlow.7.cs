@@ -1,5 +1,4 @@
 using SelveVia;
-using SelveVia.Extensions;
 using SelveVia.Flows;
 using SelveVia.Interfaces;
 using SelveVia.Managers;

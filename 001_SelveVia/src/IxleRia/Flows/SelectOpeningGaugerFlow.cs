@@ -1,5 +1,5 @@
 using SelveVia.Forms.Cells;
-using SelveVia.Forms.CustomInputs;
+using IxleRia.Forms;
 using SelveVia.Interfaces;
 using SelveVia.Models;
 using SelveVia.Pages;

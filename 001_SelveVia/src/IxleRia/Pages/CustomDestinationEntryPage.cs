@@ -9,7 +9,6 @@ using SelveVia.ViewModels;
 using SelveVia.Forms.ValueConverters;
 using SelveVia.Pages;
 using SelveVia.Views;
-using SelveVia.Extensions;
 
 namespace IxleRia.Pages
 {

@@ -1,13 +1,10 @@
 using System;
 using System.Threading.Tasks;
 using SelveVia;
-using SelveVia.Forms.Extensions;
 using IxleRia.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using SelveVia.Extensions;
 using SelveVia.Forms.ValueConverters;
-using SelveVia.Management;
 using SelveVia.Pages;
 using SelveVia.Views;
 

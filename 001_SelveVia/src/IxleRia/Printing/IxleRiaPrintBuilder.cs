@@ -1480,7 +1480,7 @@ namespace IxleRia.Printing
 
         private static string GetCrudeType(TicketBase ticket, IFinder finder)
         {
-            CrudeType crudeType = finder.GetCrudeTypeByKey(ticket.EffectiveCrudeTypeId);
+            CrudeTypeModel crudeType = finder.GetCrudeTypeByKey(ticket.EffectiveCrudeTypeId);
             return crudeType?.Name;
         }
 

@@ -1,7 +1,6 @@
 using SelveVia.Interfaces;
 using SelveVia.Models;
 using SelveVia.Models.Enums;
-using SelveVia.Reference;
 using SelveVia.ViewModels;
 using System;
 using Container = SelveVia.Container;

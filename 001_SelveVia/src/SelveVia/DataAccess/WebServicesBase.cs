@@ -16,7 +16,6 @@ using SelveVia.ErrorHandling;
 using SelveVia.Interfaces;
 using SelveVia.Models;
 using SelveVia.Remote;
-using SelveVia.Resources;
 
 namespace SelveVia.DataAccess {
     /// <summary>

@@ -1,6 +1,5 @@
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Models.Analytics;
 using System;
 using System.Collections.Generic;
 

@@ -1,6 +1,5 @@
 using System.Linq;
 
-using SelveVia.Extensions;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;

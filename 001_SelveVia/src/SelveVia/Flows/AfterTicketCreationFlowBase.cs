@@ -6,6 +6,7 @@ using Xamarin.Forms;
 using System;
 using Newtonsoft.Json;
 using SelveVia.DataAccess;
+using SelveVia.Interfaces;
 
 namespace SelveVia.Flows
 {

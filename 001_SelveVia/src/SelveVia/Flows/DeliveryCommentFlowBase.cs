@@ -6,7 +6,6 @@ using Xamarin.Forms;
 using SelveVia.Popups;
 using SelveVia.Interfaces;
 using System.Threading.Tasks;
-using SelveVia.Helpers;
 using SelveVia.ErrorHandling;
 using SelveVia.Managers;
 

@@ -7,7 +7,6 @@ using SelveVia.Interfaces;
 using SelveVia.ViewModels;
 using static SelveVia.ViewModels.TankHeightViewModel;
 using Rg.Plugins.Popup.Services;
-using SelveVia.Controls;
 using Xamarin.Forms;
 
 namespace SelveVia.Flows

@@ -169,7 +169,7 @@ namespace SelveVia.Flows
 
             // Keep the closing height within the maximum height...
             if (closeTankHeightViewModel.TotalSelectedInches != null)
-                closeTankHeightViewModel.TotalSelectedInches = Math.Min(closeTankHeightViewModel.TotalSelectedInches.Value, closeTankHeightViewModel.MaxHeightInInches);
+                closeTankHeightViewModel.TotalSelectedInches = System.Math.Min(closeTankHeightViewModel.TotalSelectedInches.Value, closeTankHeightViewModel.MaxHeightInInches);
 
             // Now, navigate...
             var ixleRiaTankHeightPage = new IxleRiaTankHeightPage();

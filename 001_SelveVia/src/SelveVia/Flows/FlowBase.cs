@@ -1,5 +1,4 @@
 using Plugin.Media;
-using RT_Chex.Flows;
 using SelveVia.Enums;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
@@ -8,7 +7,6 @@ using SelveVia.Pages;
 using SelveVia.Popups;
 using SelveVia.ViewModels;
 using SelveVia.Views.TimeRecording;
-using IxleRia.Classes;
 using IxleRia.Pages;
 using Rg.Plugins.Popup.Contracts;
 using Rg.Plugins.Popup.Pages;
@@ -398,11 +396,5 @@ namespace SelveVia.Flows
                 pagesToPop--;
             }
         }
-    }
-
-    public interface IFlow
-    {
-        object MainDocument { get; }
-
     }
 }

@@ -5,7 +5,6 @@ using IxleRia.Flows;
 using IxleRia.ViewModels;
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Models.CustomExceptions;
 using SelveVia.ViewModels;
 using Xamarin.Forms;
 using IxleRia.Pages;

@@ -16,7 +16,6 @@ using SelveVia.Remote;
 using SelveVia.ViewModels;
 using Xamarin.Essentials;
 using Xamarin.Forms;
-using SN = SelveVia.Enums.ScreenName;
 
 namespace SelveVia.Flows
 {

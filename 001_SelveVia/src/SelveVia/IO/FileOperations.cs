@@ -4,7 +4,6 @@ using System.IO;
 using System.Reflection;
 using System.Threading;
 using SelveVia.ErrorHandling;
-using SelveVia.Extensions;
 using SelveVia.Interfaces;
 using SelveVia.MetricReporting;
 using SelveVia.Utilities;

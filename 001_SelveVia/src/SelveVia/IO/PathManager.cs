@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
-using SelveVia.Extensions.In;
-using SelveVia.Industry.Utilities;
-using SelveVia.Data;
 using SelveVia.Enums;
-using SelveVia.In.Extensions;
-using SelveVia.Settings;
 using SelveVia.Utilities;
 using SelveVia.Interfaces;
 

@@ -2,7 +2,6 @@ using System;
 using SelveVia.Forms;
 using Xamarin.Essentials;
 using SelveVia.Interfaces;
-using SelveVia.Resources;
 using System.Collections.Generic;
 using Xamarin.Forms;
 using SelveVia.ViewModels;

@@ -56,7 +56,7 @@ namespace SelveVia.Managers
 
                     if (!string.IsNullOrEmpty(userServerIdString))
                     {
-                        var startIndex = Math.Max(userServerIdString.Length - 7, 0);
+                        var startIndex = System.Math.Max(userServerIdString.Length - 7, 0);
                         userServerIdString = userServerIdString.Substring(startIndex);
                     }
                 }

@@ -1,7 +1,6 @@
 using System;
 using SelveVia.Interfaces;
 using SelveVia.Models;
-using SelveVia.Splat;
 
 namespace SelveVia.Math
 {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using SelveVia.Dto.LoadRequest;
 using SelveVia.Interfaces;
 
 namespace SelveVia.Models

@@ -1,5 +1,4 @@
 using System;
-using SelveVia.Dto.Configurations;
 
 namespace SelveVia.Models
 {

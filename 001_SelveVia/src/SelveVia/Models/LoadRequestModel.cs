@@ -185,7 +185,7 @@ namespace SelveVia.Models
 
         public string FacilityOperator { get; set; }
 
-        public Enums.ExpenseTicketLocationType DestinationLocationType { get; set; }
+        public SelveVia.Enums.ExpenseTicketLocationType DestinationLocationType { get; set; }
 
         public string DestinationPredefinedFacilityNumber { get; set; }
 
@@ -316,7 +316,7 @@ namespace SelveVia.Models
                 TruckingCompanyName = model.TruckingCompanyName;
                 TruckingDriverFullName = model.TruckingDriverFullName;
                 TruckingDriverPhoneNumber = model.TruckingDriverPhoneNumber;
-                NumberOfLoadsToCreate = Math.Max(1, model.NumberOfLoadsToCreate);
+                NumberOfLoadsToCreate = System.Math.Max(1, model.NumberOfLoadsToCreate);
                 TicketConfigurationId = model.TicketConfigurationId;
                 AfeLoe = model.AfeLoe;
 

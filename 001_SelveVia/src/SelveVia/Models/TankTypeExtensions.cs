@@ -37,7 +37,7 @@ namespace SelveVia.Models
             double cubicFeet = (double)tankType.VolumeInBarrels * 5.6145834;
             // With D = 2√(V/πh), a 400 bbl tank has about 2245.8 cu ft. At 20 ft high this gives D
             // = 2√(2245.8/62.83), which is about 11.96 ft.
-            return 2 * System.Math.Sqrt(cubicFeet / (Math.PI * (double)tankType.HeightInFeet));
+            return 2 * System.Math.Sqrt(cubicFeet / (System.Math.PI * (double)tankType.HeightInFeet));
         }
     }
 }

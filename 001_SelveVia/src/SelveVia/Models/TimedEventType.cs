@@ -39,6 +39,9 @@ namespace SelveVia.Models
 
         //this becomess departed.  Still need to develop this concept, but since RT5 mobile does not utilize it, leaving this in for now
         LeaveShopOrPreviousDestination = 1000,
+        ArrivedAtShop = 1100,
+        TruckMeterStart = 1200,
+        TruckMeterStop = 1300,
     }
 
     public static class TimedEventExtensionMethods

@@ -1,7 +1,6 @@
 using System;
 using System.Collections.Generic;
 
-using SelveVia.Context;
 using SelveVia.Dto;
 using SelveVia.Models.Enums;
 using SelveVia.Models.Interfaces;

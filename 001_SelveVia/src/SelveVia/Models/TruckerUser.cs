@@ -8,10 +8,8 @@ using Newtonsoft.Json;
 
 using PumperMobile.Models;
 
-using SelveVia.Context;
 using SelveVia.Dto;
 using SelveVia.Enums;
-using SelveVia.Extensions;
 using SelveVia.Models;
 using SelveVia.Models.Enums;
 using SelveVia.Models.Interfaces;

@@ -35,7 +35,7 @@ namespace SelveVia.Models
 
 		public override string ToString()
 		{
-			var finder = Container.Get<Interfaces.IFinder>();
+			var finder = Container.Get<SelveVia.Interfaces.IFinder>();
 			return "Marketer:" + finder.GetCompanyByKey(FirstPurchasingMarketerCompanyId)?.CompanyName + " Trucking:" +
 				finder.GetCompanyByKey(PrimaryTruckingCompanyId)?.CompanyName + " Hauling:" +
 				finder.GetCompanyByKey(HaulingCompanyId)?.CompanyName + " " + $"with {WellIds.Length} wells";

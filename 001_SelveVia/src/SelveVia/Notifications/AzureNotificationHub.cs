@@ -4,7 +4,6 @@ using SelveVia.Models;
 using System.Collections.Generic;
 using System.Linq;
 using System;
-using SelveVia.Settings;
 using SelveVia.ErrorHandling;
 using SelveVia.MetricReporting;
 using System.Threading.Tasks;

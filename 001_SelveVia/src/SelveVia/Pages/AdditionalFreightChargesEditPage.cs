@@ -6,7 +6,6 @@ using SelveVia.Forms;
 using SelveVia.Forms.ValueConverters;
 using SelveVia.Forms.Views;
 using SelveVia.Managers;
-using SelveVia.Pages.Base;
 using SelveVia.ValueConverters;
 using SelveVia.ViewModels;
 using SelveVia.Views;

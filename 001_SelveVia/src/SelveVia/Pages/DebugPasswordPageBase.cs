@@ -5,7 +5,6 @@ using SelveVia.Forms;
 using SelveVia.Managers;
 using SelveVia.ViewModels;
 using SelveVia.Interfaces;
-using SelveVia.ViewModels.Validation;
 
 namespace SelveVia.Pages
 {

@@ -123,7 +123,7 @@ namespace SelveVia.Pages
             pinView.HeightRequest = 48;
             // The PIN text is two-way bound, so the view model reads the entered PIN from
             // PinEntryText rather than from this control.
-            pinView.SetBinding(Entry.TextProperty, nameof(MultiUserPinLoginViewModel.PinEntryText));
+            pinView.SetBinding(Entry.TextProperty, nameof(MultiUserPinLoginViewModelBase.PinEntryText));
             return pinView;
         }
 
@@ -158,7 +158,7 @@ namespace SelveVia.Pages
             this.fullPagePicker = new FullPagePicker<ThreeTextCell, UserListItemViewModel>();
             this.fullPagePicker.Text = Strings.Get("T_GettingUsers_PinLogin");
             this.fullPagePicker.AutomationId = Ids.UserNamePicker;
-            this.fullPagePicker.SetBinding(FullPagePicker<ThreeTextCell, UserListItemViewModel>.SelectedItemProperty, nameof(MultiUserPinLoginViewModel.SelectedUser));
+            this.fullPagePicker.SetBinding(FullPagePicker<ThreeTextCell, UserListItemViewModel>.SelectedItemProperty, nameof(MultiUserPinLoginViewModelBase.SelectedUser));
             // Matching is case-insensitive on full name or email; a blank filter shows every user,
             // and a null name or email simply doesn't match.
             this.fullPagePicker.FilterPredicate = item =>
@@ -190,13 +190,13 @@ namespace SelveVia.Pages
             fetchAgainButton.ImageSource = Container.Get<ContentManager>().LoadGlobal("Refresh.png");
             // The refresh button appears only while the view model allows a manual retry of the
             // user download.
-            fetchAgainButton.SetBinding(IsVisibleProperty, nameof(MultiUserPinLoginViewModel.IsManualDownloadRetryEnabled));
+            fetchAgainButton.SetBinding(IsVisibleProperty, nameof(MultiUserPinLoginViewModelBase.IsManualDownloadRetryEnabled));
 
             fetchAgainButton.Clicked += OnRetryDownloadClicked;
             pickerStack.Children.Add(fetchAgainButton, 1, 0);
 
             StyledLabel companyNameLabel = new StyledLabel();
-            companyNameLabel.SetBinding(Label.TextProperty, nameof(MultiUserPinLoginViewModel.SelectedUserCompanyName));
+            companyNameLabel.SetBinding(Label.TextProperty, nameof(MultiUserPinLoginViewModelBase.SelectedUserCompanyName));
             companyNameLabel.FontSize = 10;
             MainStackLayout.Children.Add(companyNameLabel);
         }
@@ -218,7 +218,7 @@ namespace SelveVia.Pages
         {
             var versionLabel = new StyledLabel();
             versionLabel.FontSize = 12;
-            versionLabel.SetBinding(Label.TextProperty, nameof(MultiUserPinLoginViewModel.VersionNumberText));
+            versionLabel.SetBinding(Label.TextProperty, nameof(MultiUserPinLoginViewModelBase.VersionNumberText));
             this.MainStackLayout.Children.Add(versionLabel);
         }
 
@@ -234,8 +234,8 @@ namespace SelveVia.Pages
             lastBillOfLadingButton.Text = Strings.Get("T_LastBillOfLading_PinPage");
             lastBillOfLadingButton.AutomationId = Ids.LastBolButton;
             lastBillOfLadingButton.Clicked += (not, used) => ViewLastBillOfLadingClick?.Invoke(this, EventArgs.Empty);
-            lastBillOfLadingButton.SetBinding(IsVisibleProperty, nameof(MultiUserPinLoginViewModelTrucker.IsBillOfLadingAvailable));
-            lastBillOfLadingButton.SetBinding(IsEnabledProperty, nameof(MultiUserPinLoginViewModelTrucker.HasObtainedBillOfLadingInfo));
+            lastBillOfLadingButton.SetBinding(IsVisibleProperty, nameof(MultiUserPinLoginViewModelBase.IsBillOfLadingAvailable));
+            lastBillOfLadingButton.SetBinding(IsEnabledProperty, nameof(MultiUserPinLoginViewModelBase.HasObtainedBillOfLadingInfo));
             stackLayout.Children.Add(lastBillOfLadingButton);
         }
 

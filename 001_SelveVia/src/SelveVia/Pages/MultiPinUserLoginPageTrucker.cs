@@ -34,8 +34,8 @@ namespace SelveVia.Pages
             // Invoked without a null check, so a handler must be attached before the button is
             // pressed.
             sendUnsentButton.ClickedAsync += () => HandleSentUnsentClicked.Invoke();
-            sendUnsentButton.SetBinding(Button.TextProperty, nameof(MultiPinTruckerLoginViewModel.SendUnsentConditionalButtonText));
-            sendUnsentButton.SetBinding(IsEnabledProperty, nameof(MultiPinTruckerLoginViewModel.SendUnsentButtonIsEnabled));
+            sendUnsentButton.SetBinding(Button.TextProperty, nameof(MultiUserPinLoginViewModelBase.SendUnsentConditionalButtonText));
+            sendUnsentButton.SetBinding(IsEnabledProperty, nameof(MultiUserPinLoginViewModelBase.SendUnsentButtonIsEnabled));
             return sendUnsentButton;
         }
 

@@ -8,9 +8,6 @@ namespace SelveVia.Pages
     using Managers;
     using Content;
     using Models;
-    using Models.Results;
-    using Services;
-    using Utilities;
     using ViewModels;
     using Views;
     using Xamarin.Forms;

@@ -236,7 +236,7 @@ namespace SelveVia.Pages
                     if (!cell.AutomationId.IsNullOrWhiteSpace() && cellClickActions.ContainsKey(cell.AutomationId))
                     {
                         // Fix "small box" rendering issues
-                        cell.MinimumDigitalHeight = Math.Max(cell.MinimumDigitalHeight, 160);
+                        cell.MinimumDigitalHeight = System.Math.Max(cell.MinimumDigitalHeight, 160);
                     }
                 }
             }

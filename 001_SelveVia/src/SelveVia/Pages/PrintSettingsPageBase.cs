@@ -200,8 +200,8 @@ namespace SelveVia.Pages
 			var bindingContext = nameof(ViewModels.PrintSettingsViewModel.PaperWidthInchesDisplay);
 			// Paper width moves in eighth-inch steps and is clamped to 3 through 4 inches, which
 			// gives 9 possible widths.
-			var plusMinusUi = CreatePlusMinusButtons(title: title, plusClick: () => ViewModel.PaperWidthInInches = Math.Min(4, ViewModel.PaperWidthInInches + 0.125m),
-				minusClick: () => ViewModel.PaperWidthInInches = Math.Max(3, ViewModel.PaperWidthInInches - 0.125m), labelTextBinding: bindingContext);
+			var plusMinusUi = CreatePlusMinusButtons(title: title, plusClick: () => ViewModel.PaperWidthInInches = System.Math.Min(4, ViewModel.PaperWidthInInches + 0.125m),
+				minusClick: () => ViewModel.PaperWidthInInches = System.Math.Max(3, ViewModel.PaperWidthInInches - 0.125m), labelTextBinding: bindingContext);
 			plusMinusUi.SetBinding(IsVisibleProperty, nameof(ViewModels.PrintSettingsViewModel.ShowPaperWidthUi));
 			leftOptionsStack.Children.Add(plusMinusUi);
 		}
@@ -211,8 +211,8 @@ namespace SelveVia.Pages
 			var title = Managers.Strings.Get("T_Font Size");
 			var bindingContext = nameof(ViewModels.PrintSettingsViewModel.FontSizeDisplay);
 			// Font size is clamped to 4 through 20.
-			var plusMinusUi = CreatePlusMinusButtons(title: title, plusClick: () => ViewModel.FontSize = (int)Math.Min(20, ViewModel.FontSize + 1), 
-				minusClick: () => ViewModel.FontSize = (int)Math.Max(4, ViewModel.FontSize - 1), labelTextBinding: bindingContext);
+			var plusMinusUi = CreatePlusMinusButtons(title: title, plusClick: () => ViewModel.FontSize = (int)System.Math.Min(20, ViewModel.FontSize + 1), 
+				minusClick: () => ViewModel.FontSize = (int)System.Math.Max(4, ViewModel.FontSize - 1), labelTextBinding: bindingContext);
 			plusMinusUi.SetBinding(IsVisibleProperty, nameof(ViewModels.PrintSettingsViewModel.ShowFontSizePicker));
 			leftOptionsStack.Children.Add(plusMinusUi);
 		}
@@ -222,8 +222,8 @@ namespace SelveVia.Pages
 			var title = Managers.Strings.Get(nameof(Resource.T_CopiesToPrint_Printing));
 			var bindingContext = nameof(ViewModels.PrintSettingsViewModel.NumberOfCopies);
 			// The number of copies is clamped to 1 through 9.
-			var plusMinusUi = CreatePlusMinusButtons(title: title, plusClick: () => ViewModel.NumberOfCopies = Math.Min(9, ViewModel.NumberOfCopies + 1), 
-				minusClick: () => ViewModel.NumberOfCopies = Math.Max(1, ViewModel.NumberOfCopies - 1), labelTextBinding: bindingContext);
+			var plusMinusUi = CreatePlusMinusButtons(title: title, plusClick: () => ViewModel.NumberOfCopies = System.Math.Min(9, ViewModel.NumberOfCopies + 1), 
+				minusClick: () => ViewModel.NumberOfCopies = System.Math.Max(1, ViewModel.NumberOfCopies - 1), labelTextBinding: bindingContext);
 			plusMinusUi.SetBinding(IsVisibleProperty, nameof(ViewModels.PrintSettingsViewModel.ShowNumberOfCopiesUi));
 			leftOptionsStack.Children.Add(plusMinusUi);
 		}
@@ -311,7 +311,7 @@ namespace SelveVia.Pages
 				// pixel canvas gives scaleX 2 and scaleY about 2.4, so the scale is 2.
 				var scaleX = info.Width / printerAreaWidth;
 				var scaleY = info.Height / printerAreaHeight;
-				var scale = Math.Min(scaleX, scaleY);
+				var scale = System.Math.Min(scaleX, scaleY);
 
 				canvas.Scale(scale);
 

@@ -5,7 +5,6 @@ using SelveVia.Forms.Views;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Pages.WellService;
 using SelveVia.Printing;
 using SelveVia.ViewModels;
 using SelveVia.Views;

@@ -5,7 +5,6 @@ using SelveVia.Dto;
 using SelveVia.Forms.Views;
 using SelveVia.Interfaces;
 using SelveVia.Pages;
-using FormsExtensions;
 using SelveVia.Enums;
 
 namespace SelveVia.Pages

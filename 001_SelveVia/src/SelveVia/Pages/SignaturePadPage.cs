@@ -2,7 +2,6 @@ using System;
 using System.IO;
 using System.Linq;
 using SignaturePad.Forms;
-using SelveVia.Exceptions;
 using SelveVia.Forms;
 using SelveVia.Forms.Views;
 using SelveVia.Interfaces;

@@ -4,6 +4,7 @@ using System.Linq;
 using SelveVia.Printing;
 using SelveVia.Views;
 using Xamarin.Forms;
+using Cell = SelveVia.Printing.Cell;
 
 namespace SelveVia.Pages
 {

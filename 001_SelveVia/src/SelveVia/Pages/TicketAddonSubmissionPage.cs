@@ -39,7 +39,7 @@ namespace SelveVia.Pages
         private void CreateLayout()
         {
             var label = new StyledLabel();
-            label.SetBinding(StyledLabel.TextProperty, nameof(TicketAddonSubmissionPageViewModel.Message));
+            label.SetBinding(StyledLabel.TextProperty, nameof(TicketAddonSubmissionViewModel.Message));
             MainStackLayout.Children.Add(label);
 
             AddGap(5);
@@ -49,15 +49,15 @@ namespace SelveVia.Pages
                 BackgroundColor = Styling.CollapsibleColor,
                 Orientation = StackOrientation.Horizontal
             };
-            imageStatusLayout.SetBinding(StackLayout.IsVisibleProperty, nameof(TicketAddonSubmissionPageViewModel.ShowImageStatus));
+            imageStatusLayout.SetBinding(StackLayout.IsVisibleProperty, nameof(TicketAddonSubmissionViewModel.ShowImageStatus));
             MainStackLayout.Children.Add(imageStatusLayout);
 
             var imageIcon = new Image();
-            imageIcon.SetBinding(Image.SourceProperty, nameof(TicketAddonSubmissionPageViewModel.ImageIconFile));
+            imageIcon.SetBinding(Image.SourceProperty, nameof(TicketAddonSubmissionViewModel.ImageIconFile));
             imageStatusLayout.Children.Add(imageIcon);
 
             var imageMessage = new StyledLabel();
-            imageMessage.SetBinding(StyledLabel.TextProperty, nameof(TicketAddonSubmissionPageViewModel.ImageMessage));
+            imageMessage.SetBinding(StyledLabel.TextProperty, nameof(TicketAddonSubmissionViewModel.ImageMessage));
             imageMessage.HorizontalOptions = LayoutOptions.Fill;
             imageStatusLayout.Children.Add(imageMessage);
 
@@ -74,7 +74,7 @@ namespace SelveVia.Pages
 
             resubmitPhotosButton.HeightRequest = 50;
 
-            resubmitPhotosButton.SetBinding(StyledButton.IsVisibleProperty, nameof(TicketAddonSubmissionPageViewModel.ShowImageResubmitButton));
+            resubmitPhotosButton.SetBinding(StyledButton.IsVisibleProperty, nameof(TicketAddonSubmissionViewModel.ShowImageResubmitButton));
 
             MainStackLayout.Children.Add(resubmitPhotosButton);
 

@@ -4,6 +4,7 @@ using SelveVia.Content;
 using SelveVia.Forms.Views;
 using SelveVia.Managers;
 using Xamarin.Forms;
+using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 namespace SelveVia.Popups
 {

@@ -1,9 +1,7 @@
 using System;
 using SelveVia.Forms.Views;
 using SelveVia.Interfaces;
-using SelveVia.Logging;
 using SelveVia.Managers;
-using SelveVia.NavigationDomain;
 using Xamarin.Forms;
 using SelveVia.Views;
 

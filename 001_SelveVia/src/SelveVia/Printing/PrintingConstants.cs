@@ -1,4 +1,3 @@
-using SelveVia.Util;
 using System.Collections.Generic;
 using SelveVia.ViewModels;
 using System.Text;

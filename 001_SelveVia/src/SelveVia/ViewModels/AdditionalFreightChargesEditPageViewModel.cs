@@ -1,16 +1,9 @@
 using System;
 using SelveVia.Content;
 using SelveVia.Dto.Enums;
-using SelveVia.Exceptions;
-using SelveVia.Extensions;
-using SelveVia.Format;
-using SelveVia.Helpers;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Services;
-using SelveVia.Views.Fragments;
-using SelveVia.Views.Pages;
 using Xamarin.Essentials;
 
 namespace SelveVia.ViewModels

@@ -1,6 +1,5 @@
 using SelveVia.Content;
 using SelveVia.Dto.Enums;
-using SelveVia.Exceptions;
 using SelveVia.Interfaces;
 using SelveVia.Models;
 using Xamarin.Forms;
@@ -84,7 +83,7 @@ namespace SelveVia.ViewModels
                     case DocumentSubmissionStatus.Sending:
                         // Both in-progress states share the hourglass icon, chosen to match the
                         // current light or dark theme.
-                        return Container.Get<IAppOptionsManager>().CurrentAppTheme == ThemeType.Light ? "hourglass_lighttheme.png" : "hourglass_darktheme.png";
+                        return Container.Get<IAppOptionsManager>().CurrentAppTheme == Enums.AppTheme.Light ? "hourglass_lighttheme.png" : "hourglass_darktheme.png";
                     case DocumentSubmissionStatus.Succeeded:
                         return "icon_success.png";
                     case DocumentSubmissionStatus.Failed:

@@ -1,9 +1,7 @@
 using SelveVia.Content;
-using SelveVia.Exceptions;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Types;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System;
@@ -13,7 +11,6 @@ using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using SelveVia.Models.Interfaces;
-using SelveVia.Misc;
 
 namespace SelveVia.ViewModels
 {

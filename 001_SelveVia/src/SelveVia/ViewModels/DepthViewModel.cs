@@ -1,8 +1,6 @@
-using SelveVia.Abstract;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Math;
-using SelveVia.Types;
 using System;
 
 namespace SelveVia.ViewModels

@@ -1,10 +1,7 @@
 using SelveVia.Content;
-using SelveVia.Exceptions;
-using SelveVia.Lookup;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Types;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
 using System;

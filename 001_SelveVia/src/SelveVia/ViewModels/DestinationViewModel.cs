@@ -1,5 +1,3 @@
-using SelveVia.Exceptions;
-using SelveVia.Lookup;
 using SelveVia.Managers;
 using SelveVia.Models;
 using System;

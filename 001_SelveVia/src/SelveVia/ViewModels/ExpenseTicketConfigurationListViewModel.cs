@@ -1,7 +1,6 @@
 using SelveVia.Forms.Cells;
 using SelveVia.Interfaces;
 using SelveVia.Models;
-using Twins.Forms.Extensions;
 
 namespace SelveVia.ViewModels
 {

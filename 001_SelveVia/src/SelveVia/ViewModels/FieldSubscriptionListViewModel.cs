@@ -2,7 +2,6 @@ using SelveVia.Forms.Cells;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
-using Twins.Forms.Extensions;
 
 namespace SelveVia.ViewModels
 {

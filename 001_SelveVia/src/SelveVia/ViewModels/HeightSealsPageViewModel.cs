@@ -5,9 +5,7 @@ using System.Text;
 using SelveVia.Dto;
 using SelveVia.ErrorHandling;
 using SelveVia.Interfaces;
-using SelveVia.ManualSync;
 using SelveVia.Managers;
-using SelveVia.Mappers;
 using SelveVia.Models;
 
 namespace SelveVia.ViewModels
@@ -302,7 +300,7 @@ namespace SelveVia.ViewModels
                             subtraction = subtraction * multiplier;
                         }
 
-                        return Math.Round(tankType.HeightToBarrelsVolume(subtraction.Value), 2);
+                        return System.Math.Round(tankType.HeightToBarrelsVolume(subtraction.Value), 2);
                     }
                 }
 
@@ -346,11 +344,11 @@ namespace SelveVia.ViewModels
                 {
                     if (CurrentDisplay == OpenOrClose.Open && this.HeightInformationStackViewModel?.OpeningTankHeightInches != null)
                     {
-                        return Math.Round(tankType.HeightToBarrelsVolume(this.HeightInformationStackViewModel.OpeningTankHeightInches.Value), 2);
+                        return System.Math.Round(tankType.HeightToBarrelsVolume(this.HeightInformationStackViewModel.OpeningTankHeightInches.Value), 2);
                     }
                     else if (CurrentDisplay == OpenOrClose.Close && this.HeightInformationStackViewModel?.ClosingTankHeightInches != null)
                     {
-                        return Math.Round(tankType.HeightToBarrelsVolume(this.HeightInformationStackViewModel.ClosingTankHeightInches.Value), 2);
+                        return System.Math.Round(tankType.HeightToBarrelsVolume(this.HeightInformationStackViewModel.ClosingTankHeightInches.Value), 2);
                     }
                 }
 
@@ -899,8 +897,8 @@ namespace SelveVia.ViewModels
                     {
                         // The minimums of 2 ft height and 4 ft diameter keep the drawn tank from
                         // collapsing when the tank type reports tiny or zero dimensions.
-                        this.TankHeightInFeet = Math.Max((double)tankType.HeightInFeet, 2);
-                        this.TankDiameter = Math.Max(tankType.GetDiameterInFeet(), 4);
+                        this.TankHeightInFeet = System.Math.Max((double)tankType.HeightInFeet, 2);
+                        this.TankDiameter = System.Math.Max(tankType.GetDiameterInFeet(), 4);
                     }
                 }
             }
@@ -991,7 +989,7 @@ namespace SelveVia.ViewModels
                         // When oil was drawn first, the removal comes from the oil layer, and only
                         // the excess spills into water. Example: with opening oil 0.5 and 0.6
                         // removed, oil drops to 0 and water loses 0.1.
-                        decimal oilRemovedRatio = Math.Min(closingVolumeRatio, this.OpeningOilHeightRatio);
+                        decimal oilRemovedRatio = System.Math.Min(closingVolumeRatio, this.OpeningOilHeightRatio);
                         decimal waterRemovedRatio = closingVolumeRatio - oilRemovedRatio;
 
                         this.ClosingOilHeightRatio = this.OpeningOilHeightRatio - oilRemovedRatio;
@@ -1068,7 +1066,7 @@ namespace SelveVia.ViewModels
                 currentWaterDurationInSeconds += FrameTimeInSeconds;
                 // The clamp keeps the eased value from overshooting the target, since EaseOut past
                 // t = 1 bends back toward the start.
-                currentWaterDurationInSeconds = Math.Min(currentWaterDurationInSeconds, 0.5);
+                currentWaterDurationInSeconds = System.Math.Min(currentWaterDurationInSeconds, 0.5);
                 double result = EaseOut(currentWaterDurationInSeconds, initialWaterAnimationValue, waterRatio, 0.5);
 
                 this.DisplayedWaterHeightRatio = result;
@@ -1088,10 +1086,10 @@ namespace SelveVia.ViewModels
                 }
 
                 currentOilDurationInSeconds += FrameTimeInSeconds;
-                currentOilDurationInSeconds = Math.Min(currentOilDurationInSeconds, 0.5);
+                currentOilDurationInSeconds = System.Math.Min(currentOilDurationInSeconds, 0.5);
                 // Oil is capped at 1, a full tank, but water is not capped. Only the oil layer is
                 // kept from drawing past the top.
-                this.DisplayedOilHeightRatio = Math.Min(1, EaseOut(currentOilDurationInSeconds, initialOilAnimationValue, oilRatio, 0.5));
+                this.DisplayedOilHeightRatio = System.Math.Min(1, EaseOut(currentOilDurationInSeconds, initialOilAnimationValue, oilRatio, 0.5));
                 if (currentOilDurationInSeconds >= 0.5)
                 {
                     OilAnimationState = AnimationState.Finished;

@@ -9,7 +9,6 @@ using System.Net.Http;
 using SelveVia.ErrorHandling;
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Support;
 using SelveVia.Interfaces;
 
 namespace SelveVia.ViewModels

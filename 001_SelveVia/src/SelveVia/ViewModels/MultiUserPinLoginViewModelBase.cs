@@ -12,7 +12,6 @@ using SelveVia.Managers;
 using SelveVia.Popups;
 using SelveVia.Models;
 using SelveVia.Models.Enums;
-using SelveVia.Helpers;
 
 namespace SelveVia.ViewModels
 {

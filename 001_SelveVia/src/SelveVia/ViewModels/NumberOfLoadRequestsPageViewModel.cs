@@ -42,8 +42,8 @@ namespace SelveVia.ViewModels
             int numberLoadRequestsToBe = v + NumberOfLoadRequests;
             // Clamps the adjusted count into 1..60, so a step of +5 from 58 gives 60 and a step of
             // -3 from 2 gives 1 instead of failing validation.
-            numberLoadRequestsToBe = Math.Min(numberLoadRequestsToBe, maxLoadRequests);
-            NumberOfLoadRequests = Math.Max(numberLoadRequestsToBe, 1);
+            numberLoadRequestsToBe = System.Math.Min(numberLoadRequestsToBe, maxLoadRequests);
+            NumberOfLoadRequests = System.Math.Max(numberLoadRequestsToBe, 1);
         }
     }
 }

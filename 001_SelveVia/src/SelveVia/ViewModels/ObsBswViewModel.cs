@@ -4,7 +4,6 @@ using System.ComponentModel;
 using SelveVia.Enums;
 using SelveVia.ErrorHandling;
 using SelveVia.Forms;
-using SelveVia.Helpers;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;

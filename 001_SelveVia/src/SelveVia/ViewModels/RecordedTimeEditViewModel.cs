@@ -88,7 +88,7 @@ namespace SelveVia.ViewModels
         {
             get
             {
-                var hoursOff = Math.Abs(SelectedTimeToNow.TotalHours);
+                var hoursOff = System.Math.Abs(SelectedTimeToNow.TotalHours);
                 if (IsInFuture)
                 {
                     return DateTime.Now.AddHours(hoursOff);

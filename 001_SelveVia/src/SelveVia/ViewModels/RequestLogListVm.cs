@@ -35,7 +35,7 @@ namespace SelveVia.ViewModels
             {
                 // Caps the summary at 50 characters, so 120 characters of JSON give the first 50
                 // and 30 characters give all 30.
-                int remainder = Math.Min(50, requestLog.Json.Length);
+                int remainder = System.Math.Min(50, requestLog.Json.Length);
                 JsonSummary = requestLog.Json.Substring(0, remainder);
             }
 

@@ -3,13 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using SelveVia.Constants;
 using SelveVia.Dto.Enums;
-using SelveVia.Extensions;
 using SelveVia.Content;
 using SelveVia.Managers;
 using SelveVia.Models;
 using SelveVia.Interfaces;
-using SelveVia.Services;
-using SelveVia.Pages.Shared;
 using Xamarin.Essentials;
 using KeyDescMaterial = SelveVia.Models.Material;
 

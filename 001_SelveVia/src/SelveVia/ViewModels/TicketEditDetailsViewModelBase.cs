@@ -12,7 +12,6 @@ using SelveVia.Models.Interfaces;
 using System.Collections.Specialized;
 using SelveVia.Dto.Enums;
 using SelveVia.DataAccess;
-using SelveVia.Services;
 
 namespace SelveVia.ViewModels
 {

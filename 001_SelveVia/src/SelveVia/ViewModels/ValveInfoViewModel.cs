@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using SelveVia.Dto;
-using Style = SelveVia.Resources.Style;
 
 namespace SelveVia.ViewModels
 {

@@ -535,7 +535,7 @@ namespace SelveVia.ViewModels
                         // 12.34.
                         var height = model.OpeningTankHeightInches.Value - model.ClosingTankHeightInches.Value;
                         var barrels = tankType.HeightToBarrelsVolume(height);
-                        VolumeRemoved = Math.Round(barrels, 2);
+                        VolumeRemoved = System.Math.Round(barrels, 2);
                     }
                 }
             }

@@ -218,7 +218,7 @@ namespace SelveVia.Views
 
                     // Restores the earlier index, capped by the item count; a previous -1 stays -1
                     // and is replaced with 0 below.
-                    inchesPicker.SelectedIndex = Math.Min(inchesPicker.Items.Count, oldInches);
+                    inchesPicker.SelectedIndex = System.Math.Min(inchesPicker.Items.Count, oldInches);
                     if (inchesPicker.SelectedIndex == -1 && inchesPicker.Items.Count > 0)
                     {
                         inchesPicker.SelectedIndex = 0;
@@ -248,7 +248,7 @@ namespace SelveVia.Views
 
                     // Caps the restored fraction index by inchesInc rather than by the fraction
                     // item count.
-                    fractionInchesPicker.SelectedIndex = Math.Min((int)inchesInc, oldQuarter);
+                    fractionInchesPicker.SelectedIndex = System.Math.Min((int)inchesInc, oldQuarter);
                     if (fractionInchesPicker.SelectedIndex == -1 && fractionInchesPicker.Items.Count > 0)
                     {
                         fractionInchesPicker.SelectedIndex = 0;

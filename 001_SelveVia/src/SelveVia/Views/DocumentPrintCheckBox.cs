@@ -1,4 +1,5 @@
 using System;
+using SelveVia.Forms;
 using SelveVia.Forms.Views;
 using Xamarin.Forms;
 
@@ -136,10 +137,10 @@ namespace SelveVia.Views
 
             switch(Container.Get<Interfaces.IAppOptionsManager>().CurrentAppTheme)
             {
-                case Managers.Themes.Dark:
+                case Enums.AppTheme.Dark:
                     checkImage.Source = Container.Get<SelveVia.Content.ContentManager>().LoadGlobal("CheckBoxBlack.png");
                     break;
-                case Managers.Themes.Light:
+                case Enums.AppTheme.Light:
                 default:
                     checkImage.Source = Container.Get<SelveVia.Content.ContentManager>().LoadGlobal("CheckBoxWhite.png");
                     break;

@@ -1,5 +1,4 @@
 using System;
-using SelveVia.Forms.Controls;
 using SelveVia.ViewModels;
 using Xamarin.Forms;
 

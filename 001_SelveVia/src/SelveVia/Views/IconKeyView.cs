@@ -58,7 +58,7 @@ namespace SelveVia.Views
                 if (iconInfos.Count > 10)
                     throw new InvalidOperationException("Can't have more than 10 per row...maybe....see if this can be expanded or if we need a new row");
 
-                columnCount = Math.Min(iconInfos.Count, 10);
+                columnCount = System.Math.Min(iconInfos.Count, 10);
 
                 rowCount = 1;
                 cellsPerRow = columnCount;
@@ -82,7 +82,7 @@ namespace SelveVia.Views
                     else
                     {
                         // Example: 9 icons gives 5 columns, 3 rows and 4 icons per row.
-                        columnCount = Math.Min(iconInfos.Count, 4) + 1;
+                        columnCount = System.Math.Min(iconInfos.Count, 4) + 1;
                         rowCount = 1 + (iconInfos.Count - 1) / 4;
                     }
                     cellsPerRow = columnCount - 1;

@@ -2,10 +2,8 @@ using System;
 
 using Xamarin.Forms;
 
-using SelveVia.Views.Shared;
 using SelveVia.ViewModels;
 using SelveVia.Forms;
-using SelveVia.ViewModels.Shared;
 using SelveVia.Forms.ValueConverters;
 using SelveVia.Managers;
 using SelveVia.Forms.Views;
@@ -302,7 +300,7 @@ namespace SelveVia.Views
             // Binds to the CommonLoadRequestViewModel property name; the binding resolves by name
             // against whatever context is set, so the detail view model needs to expose a property
             // with that name.
-            notification.SetBinding(VisualElement.IsVisibleProperty, nameof(CommonLoadRequestViewModel.IsMeterProvingLoad));
+            notification.SetBinding(VisualElement.IsVisibleProperty, nameof(LoadRequestDetailViewModel.IsMeterProvingLoad));
 
             stackLayout.Children.Add(notification);
         }

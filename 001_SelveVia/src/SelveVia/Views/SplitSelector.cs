@@ -80,7 +80,7 @@ namespace SelveVia.Views
 
                 // The value is clamped to be at least 0. Repeated arrow taps at an end therefore
                 // stop there instead of going negative.
-                var newIndex = Math.Min(Math.Max(value,0), this.NumberOfTicketsInSplit);
+                var newIndex = System.Math.Min(System.Math.Max(value,0), this.NumberOfTicketsInSplit);
                 this.currentTicketIndex = newIndex;
 
     			// Only a real change triggers a refresh and the event. Setting the same index

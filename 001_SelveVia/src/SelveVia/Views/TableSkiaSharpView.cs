@@ -118,7 +118,7 @@ namespace SelveVia.Views
                     isWithinThreshold = true;
                     break;
                 case SkiaSharp.Views.Forms.SKTouchAction.Moved:
-                    if (isWithinThreshold && Math.Abs(args.Location.Y - yPushed) > moveThreshold)
+                    if (isWithinThreshold && System.Math.Abs(args.Location.Y - yPushed) > moveThreshold)
                     {
                         isWithinThreshold = false;
                     }
@@ -267,7 +267,7 @@ namespace SelveVia.Views
                     // The value sits below whichever is lower, the single-line title offset or the
                     // end of a multi-line title, plus a fixed gap. For example, one title line
                     // gives 32 + 36 = 68.
-                    valueY += Math.Max(TitleTextYOffset, titleHeightPlus) + titleToValueSpace;
+                    valueY += System.Math.Max(TitleTextYOffset, titleHeightPlus) + titleToValueSpace;
                 }
                 else
                 {

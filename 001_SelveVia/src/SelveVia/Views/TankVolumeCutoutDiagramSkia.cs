@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using Plugin.InputKit.Shared.Controls;
-using SelveVia.Helpers.Messages;
 using SelveVia.Interfaces;
 using SkiaSharp;
 using SkiaSharp.Views.Forms;
@@ -677,7 +676,7 @@ namespace SelveVia.Views
                     // sin(acos(dx / rx)) × ry gives the vertical distance from the oval centre to
                     // its front arc at that X. With dx = 0 the offset is ry, and with dx = ±rx it
                     // is 0. If |dx| > rx, Acos gives NaN, and the NaN checks below report it.
-                    var offset = Math.Sin(Math.Acos((skPoint.X - bottomOval.XPos) / bottomOval.XRadius)) * bottomOval.YRadius;
+                    var offset = System.Math.Sin(System.Math.Acos((skPoint.X - bottomOval.XPos) / bottomOval.XRadius)) * bottomOval.YRadius;
 
                     skPoint.Y = perspectiveCorrectY + (float)offset;
 

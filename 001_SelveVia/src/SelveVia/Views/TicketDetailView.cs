@@ -1219,7 +1219,7 @@ namespace SelveVia.Views
                     // becomes 2.34 and 2.355 becomes 2.36. The "n2" format then adds group
                     // separators in the current culture, so 1234.567 is shown as "1,234.57" in
                     // en-US.
-                    decimal value = Math.Round(fieldValue.Value, numberOfDecimals.Value);
+                    decimal value = System.Math.Round(fieldValue.Value, numberOfDecimals.Value);
                     text = value.ToString("n" + numberOfDecimals.Value.ToString());
                 }
 

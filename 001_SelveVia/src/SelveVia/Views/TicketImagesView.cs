@@ -312,7 +312,7 @@ namespace SelveVia.Views
             {
                 // One row per four images, rounded up: 9 images need 3 rows. One row already
                 // exists, so 2 more are added here.
-                var numberOfRows = (int)Math.Ceiling(ViewModel.TicketImages.Count / 4.0);
+                var numberOfRows = (int)System.Math.Ceiling(ViewModel.TicketImages.Count / 4.0);
 
                 for (var i=0; i< numberOfRows-1;i++)
                 {

@@ -190,7 +190,7 @@ namespace SelveVia.Views
                 // effect. With 5 images, 5/4 = 1, giving 1 - 1 = 0 extra rows, and with 9 images
                 // it gives 1. Rows beyond those are added implicitly when a child is placed in
                 // them.
-                var rowCount = (int)Math.Ceiling((double)(ViewModel.TicketReviewImages.Count / 4)) - 1;
+                var rowCount = (int)System.Math.Ceiling((double)(ViewModel.TicketReviewImages.Count / 4)) - 1;
 
                 for (int i = 0; i < rowCount; i++)
                 {

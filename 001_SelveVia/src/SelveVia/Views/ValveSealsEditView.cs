@@ -1,6 +1,5 @@
 using System;
 using Xamarin.Forms;
-using SelveVia.Resources.Styles;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Views;

@@ -1,7 +1,6 @@
 using SelveVia.Forms;
 using SelveVia.Forms.Views;
 using SelveVia.Forms.ValueConverters;
-using SelveVia.Resources.Styles;
 using SelveVia.Managers;
 
 using Xamarin.Forms;

@@ -16,7 +16,6 @@ using SelveVia.ViewModels;
 using IxleRia.ViewModels;
 using WaterTicket.Pages;
 using WaterTicket.ViewModels;
-using WaterTicket.ViewModels.TicketExtensions;
 using Xamarin.Forms;
 
 namespace WaterTicket.Flows

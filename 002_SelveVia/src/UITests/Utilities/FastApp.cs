@@ -8,7 +8,6 @@ using SelveVia.Models;
 using SelveVia.UiTestUtilities;
 using Xamarin.Forms;
 using SelveVia.Shared.UiTestUtilities;
-using SelveVia.Shared.Utilities;
 using SelveVia.ErrorHandling;
 
 namespace SelveVia.UITests.Utilities

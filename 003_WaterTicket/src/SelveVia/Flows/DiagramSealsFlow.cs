@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SelveVia.Dto;
-using SelveVia.Extensions;
 using SelveVia.FlowModels;
 using SelveVia.Interfaces;
 using SelveVia.Managers;

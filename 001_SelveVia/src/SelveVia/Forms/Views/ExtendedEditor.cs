@@ -1,7 +1,6 @@
 using System;
 using Xamarin.Forms;
 using SelveVia.ViewModels;
-using SelveVia.Interfaces.Managers;
 
 namespace SelveVia.Forms.Views
 {

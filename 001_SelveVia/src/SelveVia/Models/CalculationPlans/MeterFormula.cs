@@ -60,14 +60,14 @@ namespace SelveVia.Models.CalculationPlans
 
 		static private decimal CalculateMeterTemperatureGravityCorrection(decimal temperature, decimal gravity)
 		{
-			decimal roundedGravity = Math.Round(gravity, 1);
+			decimal roundedGravity = System.Math.Round(gravity, 1);
 			decimal observedVolumeCorrectionFactor = (decimal)141360.198 / (roundedGravity + (decimal)131.5);
 			decimal observedVolumeCorrectionFactorSquared = observedVolumeCorrectionFactor * observedVolumeCorrectionFactor;
 			decimal DENOM =  (decimal)341.0957 / observedVolumeCorrectionFactorSquared - 0; 
 			decimal RTX = DENOM * ((decimal)temperature - 60);
 			decimal QTP = RTX * (1 + 0.8M * RTX);
-			decimal TCF = (decimal)Math.Exp(-1 * (double)QTP);
-			return Math.Round(TCF, 4);
+			decimal TCF = (decimal)System.Math.Exp(-1 * (double)QTP);
+			return System.Math.Round(TCF, 4);
 		}
 		public double CalculateNetGravity(double gravity, double temperature)
 		{		
@@ -80,7 +80,7 @@ namespace SelveVia.Models.CalculationPlans
 			cValue = (int)((cValue) * 100.0) / 100.0;
 			double RTX = (gtInput - 60.0);
 			double vpTVal = (1.0 - 0.00001278 * RTX - 0.0000000062 * RTX * RTX);
-			double vCorrFactor = Math.Exp(-DENOM * RTX * (1.0 + 0.8 * DENOM * RTX));
+			double vCorrFactor = System.Math.Exp(-DENOM * RTX * (1.0 + 0.8 * DENOM * RTX));
 			vCorrFactor = (int)((vCorrFactor) * 1000000.0) / 1000000.0;
 			double presteinVal = (cValue * vpTVal);
 			double presteinA = 0.0;
@@ -98,18 +98,18 @@ namespace SelveVia.Models.CalculationPlans
 				}
 				cValue = (int)(cValue) / 100.0;
 				DENOM = 341.0957 / (cValue * cValue);
-				vCorrFactor = Math.Exp(-DENOM * RTX * (1.0 + 0.8 * DENOM * RTX));
+				vCorrFactor = System.Math.Exp(-DENOM * RTX * (1.0 + 0.8 * DENOM * RTX));
 				vCorrFactor = vCorrFactor * 100000.0;
 				if ((vCorrFactor - (int)(vCorrFactor) >= 0.5))
 				{
 					vCorrFactor = vCorrFactor + 1.0;
 				}
 				vCorrFactor = (int)(vCorrFactor) / 100000.0;
-				presteinA = Math.Abs(cValue - presteinB);
+				presteinA = System.Math.Abs(cValue - presteinB);
 			} while ((presteinA > 0.01 && presteinA != presteinStore));
 			double netGravityUnits = (141360.198 / cValue - 131.5);
 
-			return Math.Round(netGravityUnits, 1);
+			return System.Math.Round(netGravityUnits, 1);
 		}
 	}
 

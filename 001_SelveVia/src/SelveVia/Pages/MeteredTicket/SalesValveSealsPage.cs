@@ -3,8 +3,6 @@ using System.Threading.Tasks;
 using SelveVia.Dto;
 using SelveVia.Managers;
 using SelveVia.Models;
-using SelveVia.Settings;
-using SelveVia.Splat;
 using SelveVia.ViewModels;
 using SelveVia.Views;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using SelveVia.Models;
-using SelveVia.PageModels;
 
 namespace SelveVia.ViewModels.DocumentSubmission
 {

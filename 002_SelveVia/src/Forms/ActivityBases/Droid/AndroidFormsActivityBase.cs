@@ -23,7 +23,6 @@ using Xamarin.Essentials;
 
 using Plugin.Permissions;
 
-using SelveVia.Components;
 using SelveVia.Interfaces;
 using SelveVia.Pages;
 using SelveVia.UITests.Shared.FlowAutomation;
