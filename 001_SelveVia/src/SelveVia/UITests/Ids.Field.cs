@@ -1,6 +1,5 @@
 namespace SelveVia.UITests
 {
-    using static Configurations;
     public partial class Ids
     {
         /// <summary>

@@ -1,7 +1,6 @@
 namespace SelveVia.UITests
 {
     using Models;
-    using static Configurations;
     public partial class Ids
     {
         // Meters

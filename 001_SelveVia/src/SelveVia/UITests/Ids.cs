@@ -3,7 +3,6 @@ using Xamarin.Forms;
 namespace SelveVia.UITests
 {
     using Models;
-    using static Configurations;
     public partial class Ids
     {
         /// <summary>

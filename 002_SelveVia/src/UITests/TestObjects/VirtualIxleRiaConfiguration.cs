@@ -1,6 +1,7 @@
 using SelveVia.UITests.Models;
 using SelveVia;
 using SelveVia.Models;
+using Meter = SelveVia.UITests.Models.Meter;
 
 namespace SelveVia.UITests.TestObjects
 {
