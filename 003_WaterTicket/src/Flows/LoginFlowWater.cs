@@ -33,6 +33,11 @@ namespace WaterTicket.Flows
             return new LoginFlowWater();
         }
 
+        protected override RegisterNewPinUserFlow CreateRegisterNewPinUserFlow()
+        {
+            return new RegisterNewPinUserFlowWater(PopAsync);
+        }
+
         protected override async Task<MultiUserPinLoginViewModelBase> CreateMultiUserPinLoginViewModel()
         {
             var viewModel = new MultiUserPinLoginViewModelWater();

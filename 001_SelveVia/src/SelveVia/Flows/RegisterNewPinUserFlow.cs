@@ -374,7 +374,7 @@ namespace SelveVia.Flows {
 			if(SelectedRegistrationType == RegistrationType.Company || SelectedRegistrationType == RegistrationType.CompanyReauth) {
 				//Successful registration should log you in
 				PinLoginFlowBase.HasAlreadyCalledHomePageOnAppearing = true;
-				await CreateLoginFlow().StartFlow(fromRegistration: true);
+				await CreateLoginFlow().StartFlow(loadServerData: true);
 			}
 		}
 

@@ -16,7 +16,7 @@ namespace SelveVia.Interfaces
         /// <summary>
         /// The caller string identifies who started the sync; the popup is used to show progress.
         /// </summary>
-        Task<AsyncOperationResponse> PerformBackgroundLogicAsync(string callerInformation, IPopup popup);
+        Task<AsyncOperationResponse> PerformBackgroundLogicAsync(string callerInformation, IPopup popup = null);
         void ScheduleNextBackgroundSync();
         void ReactToForeground();
     }

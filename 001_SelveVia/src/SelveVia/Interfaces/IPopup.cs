@@ -56,7 +56,7 @@ namespace SelveVia.Interfaces
         /// </summary>
         [Obsolete("Use either HideSpinner or HideToast")]
         Task HideSpinnersAndToast();
-        Task HideSpinner(SpinnerPopup existingSpinner);
+        Task HideSpinner(SpinnerPopup existingSpinner = null);
         /// <summary>
         /// The toast blocks input by default and closes after 2000 ms; a null timeout keeps it open
         /// until it is hidden.
@@ -67,7 +67,7 @@ namespace SelveVia.Interfaces
         /// Switches input blocking on a toast that is already shown.
         /// </summary>
         void UpdateToastBlockUi(bool blockUi);
-        Task HideToast(Toast toast);
+        Task HideToast(Toast toast = null);
         /// <summary>
         /// Lays out open popups again after the screen rotates.
         /// </summary>

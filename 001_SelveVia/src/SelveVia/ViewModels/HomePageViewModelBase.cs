@@ -91,10 +91,10 @@ namespace SelveVia.ViewModels
         /// Refresh is hidden while a check is running and whenever the create-data buttons are
         /// shown.
         /// </summary>
-        [DependsOn(nameof(StartupActionState), nameof(ShouldShowCreateDataButtons))]
+        [DependsOn(nameof(StartupActionState)), DependsOn(nameof(ShouldShowCreateDataButtons))]
         public bool ShowRefreshStartupButton => !ShouldShowCreateDataButtons && StartupActionState != StartupActionState.Checking;
 
-        [DependsOn(nameof(StartupActionState), nameof(ShouldShowCreateDataButtons))]
+        [DependsOn(nameof(StartupActionState)), DependsOn(nameof(ShouldShowCreateDataButtons))]
         public string StartupLabelText
         {
             get

@@ -221,7 +221,7 @@ namespace SelveVia.ViewModels
         [DependsOn("TruckNumber")]
         public bool IsTruckNumberVisible => (configuration == null) ? !string.IsNullOrEmpty(TruckNumber) : configuration.TruckNumberFlags != ExpenseTicketFieldVisibilityFlags.None;
 
-        [DependsOn("CanEdit", "HasParentTicket")]
+        [DependsOn("CanEdit"), DependsOn("HasParentTicket")]
         public bool IsTruckNumberEditable => CanEdit && !HasParentTicket;
         
         public string TrailerNumber { get => Get<string>(); set => Set(value); }
@@ -234,7 +234,7 @@ namespace SelveVia.ViewModels
         [DependsOn("IsRejected")]
         public bool ShowBillOfLading => !IsRejected;
 
-        [DependsOn("CanEdit", "HasParentTicket")]
+        [DependsOn("CanEdit"), DependsOn("HasParentTicket")]
         public bool IsTrailerNumberEditable => CanEdit && !HasParentTicket;
         
         public bool ShowDestinationDescription { get; set; }
@@ -248,13 +248,13 @@ namespace SelveVia.ViewModels
         /// <summary>
         /// No destination takes precedence over the not-entered text.
         /// </summary>
-        [DependsOn("DestinationDescription", "ExplicitlySelectedNoDestination")]
+        [DependsOn("DestinationDescription"), DependsOn("ExplicitlySelectedNoDestination")]
         public string DestinationDescriptionDisplay =>
     ExplicitlySelectedNoDestination ? Strings.Get("T_NoDestinationSelected_WaterDetails") : string.IsNullOrEmpty(DestinationDescription) ? Strings.Get("T_NotEntered_Common") : DestinationDescription;
         
         public string DeliveryLocationFacilityOperator { get => Get<string>(); set => Set(value); }
 
-        [DependsOn("DeliveryLocationFacilityOperator", "ExplicitlySelectedNoDestination")]
+        [DependsOn("DeliveryLocationFacilityOperator"), DependsOn("ExplicitlySelectedNoDestination")]
         public string DeliveryLocationFacilityOperatorDisplay =>
     ExplicitlySelectedNoDestination ? Strings.Get("T_NoDestinationSelected_WaterDetails") : string.IsNullOrEmpty(DeliveryLocationFacilityOperator) ? Strings.Get("T_NotEntered_Common") : DeliveryLocationFacilityOperator;
 
@@ -265,7 +265,7 @@ namespace SelveVia.ViewModels
         /// <summary>
         /// Delivery location is also locked on rejected tickets.
         /// </summary>
-        [DependsOn("CanEdit", "HasParentTicket", "IsRejected")]
+        [DependsOn("CanEdit"), DependsOn("HasParentTicket"), DependsOn("IsRejected")]
         public bool IsDeliveryLocationEditable => CanEdit && !HasParentTicket && !IsRejected;
 
         public decimal? OpeningTankHeightInches { get => Get<decimal?>(); set => Set(value); }
@@ -305,7 +305,7 @@ namespace SelveVia.ViewModels
         /// Heights stay editable on tickets with a parent, unlike truck, trailer and delivery
         /// location.
         /// </summary>
-        [DependsOn("CanEdit", "IsRejected")]
+        [DependsOn("CanEdit"), DependsOn("IsRejected")]
         public bool AreTankHeightsEditable => CanEdit && !IsRejected;
 
         public EnterVolumeOrGaugeHeight EnterVolumeOrGaugeHeight { get => Get<EnterVolumeOrGaugeHeight>(); set => Set(value); }
@@ -316,7 +316,7 @@ namespace SelveVia.ViewModels
         /// <summary>
         /// The closing color cut is shown only in gauge-height mode and only when a value exists.
         /// </summary>
-        [DependsOn("EnterVolumeOrGaugeHeight", "ClosingColorCutHeightInches")]
+        [DependsOn("EnterVolumeOrGaugeHeight"), DependsOn("ClosingColorCutHeightInches")]
         public bool ShowClosingColorCutHeight => EnterVolumeOrGaugeHeight == EnterVolumeOrGaugeHeight.GaugeHeight && ClosingColorCutHeightInches.HasValue;
 
         public ObservableCollection<CommentDetailViewModel> DownloadedComments { get; private set; } = new ObservableCollection<CommentDetailViewModel>();
