@@ -19,6 +19,9 @@ namespace StandIn.Device
         /// <summary>The text of the next barcode the scanner reads; null cancels the scan.</summary>
         public static string NextBarcode { get; set; }
 
+        /// <summary>Whether the phone has a camera.</summary>
+        public static bool HasCamera { get; set; } = true;
+
         /// <summary>The image file the camera returns for the next picture; null cancels it.</summary>
         public static string CameraPicturePath { get; set; }
 
@@ -26,6 +29,9 @@ namespace StandIn.Device
         public static int ScreenWidth { get; set; } = 1080;
         public static int ScreenHeight { get; set; } = 1920;
         public static double ScreenDensity { get; set; } = 2.625;
+
+        /// <summary>The version of the phone's operating system.</summary>
+        public static Version OsVersion { get; set; } = new Version(13, 0);
 
         /// <summary>The folder that holds the app's files (its private storage on a phone).</summary>
         public static string DataFolder { get; set; } =

@@ -2,6 +2,7 @@ using SelveVia.Interfaces;
 using Xamarin.Forms;
 using SelveVia.Enums;
 using Plugin.InputKit.Shared.Controls;
+using RadioButton = Plugin.InputKit.Shared.Controls.RadioButton;
 
 namespace SelveVia.Forms
 {

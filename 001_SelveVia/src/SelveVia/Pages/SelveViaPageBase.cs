@@ -1,4 +1,3 @@
-using Plugin.InputKit.Shared.Bases;
 using SelveVia.Enums;
 using SelveVia.Forms;
 using SelveVia.Forms.Views;

@@ -4,6 +4,7 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 using Xamarin.Essentials;
+using DeviceInfo = Xamarin.Essentials.DeviceInfo;
 
 using SelveVia.Interfaces;
 using SelveVia.Managers;

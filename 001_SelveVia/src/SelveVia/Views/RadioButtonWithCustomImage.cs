@@ -1,4 +1,5 @@
 using Plugin.InputKit.Shared.Controls;
+using RadioButton = Plugin.InputKit.Shared.Controls.RadioButton;
 using Xamarin.Forms;
 
 namespace SelveVia.Views

@@ -27,7 +27,7 @@ namespace SelveVia.Views
         }
 
         public static readonly BindableProperty IsTankInsideVisibleProperty =
-            BindableProperty.Create(nameof(IsTankInsideVisible), typeof(bool), typeof(TankVolumeCutoutDiagramSkia), true, mode: BindingMode.TwoWay,
+            BindableProperty.Create(nameof(IsTankInsideVisible), typeof(bool), typeof(TankVolumeCutoutDiagramSkia), true, defaultBindingMode: BindingMode.TwoWay,
                                     propertyChanged: HandleIsTankInsideVisiblePropertyChanged);
 
         private static void HandleIsTankInsideVisiblePropertyChanged(
