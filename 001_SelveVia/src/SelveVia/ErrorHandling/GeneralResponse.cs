@@ -120,7 +120,7 @@ namespace SelveVia.ErrorHandling
             ContextualId = networkResponse.ContextualId;
             var serverException = networkResponse.ServerExceptionResponse;
             // When the server sent a detail code, its description replaces the transport message.
-            if (serverException != null && serverException.ResponseCode != DetailedInformationResponseCode.None)
+            if (serverException != null && serverException.ResponseCode != ServiceExceptionResponseCode.UnknownException)
             {
                 Message = serverException.ResponseCode.GetAttributeOfType<Dto.DetailedDescriptionAttribute>().DetailedDescription;
             }
