@@ -389,7 +389,7 @@ namespace IxleRia.Flows
                 if (tank.IsWater)
                 {
                     response.Succeeded = false;
-                    response.Message = "T_CannotSelectWaterTank_TicketDetails";
+                    response.Message = Strings.Get("T_CannotSelectWaterTank_TicketDetails");
                     return response;
                 }
                 else if (well == null)

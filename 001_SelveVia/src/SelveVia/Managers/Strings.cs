@@ -5,7 +5,7 @@ using SelveVia.IO;
 
 namespace SelveVia.Managers
 {
-    public static class Strings
+    public static partial class Strings
     {
         /// <summary>
         /// forcedLanguage overrides the manager's current LanguageIndex for this lookup only.
