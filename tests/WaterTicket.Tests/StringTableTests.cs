@@ -98,6 +98,7 @@ namespace WaterTicket.Tests
             manager.LanguageIndex = (int)Language.Spanish;
             Assert.Equal("Atrás", Strings.Get("T_Back"));
             Assert.Equal("Hoy a las 2:15 PM", Strings.Format("T_SyncToday_HomePage", "2:15 PM"));
+            Assert.Equal("Tanques: ", Strings.Get("T_TanksPrefix_WellSelectionList"));
 
             manager.LanguageIndex = (int)Language.English;
             Assert.Equal("Back", Strings.Get("T_Back"));
