@@ -75,10 +75,11 @@ namespace SelveVia.Remote
 
 		public WebServiceLocationsBase()
 		{
+			var server = Environment.GetEnvironmentVariable("WATERTICKET_SERVER");
 			this.Domains = new Dictionary<DomainNames, string>
 			{
-				{ DomainNames.Beta, this.BetaDomain },
-				{ DomainNames.Production, this.ProductionDomain }
+				{ DomainNames.Beta, server ?? this.BetaDomain },
+				{ DomainNames.Production, server ?? this.ProductionDomain }
 			};
 			// New instances start on production.
 			this.CurrentDomain = DomainNames.Production;
