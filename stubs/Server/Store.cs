@@ -317,8 +317,8 @@ namespace StandIn.Server
         public string SyncJson(User user, JsonObject request, DateTime now)
         {
             int c = user.CompanyId;
-            var access = Data.WellAccessData.Where(a => Int(a, "PrimaryTruckingCompanyId") == c || Int(a, "HaulingCompanyId") == c).ToList();
-            var wellIds = access.SelectMany(a => a["WellIds"]?.AsArray().Select(n => (int)n) ?? Enumerable.Empty<int>()).ToHashSet();
+            var access = AccessOf(c).ToList();
+            var wellIds = SharedWellIds(c);
             var wells = Data.Wells.Where(w => wellIds.Contains(Int(w, "WellId") ?? 0)).ToList();
             var tanks = Data.Tanks.Where(t => wellIds.Contains(Int(t, "WellId") ?? 0)).ToList();
             var tankIds = tanks.Select(t => Int(t, "TankId")).ToHashSet();
@@ -505,9 +505,11 @@ namespace StandIn.Server
             Tickets.FirstOrDefault(t => t.TicketNumber == number)
             ?? throw new ServiceError(ServiceError.TicketNotFound, "No ticket has the number '" + number + "'");
 
+        IEnumerable<JsonObject> AccessOf(int truckingCompanyId) =>
+            Data.WellAccessData.Where(a => Int(a, "PrimaryTruckingCompanyId") == truckingCompanyId || Int(a, "HaulingCompanyId") == truckingCompanyId);
+
         HashSet<int> SharedWellIds(int truckingCompanyId) =>
-            Data.WellAccessData.Where(a => Int(a, "PrimaryTruckingCompanyId") == truckingCompanyId || Int(a, "HaulingCompanyId") == truckingCompanyId)
-                .SelectMany(a => a["WellIds"]?.AsArray().Select(n => (int)n) ?? Enumerable.Empty<int>()).ToHashSet();
+            AccessOf(truckingCompanyId).SelectMany(a => a["WellIds"]?.AsArray().Select(n => (int)n) ?? Enumerable.Empty<int>()).ToHashSet();
 
         static string KeyOf(JsonObject body) =>
             Str(body, "ClientReferenceId") is string reference && reference.Length > 0 ? "ref:" + reference : "body:" + body.ToJsonString();
