@@ -429,9 +429,7 @@ namespace StandIn.Server
             var known = DeliveryTickets.FirstOrDefault(t => t.Key == key);
             if (known == null)
             {
-                var owner = new[] { "OwningSelveViaTicketNumber", "SelveViaTicketNumber", "ParentSelveViaTicketNumber", "TicketNumber" }
-                    .Select(name => Str(body, name)).FirstOrDefault(n => !string.IsNullOrEmpty(n));
-                var ticket = TicketByNumber(owner);
+                var ticket = TicketByNumber(Str(body, "OwningSelveViaTicketNumber"));
                 known = new StoredDeliveryTicket
                 {
                     OwningTicketNumber = ticket.TicketNumber,
@@ -483,7 +481,7 @@ namespace StandIn.Server
 
         public void SaveShopArrival(User user, JsonObject body, DateTime now)
         {
-            var ticket = TicketByNumber(Str(body, "TicketNumber") ?? Str(body, "SelveViaTicketNumber"));
+            var ticket = TicketByNumber(Str(body, "TicketNumber"));
             if (!ShopArrivals.Any(e => e.TicketNumber == ticket.TicketNumber && JsonNode.DeepEquals(e.Body, body)))
                 ShopArrivals.Add(new StoredEvent { TicketNumber = ticket.TicketNumber, UserId = user.UserId, ReceivedUtc = now, Body = body });
         }
