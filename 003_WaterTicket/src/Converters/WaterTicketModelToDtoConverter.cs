@@ -6,9 +6,9 @@ using WaterTicket.Models;
 namespace WaterTicket.Converters
 {
     /// <summary>
-    /// No members; declares only the type.
+    /// The water app's model-to-DTO converter: the shared ModelToDtoConverter.
     /// </summary>
-    public class WaterTicketModelToDtoConverter
+    public class WaterTicketModelToDtoConverter : ModelToDtoConverter
     {
 
 

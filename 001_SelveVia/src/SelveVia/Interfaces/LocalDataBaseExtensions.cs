@@ -13,7 +13,7 @@ namespace SelveVia.Interfaces
 		/// Serializes the object to JSON, encrypts it and writes it to the shared user path,
 		/// returning the write result.
 		/// </summary>
-		public static async Task<GeneralResponse> SaveSharedUserDataImplementation(object userAgnosticData, [CallerMemberName] string caller = null)
+		public static async Task<GeneralResponse> SaveSharedUserDataImplementation(this object userAgnosticData, [CallerMemberName] string caller = null)
 		{
 			// A null argument is only reported, not rejected; the method goes on and serializes
 			// it.

@@ -120,7 +120,7 @@ namespace SelveVia.Models
             get
             {
                 var lTimeZoneId = TimeZoneData.DefaultTimeZoneId;
-                var lWell = default(Dto.Well);
+                var lWell = default(Well);
                 if (WellId > 0)
                 {
                     lWell = Container.Get<IFinder>().GetWellByKey(WellId);

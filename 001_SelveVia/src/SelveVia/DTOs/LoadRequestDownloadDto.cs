@@ -1,0 +1,11 @@
+using SelveVia.Dto;
+
+namespace SelveVia.DTOs
+{
+    /// <summary>
+    /// A load request as the server sends it.
+    /// </summary>
+    public class LoadRequestDownloadDto : LoadRequestDto
+    {
+    }
+}

@@ -1,0 +1,7 @@
+namespace SelveVia.DTOs
+{
+    public class WaterDeliveryTicketSubmissionResponseDto
+    {
+        public string SelveViaDeliveryTicketNumber { get; set; }
+    }
+}

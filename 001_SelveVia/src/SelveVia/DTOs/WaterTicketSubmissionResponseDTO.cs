@@ -1,0 +1,6 @@
+namespace SelveVia.DTOs
+{
+    public class WaterTicketSubmissionResponseDTO : TicketBaseSubmissionResponseDto
+    {
+    }
+}
