@@ -7,9 +7,12 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
+using SelveVia.Converters;
 using SelveVia.Dto;
+using SelveVia.DTOs;
 using SelveVia.Remote;
 using StandIn.Server;
+using WaterTicket.Models;
 using Xunit;
 
 namespace WaterTicket.Tests
@@ -48,8 +51,8 @@ namespace WaterTicket.Tests
             return http.SendAsync(request);
         }
 
-        static async Task<int> ResponseCodeOf(HttpResponseMessage reply) =>
-            JObject.Parse(await reply.Content.ReadAsStringAsync())["ResponseCode"].Value<int>();
+        static async Task<T> Read<T>(HttpResponseMessage reply) =>
+            JsonConvert.DeserializeObject<T>(await reply.Content.ReadAsStringAsync());
 
         [Fact]
         public async Task ADeviceRegistersWithItsCompanysCodeAndIsRefusedWithAWrongOne()
@@ -64,58 +67,62 @@ namespace WaterTicket.Tests
 
             var users = new HttpRequestMessage(HttpMethod.Get, "Users");
             users.Headers.Add("Device", registered.AccessKey);
-            var drivers = JArray.Parse(await (await http.SendAsync(users)).Content.ReadAsStringAsync());
-            Assert.Contains(drivers, d => d["Pin"].Value<string>() == "1111" && d["HasSignature"].Value<bool>());
-            Assert.Contains(drivers, d => !d["HasSignature"].Value<bool>());
+            var drivers = await Read<List<TruckingUserDTO>>(await http.SendAsync(users));
+            Assert.Contains(drivers, d => d.Pin == "1111" && d.HasSignature && d.AccessKey == "msiwt1-trucker1-key");
+            Assert.Contains(drivers, d => d.IsActive && !d.HasSignature);
 
             var wrong = await Post("register/device", new RegisterMultiDTO { AuthCode = "NOT-A-CODE", DeviceName = "cab 7" });
             Assert.Equal(HttpStatusCode.BadRequest, wrong.StatusCode);
-            Assert.Equal((int)ServiceExceptionResponseCode.InvalidAuthCode, await ResponseCodeOf(wrong));
+            Assert.Equal((int)ServiceExceptionResponseCode.InvalidAuthCode, (await Read<DetailedInformationDTO>(wrong)).ResponseCode);
         }
 
         [Fact]
         public async Task AWaterTicketGetsANumberAndIsStoredOnceWhenSentTwiceButNotUnderAWrongKey()
         {
-            var ticket = new { ClientReferenceId = "c0ffee", ProducerCompanyId = 1202, Well = 30886, SourceTankId = 19111, ProductType = 1, TruckNumber = "WT-101" };
-            var first = JObject.Parse(await (await Post("water-ticket", ticket, "msiwt1-trucker1-key")).Content.ReadAsStringAsync());
-            var again = JObject.Parse(await (await Post("water-ticket", ticket, "msiwt1-trucker1-key")).Content.ReadAsStringAsync());
-            Assert.True(first["EntityId"].Value<int>() > 0);
-            Assert.False(string.IsNullOrEmpty(first["TicketNumber"].Value<string>()));
-            Assert.Equal(first.ToString(), again.ToString());
+            var ticket = new WaterTicketDto { ClientReferenceId = "c0ffee", ProducerCompanyId = 1202, Well = 30886, SourceTankId = 19111, ProductType = 1, TruckNumber = "WT-101" };
+            var first = await Read<WaterTicketSubmissionResponseDTO>(await Post("water-ticket", ticket, "msiwt1-trucker1-key"));
+            var again = await Read<WaterTicketSubmissionResponseDTO>(await Post("water-ticket", ticket, "msiwt1-trucker1-key"));
+            Assert.True(first.EntityId > 0);
+            Assert.False(string.IsNullOrEmpty(first.TicketNumber));
+            Assert.Equal((first.EntityId, first.TicketNumber), (again.EntityId, again.TicketNumber));
 
-            var refused = await Post("water-ticket", new { ClientReferenceId = "other", Well = 30886 }, "no-such-key");
+            ticket.ClientReferenceId = "other";
+            var refused = await Post("water-ticket", ticket, "no-such-key");
             Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
-            Assert.Equal((int)ServiceExceptionResponseCode.Unauthorized, await ResponseCodeOf(refused));
+            Assert.Equal((int)ServiceExceptionResponseCode.Unauthorized, (await Read<DetailedInformationDTO>(refused)).ResponseCode);
 
             var state = JObject.Parse(await http.GetStringAsync("/stand-in/state"));
             var stored = Assert.Single(state["Tickets"]);
-            Assert.Equal(first["TicketNumber"], stored["TicketNumber"]);
+            Assert.Equal(first.TicketNumber, stored["TicketNumber"].Value<string>());
             Assert.Equal("c0ffee", stored["Body"]["ClientReferenceId"].Value<string>());
         }
 
         [Fact]
         public async Task ASyncDecodesToTheWellsSharedToTheDriversCompanyAndLaterListsARemovedOne()
         {
-            async Task<JObject> Sync(string lastAssetSyncUtc)
+            // As WebServicesWater reads it: CompressedJsonWrapper, SyncAllDto, AllDataDTO, DtoToModelConverter.
+            async Task<AllDataDTO> Sync(string lastAssetSyncUtc)
             {
                 var reply = await Post("sync/all_7_0", new SyncRequestDtoWater { LastAssetSyncUtc = lastAssetSyncUtc }, "msiwt1-trucker1-key");
                 var wrapper = JsonConvert.DeserializeObject<CompressedJsonWrapper>(await reply.Content.ReadAsStringAsync());
-                return JsonConvert.DeserializeObject<JObject>(wrapper.GetDecompressed(),
-                    new JsonSerializerSettings { DateParseHandling = DateParseHandling.None });
+                var allData = new AllDataDTO();
+                allData.AssignValuesFrom(JsonConvert.DeserializeObject<SyncAllDto>(wrapper.GetDecompressed()));
+                return allData;
             }
 
             var full = await Sync(null);
-            var wells = full["Wells"].ToObject<List<WellDTO>>();
-            Assert.Equal(new[] { 30886, 30890 }, wells.Select(w => w.WellId).OrderBy(id => id));
-            Assert.Contains(full["Tanks"].ToObject<List<TankDTO>>(), t => t.WellId == 30886 && t.IsWater && t.TankTypeId == 1);
-            Assert.Contains(full["TankTypes"].ToObject<List<TankTypeDTO>>(), t => t.TankTypeId == 1 && t.Increment > 0 && t.HeightInFeet > 0);
-            var lastSync = full["LastSync"]["LastAssetSyncTimeUtc"].Value<string>();
+            var cache = new DtoToModelConverter().ToModel<WaterTicketServerDataCache>(full).cache;
+            Assert.Equal(new[] { 30886, 30890 }, cache.Wells.Select(w => w.WellId).OrderBy(id => id));
+            Assert.Contains(cache.Tanks, t => t.WellId == 30886 && t.IsWater && t.IncrementDenominator == 4);
+            Assert.Contains(cache.TankTypes, t => t.TankTypeId == 1 && t.Increment > 0 && t.HeightInFeet == 16 && t.VolumeInBarrels == 400);
+            Assert.Contains(cache.WaterTicketDeliveryLocations, f => f.OwnerCompanyId == 1202);
+            Assert.NotEmpty(cache.ExpenseTicketConfigurations);
 
             Assert.Equal(HttpStatusCode.NoContent, (await http.DeleteAsync("/stand-in/wells/30890")).StatusCode);
-            var later = await Sync(lastSync);
-            Assert.DoesNotContain(later["Wells"], w => w["WellId"].Value<int>() == 30890);
-            Assert.Equal(new[] { "1000102" }, later["ResourcesToRemove"]["WellNumbersToRemove"].ToObject<string[]>());
-            Assert.Equal(full["LastSync"]["LastSyncFilters"], later["LastSync"]["LastSyncFilters"]);
+            var later = await Sync(full.LastSync.LastAssetSyncTimeUtc);
+            Assert.DoesNotContain(later.Wells, w => w.WellId == 30890);
+            Assert.Equal(new[] { "1000102" }, later.ResourcesToRemove.WellNumbersToRemove);
+            Assert.Equal(full.LastSync.LastSyncFilters, later.LastSync.LastSyncFilters);
         }
     }
 }
