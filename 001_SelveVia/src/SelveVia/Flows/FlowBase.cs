@@ -232,9 +232,9 @@ namespace SelveVia.Flows
             get { return null; }
         }
 
-        protected FlowBase(bool recordStackStart = true)
+        protected FlowBase(bool trackFlow = true)
         {
-            if (recordStackStart)
+            if (trackFlow)
             {
                 // Counts the pages already on the stack so that ExitFlow can pop only the pages
                 // this flow added.

@@ -1,4 +1,5 @@
 using SelveVia.Content;
+using SelveVia.Enums;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;

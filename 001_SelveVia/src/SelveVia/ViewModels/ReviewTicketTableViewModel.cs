@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Runtime.CompilerServices;
 using SelveVia.Content;
+using SelveVia.Enums;
 using SelveVia.Interfaces;
 using SelveVia.Models;
 using SelveVia.Models.Interfaces;
