@@ -33,6 +33,18 @@ namespace StandIn.Device
         /// <summary>The version of the phone's operating system.</summary>
         public static Version OsVersion { get; set; } = new Version(13, 0);
 
+        /// <summary>The name of the Bluetooth printer paired with the phone; null when none is paired.</summary>
+        public static string PairedPrinterName { get; set; } = "Printer (host)";
+
+        /// <summary>The file the paired printer appends what it is sent to; by default in the data folder.</summary>
+        public static string PrinterOutputPath
+        {
+            get { return printerOutputPath ?? System.IO.Path.Combine(DataFolder, "bluetooth-printer.out"); }
+            set { printerOutputPath = value; }
+        }
+
+        private static string printerOutputPath;
+
         /// <summary>The folder that holds the app's files (its private storage on a phone).</summary>
         public static string DataFolder { get; set; } =
             Environment.GetEnvironmentVariable("WATERTICKET_DATA") ?? System.IO.Path.Combine(System.IO.Path.GetTempPath(), "waterticket-data");
