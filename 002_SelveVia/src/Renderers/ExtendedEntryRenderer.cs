@@ -4,7 +4,6 @@ using Android.Text;
 using Android.Graphics;
 using Android.Widget;
 using Android.Views.InputMethods;
-using Android.Runtime;
 using SelveVia.Forms;
 using SelveVia.Forms.Views;
 using SelveVia.Renderers;

@@ -13,7 +13,7 @@ namespace WaterTicket.Droid
         MainLauncher = true, 
         ConfigurationChanges = ConfigChanges.ScreenLayout | ConfigChanges.Orientation | ConfigChanges.KeyboardHidden | ConfigChanges.ScreenSize, 
         ScreenOrientation = ScreenOrientation.Unspecified,
-        LaunchMode = LaunchMode.AlwaysRetainTaskState
+        AlwaysRetainTaskState = true
     )]
     public class MainActivityWater : AndroidFormsActivityBase
     {

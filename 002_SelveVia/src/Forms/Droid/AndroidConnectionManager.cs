@@ -50,7 +50,7 @@ namespace SelveVia.Forms.Droid
             var info = connectivityManager?.ActiveNetworkInfo;
             var isConnected = info != null && info.IsConnected;
 
-            NetworkStatus networkStatus = NetworkStatus.Unknown;
+            NetworkStatus networkStatus = NetworkStatus.NotReachable;
 
             if (info != null)
             {
@@ -61,13 +61,13 @@ namespace SelveVia.Forms.Droid
                     switch (info.TypeName.ToLower())
                     {
                         case "wifi":
-                            networkStatus = NetworkStatus.Wifi;
+                            networkStatus = NetworkStatus.ReachableViaWiFiNetwork;
                             break;
                         case "mobile":
-                            networkStatus = NetworkStatus.Cellular;
+                            networkStatus = NetworkStatus.ReachableViaCarrierDataNetwork;
                             break;
                         default:
-                            networkStatus = NetworkStatus.Unknown;
+                            networkStatus = NetworkStatus.NotReachable;
                             break;
                     }
                 }

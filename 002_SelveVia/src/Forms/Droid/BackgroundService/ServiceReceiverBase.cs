@@ -205,7 +205,7 @@ namespace SelveVia.Forms.Droid.BackgroundService
                             Container.Get<IMetricReporting>().TrackMethod();
                             // Not awaited: the semaphore and wake lock are released once the call
                             // returns, which can be before the async sync finishes.
-                            backgroundLogic.PerformBackgroundLogicAsync(nameof(PerformBackgroundAction));
+                            backgroundLogic.PerformBackgroundLogicAsync(nameof(PerformBackgroundAction), null);
                         }
                     }
                 }
