@@ -25,7 +25,8 @@ namespace SelveVia
         NotReachable = 0,
         ReachableViaCarrierDataNetwork = 1,
         ReachableViaWiFiNetwork = 2,
-        ReachableViaEthernetNetwork = 3
+        ReachableViaEthernetNetwork = 3,
+        Unknown = 4
     }
 
     /// <summary>

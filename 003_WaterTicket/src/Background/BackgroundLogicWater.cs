@@ -42,7 +42,7 @@ namespace WaterTicket.Background
                 {
 
                     if (popup != null) await popup.ShowToast(Strings.Get("T_SendingFirstUnsent_Syncing"));
-                    var whatToSend = WhatToSend.FirstUnsent;
+                    var whatToSend = WhatToSend.First;
                     // Taken before sending, so the notification below still knows what was unsent.
                     var unsentData = usersDataForTicketSending.GetUnsentData();
                     var wsResponse = await Container.Get<TicketSenderBase>().TrySendAllAsync(ct, whatToSend, popup, usersDataForTicketSending, userKeyForTicketSending);

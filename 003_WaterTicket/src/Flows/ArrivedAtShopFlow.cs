@@ -182,7 +182,7 @@ namespace WaterTicket.Flows
 			var response = await Container.Get<TicketSenderWater> ().SendArrivedAtShopAsync (arrivalEventModel, currentTicket);
 			if (response.Succeeded == true)
 			{
-				submissionViewModel.ArrivedAtShopSubmissionStatus = DocumentSubmissionStatus.Success;
+				submissionViewModel.ArrivedAtShopSubmissionStatus = DocumentSubmissionStatus.Succeeded;
 				await Container.Get<LocalDataWater> ().SaveUserCreatedData ();
 			}
 			else
@@ -264,7 +264,7 @@ namespace WaterTicket.Flows
 			// now marked sent.
 			if (currentTicket.HasBeenSent == true)
 			{
-				submissionViewModel.ArrivedAtShopSubmissionStatus = DocumentSubmissionStatus.Success;
+				submissionViewModel.ArrivedAtShopSubmissionStatus = DocumentSubmissionStatus.Succeeded;
 			}
 			else
 			{

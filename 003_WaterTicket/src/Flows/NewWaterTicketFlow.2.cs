@@ -58,17 +58,17 @@ namespace WaterTicket.Flows
         private async Task HandleAfeLoeOpeningHeight()
         {
             var flow = CreateEditHeightColorCutFlow();
-            var editHeightFlowPage = EditHeightFlowPage.BeforeColorCutClosing;
+            var editHeightFlowPage = EditHeightFlowPage.ClosingHeight;
 
             // The last page of the height flow is ColorCutClosing when closing colour cuts are
             // enabled, otherwise BeforeColorCutClosing. Without a product type, colour cuts count
             // as Possible.
             if (currentConfiguration?.ClosingColorCutFlags.IsAvailable() == true)
             {
-                editHeightFlowPage = EditHeightFlowPage.ColorCutClosing;
+                editHeightFlowPage = EditHeightFlowPage.ClosingColorCut;
             }
 
-            await flow.StartFlow(currentTicket, EditHeightFlowPage.Start, TicketProductType?.ColorCutRequirement ?? ColorCutRequirement.Possible, editHeightFlowPage);
+            await flow.StartFlow(currentTicket, EditHeightFlowPage.OpeningHeight, TicketProductType?.ColorCutRequirement ?? ColorCutRequirement.Possible, editHeightFlowPage);
 
             // The handler is attached once the flow has started, and every finish goes through
             // HandleEditHeight.
@@ -78,14 +78,14 @@ namespace WaterTicket.Flows
         private async Task HandleAfterAfeLoeOpeningHeight()
         {
             var flow = CreateEditHeightColorCutFlow();
-            var editHeightFlowPage = EditHeightFlowPage.BeforeColorCutClosing;
+            var editHeightFlowPage = EditHeightFlowPage.ClosingHeight;
 
             if (currentConfiguration?.ClosingColorCutFlags.IsAvailable() == true)
             {
-                editHeightFlowPage = EditHeightFlowPage.ColorCutClosing;
+                editHeightFlowPage = EditHeightFlowPage.ClosingColorCut;
             }
 
-            await flow.StartFlow(currentTicket, EditHeightFlowPage.AfterAfeLoe, TicketProductType?.ColorCutRequirement ?? ColorCutRequirement.Possible, editHeightFlowPage);
+            await flow.StartFlow(currentTicket, EditHeightFlowPage.OpeningHeight, TicketProductType?.ColorCutRequirement ?? ColorCutRequirement.Possible, editHeightFlowPage);
 
             flow.FlowFinished += () => HandleEditHeight(flow);
         }
@@ -93,14 +93,14 @@ namespace WaterTicket.Flows
         private async Task HandleClosingHeight()
         {
             var flow = CreateEditHeightColorCutFlow();
-            var editHeightFlowPage = EditHeightFlowPage.BeforeColorCutClosing;
+            var editHeightFlowPage = EditHeightFlowPage.ClosingHeight;
 
             if (currentConfiguration?.ClosingColorCutFlags.IsAvailable() == true)
             {
-                editHeightFlowPage = EditHeightFlowPage.ColorCutClosing;
+                editHeightFlowPage = EditHeightFlowPage.ClosingColorCut;
             }
 
-            await flow.StartFlow(currentTicket, EditHeightFlowPage.BeforeColorCutClosing, TicketProductType?.ColorCutRequirement ?? ColorCutRequirement.Possible, editHeightFlowPage);
+            await flow.StartFlow(currentTicket, EditHeightFlowPage.ClosingHeight, TicketProductType?.ColorCutRequirement ?? ColorCutRequirement.Possible, editHeightFlowPage);
 
             flow.FlowFinished += () => HandleEditHeight(flow);
         }

@@ -163,7 +163,7 @@ namespace WaterTicket.Flows
         {
             // When seals are not required at all, the question is pointless. The reset flag then
             // routes straight past heights and seals.
-            if (currentConfiguration.SealsFlags != AvailableRequiredFlags.NotRequired)
+            if (currentConfiguration.SealsFlags != AvailableRequiredFlags.None)
             {
                 await AskIfRejectedTankHasBrokenSeals();
             }
@@ -227,18 +227,18 @@ namespace WaterTicket.Flows
         {
             // Every mode needs volume measurement to be configured. Otherwise, nothing is asked
             // and the measurement choice stays as it was.
-            var hasGaugingStuff = currentConfiguration.VolumeMeasurementFlags != AvailableRequiredFlags.NotRequired;
-            if (currentConfiguration.VolumeMeasurementMode == VolumeMeasurementMode.OptionalHeightVolume && hasGaugingStuff)
+            var hasGaugingStuff = currentConfiguration.VolumeMeasurementFlags != AvailableRequiredFlags.None;
+            if (currentConfiguration.VolumeMeasurementMode == VolumeMeasurementMode.DriverChoice && hasGaugingStuff)
             {
                 // Only the optional mode lets the user choose. The two fixed modes apply their
                 // choice without showing a page.
                 await GoToAskGaugeVolumePage();
             }
-            else if (hasGaugingStuff && currentConfiguration.VolumeMeasurementMode == VolumeMeasurementMode.GaugeHeightOnly)
+            else if (hasGaugingStuff && currentConfiguration.VolumeMeasurementMode == VolumeMeasurementMode.HeightMeasurements)
             {
                 await HandleSelectToGaugeHeight();
             }
-            else if (hasGaugingStuff && currentConfiguration.VolumeMeasurementMode == VolumeMeasurementMode.EnterVolumeOnly)
+            else if (hasGaugingStuff && currentConfiguration.VolumeMeasurementMode == VolumeMeasurementMode.TruckVolume)
             {
                 await HandleSelectToEnterVolume();
             }
@@ -268,13 +268,13 @@ namespace WaterTicket.Flows
 
         private async Task HandleSelectToGaugeHeight()
         {
-            SetEnterVolumeOrGaugeHeight(EnterVolumeOrGaugeHeight.GaugeOpenCloseHeight);
+            SetEnterVolumeOrGaugeHeight(EnterVolumeOrGaugeHeight.GaugeHeight);
             await ProceedAfterAskGaugeVolume();
         }
 
         private async Task HandleSelectNoVolumeMeasurement()
         {
-            SetEnterVolumeOrGaugeHeight(EnterVolumeOrGaugeHeight.NoVolumeEntered);
+            SetEnterVolumeOrGaugeHeight(EnterVolumeOrGaugeHeight.Neither);
             await ProceedAfterAskGaugeVolume();
         }
 
@@ -311,8 +311,8 @@ namespace WaterTicket.Flows
             // was broken. An accepted ticket always does, as long as volume or seals are
             // configured at all.
             if ((rejectedTicketHasBrokenSeals || !currentTicket.IsRejected) &&
-                ((currentConfiguration.VolumeMeasurementFlags != AvailableRequiredFlags.NotRequired) ||
-                (currentConfiguration.SealsFlags != AvailableRequiredFlags.NotRequired)))
+                ((currentConfiguration.VolumeMeasurementFlags != AvailableRequiredFlags.None) ||
+                (currentConfiguration.SealsFlags != AvailableRequiredFlags.None)))
             {
                 await GoToCombinedSealsVolumeFlow();
             }
@@ -361,7 +361,7 @@ namespace WaterTicket.Flows
             
             // Only one kind of measurement is stored on the ticket. Gauged heights null out the
             // truck meter volume, and an entered volume nulls out all four heights.
-            if (currentTicket.VolumeOrHeightEntered == EnterVolumeOrGaugeHeight.GaugeOpenCloseHeight)
+            if (currentTicket.VolumeOrHeightEntered == EnterVolumeOrGaugeHeight.GaugeHeight)
             {
                 currentTicket.OpeningTankHeightInches = flow.HeightSealsMainPageViewModel.HeightInformationStackViewModel.OpeningTankHeightInches;
                 currentTicket.OpeningColorCutHeightInches = flow.HeightSealsMainPageViewModel.HeightInformationStackViewModel.OpeningColorCutHeightInches;

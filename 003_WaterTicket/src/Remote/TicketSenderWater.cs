@@ -83,7 +83,7 @@ namespace WaterTicket.Remote
 					// Replace popup message with checking connect here
 					if (popup != null)
 						await popup.ShowToast(Strings.Get("T_CheckingConnection_Syncing"));
-					var connectionCheckMessage = whatToSend == WhatToSend.UnsentItems
+					var connectionCheckMessage = whatToSend == WhatToSend.All
 						? Strings.Get("T_CheckConnectionTicketAndComments_SyncSent")
 						: Strings.Get("T_CheckConnectionFirstTicketAndComments_SyncSent");
 					response = Container.Get<IConnection>().IsConnected(connectionCheckMessage);
@@ -97,7 +97,7 @@ namespace WaterTicket.Remote
 						{
 							// If we should only send our firstly created ticket
 							// (for terminating license), and we've already attempted a send, stop here
-							if (whatToSend == WhatToSend.FirstUnsentItemOnly && sendTicketResponses.Any(item => item.Succeeded))
+							if (whatToSend == WhatToSend.First && sendTicketResponses.Any(item => item.Succeeded))
 								break;
                     
 							if (!waterTicket.IsSent)
@@ -113,7 +113,7 @@ namespace WaterTicket.Remote
 								// parent succeeded and more than one item may go. A failed parent
 								// leaves the child unsent for a later pass, and in first-item-only
 								// mode a successful parent ends the work here.
-								if (parentResponse == null || (parentResponse.Succeeded && whatToSend != WhatToSend.FirstUnsentItemOnly))
+								if (parentResponse == null || (parentResponse.Succeeded && whatToSend != WhatToSend.First))
 								{
 									// If it is a ticket (main or CO) (i.e. it has children) that we've created locally on
 									// this device, we can send and get the associated SelveVia ticket number parent. But 
@@ -135,7 +135,7 @@ namespace WaterTicket.Remote
 						// The same first-item-only check guards each later stage (freight charges,
 						// delivery tickets, images), so once one item has been sent nothing
 						// further is attempted.
-						var didSendSucceed = whatToSend == WhatToSend.FirstUnsentItemOnly &&
+						var didSendSucceed = whatToSend == WhatToSend.First &&
 						                     sendTicketResponses.Any(item => item.Succeeded);
 						// if there are add frt charges, do them second
 						if (response.Succeeded
@@ -147,14 +147,14 @@ namespace WaterTicket.Remote
 							sendTicketResponses.AddRange(addFrtChargesResponses);
 						}
 						
-						didSendSucceed = whatToSend == WhatToSend.FirstUnsentItemOnly &&
+						didSendSucceed = whatToSend == WhatToSend.First &&
 						                 sendTicketResponses.Any(item => item.Succeeded);
 						if (response.Succeeded &&
 						    unsentData.WaterDeliveryTickets.Any() && !didSendSucceed)
 						{
 							foreach (var deliveryTicket in unsentData.WaterDeliveryTickets)
 							{
-								if (whatToSend == WhatToSend.FirstUnsentItemOnly &&
+								if (whatToSend == WhatToSend.First &&
 								    sendTicketResponses.Any(item => item.Succeeded))
 									break;
 
@@ -183,7 +183,7 @@ namespace WaterTicket.Remote
                                 
 						// Don't send images if we're only sending one unsent item
                             
-						didSendSucceed = whatToSend == WhatToSend.FirstUnsentItemOnly &&
+						didSendSucceed = whatToSend == WhatToSend.First &&
 						                 sendTicketResponses.Any(item => item.Succeeded);
 						// Unsent data is read again here rather than reused, because the ticket
 						// sends above set server ticket numbers and sent flags, which changes
@@ -200,7 +200,7 @@ namespace WaterTicket.Remote
 								foreach (var ticketImageModel in images)
 								{
                                     
-									if (whatToSend == WhatToSend.FirstUnsentItemOnly &&
+									if (whatToSend == WhatToSend.First &&
 									    sendTicketResponses.Any(item => item.Succeeded))
 										break;
 

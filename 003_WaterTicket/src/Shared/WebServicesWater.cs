@@ -181,7 +181,7 @@ namespace WaterTicket.Shared
 					if (finalResult != null)
 						allDataDto.AssignValuesFrom(finalResult);
 				},
-				WebRequestType = WebRequestType.Post,
+				WebRequestType = WebRequestType.POST,
 				PostDto = new SyncRequestDtoWater
 				{
 					LastAssetSyncUtc = effectiveLastFullSync?.ToIso8601(),
@@ -221,7 +221,7 @@ namespace WaterTicket.Shared
 				{
 					allDataDto.TruckInfo = truckInfoDto;
 				},
-				WebRequestType = WebRequestType.Get
+				WebRequestType = WebRequestType.GET
 			};
 			allSyncSetup.Add(truckInfo);
 
@@ -324,7 +324,7 @@ namespace WaterTicket.Shared
 				set => _postDto = value;
 			}
 
-			public WebRequestType WebRequestType { get; set; } = WebRequestType.Get;
+			public WebRequestType WebRequestType { get; set; } = WebRequestType.GET;
 		}
 
 		/// <summary>
@@ -340,7 +340,7 @@ namespace WaterTicket.Shared
 				GeneralNetworkResponse response;
 				StartTime = DateTime.Now;
 
-				if (WebRequestType == WebRequestType.Get)
+				if (WebRequestType == WebRequestType.GET)
 				{
 					var tempResponse = await GetWebResponseForArbitraryUserAsync(Name, UserApiKey);
 					response = tempResponse;

@@ -77,7 +77,7 @@ namespace WaterTicket.Syncing
 
 		protected override async Task<GeneralNetworkResponse> SendUnsentTicketsAsync(SyncType syncType, System.Threading.CancellationToken ct, IPopup popup)
 		{
-			return await Container.Get<TicketSenderWater>().TrySendAllAsync(ct, WhatToSend.OnlyUnsentTickets, popup);
+			return await Container.Get<TicketSenderWater>().TrySendAllAsync(ct, WhatToSend.All, popup);
 		}
 
 		/// <summary>

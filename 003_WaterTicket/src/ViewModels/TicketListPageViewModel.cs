@@ -51,7 +51,7 @@ namespace WaterTicket.ViewModels
 
 			try
 			{
-				response = await Container.Get<TicketSenderWater>().TrySendAllAsync(cancelToken, WhatToSend.OnlyUnsentTickets, popup);
+				response = await Container.Get<TicketSenderWater>().TrySendAllAsync(cancelToken, WhatToSend.All, popup);
 			}
 			catch (OperationCanceledException)
 			{

@@ -363,7 +363,7 @@ namespace IxleRia.Flows
 		{
 			// Starting the ticket timer here means it runs from the moment lease info is
 			// confirmed.
-			TimerViewModel.AddOrUpdate(TimedEventType.StartingTicket, shouldStopOnTimeReset: true);
+			TimerViewModel.AddOrUpdate(TimedEventType.TicketStart, shouldStopOnTimeReset: true);
 
 			await ProceedAfterLeaseInfo();
 		}

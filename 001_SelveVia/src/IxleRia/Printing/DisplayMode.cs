@@ -10,5 +10,6 @@ namespace IxleRia.Printing
         ReviewingTicket = 2,
         NoEdit = 3,
         CorrectingTicket = 4,
+        Inline = 5,
     }
 }

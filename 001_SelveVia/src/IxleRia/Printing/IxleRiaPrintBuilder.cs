@@ -281,7 +281,7 @@ namespace IxleRia.Printing
             // The review row appears only after the pumper has accepted the ticket, with or
             // without exceptions. It uses the current ticket directly, so it is never highlighted
             // against a voided ticket.
-            if (currentTicket.PumperAcceptedStatus != PumperAcceptedStatus.NotSet)
+            if (currentTicket.PumperAcceptedStatus != PumperAcceptedStatus.NoAction)
             {
                 currentTable.AddGap(false);
                 currentTable.Add(Ids.TicketReviewed, () =>

@@ -37,7 +37,7 @@ namespace PumperMobile.ViewModels
         {
             get
             {
-                string reviewStatus = pumperAcceptedStatus == PumperAcceptedStatus.NoReview ? "NotReviewed" : "Reviewed";
+                string reviewStatus = pumperAcceptedStatus == PumperAcceptedStatus.NoAction ? "NotReviewed" : "Reviewed";
                 return WellTankMeterName + "_" + ticketStatus.ToString() + "_" + reviewStatus;
             }
         }
@@ -136,7 +136,7 @@ namespace PumperMobile.ViewModels
                     return "icon_unsent.png";
                 }
 
-                if (pumperAcceptedStatus == PumperAcceptedStatus.NoReview)
+                if (pumperAcceptedStatus == PumperAcceptedStatus.NoAction)
                 {
                     // The unreviewed icon has separate images for the light and dark themes.
                     if (Styling.CurrentAppTheme == AppTheme.Light)
@@ -306,7 +306,7 @@ namespace PumperMobile.ViewModels
 
             SelveViaTicketNumber = ticket.SelveViaTicketNumber;
 
-            hasBeenReviewedByPumper = ticket.PumperAcceptedStatus != PumperAcceptedStatus.NoReview;
+            hasBeenReviewedByPumper = ticket.PumperAcceptedStatus != PumperAcceptedStatus.NoAction;
             pumperAcceptedStatus = ticket.PumperAcceptedStatus;
 
             // SaveTime and LocalTimeOffset are tick counts; their sum gives the local save time.

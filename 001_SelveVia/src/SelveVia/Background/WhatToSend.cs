@@ -6,6 +6,7 @@ namespace SelveVia.Background
     public enum WhatToSend
     {
         All = 0,
-        First = 1
+        First = 1,
+        TicketAndAssignmentEvent = 2
     }
 }

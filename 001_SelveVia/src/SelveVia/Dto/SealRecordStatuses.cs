@@ -10,6 +10,7 @@ namespace SelveVia.Dto
         ReopenProducer = 2,
         ExistingTrucker = 3,
         NewTrucker = 4,
-        ObservedTrucker = 5
+        ObservedTrucker = 5,
+        Observed = 6
     }
 }

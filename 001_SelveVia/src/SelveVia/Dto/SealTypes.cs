@@ -7,6 +7,9 @@ namespace SelveVia.Dto
     {
         Open = 1,
         Close = 2,
-        Existing = 3
+        Existing = 3,
+        Starting = 4,
+        OpenDevice = 5,
+        CloseDevice = 6
     }
 }

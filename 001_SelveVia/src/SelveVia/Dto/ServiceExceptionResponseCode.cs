@@ -71,6 +71,10 @@ namespace SelveVia.Dto
         [DetailedDescription("The email entered has an expired password. Please reset your password.")]
         FailedLoginExpiredPassword = 13,
 
+        [Description("Invalid User Request")]
+        [DetailedDescription("Your user is no longer active on this device.  Please contact dispatch or Selvevia support.")]
+        InvalidUserRequest = 14,
+
         //Asset
         [Description("Oil Not Enabled")]
         [DetailedDescription("Your oil hauling service has not been enabled.  Please contact support at (555) 010-0199 or by email at support@helpdesk.example")]

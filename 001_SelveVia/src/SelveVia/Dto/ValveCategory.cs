@@ -6,6 +6,8 @@ namespace SelveVia.Dto
     public enum ValveCategory
     {
         TruckerValves = 0,
-        ProducerValves = 1
+        ProducerValves = 1,
+        NotATankSensor = 2,
+        TankSensor = 3
     }
 }

@@ -5,6 +5,7 @@ namespace SelveVia.Dto
     /// </summary>
     public enum ValveTypes
     {
+        Invalid = 0,
         Sales = 1,
         Production = 2,
         EqualizationOverflowLeft = 3,

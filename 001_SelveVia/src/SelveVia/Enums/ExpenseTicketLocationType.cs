@@ -9,6 +9,8 @@ namespace SelveVia.Enums
         PredefinedFacility = 1,
         ManuallyEnteredFacility = 2,
         Tank = 3,
-        NoDestination = 4 
+        NoDestination = 4,
+        WellSite = 5,
+        Reallocate = 6
     }
 }

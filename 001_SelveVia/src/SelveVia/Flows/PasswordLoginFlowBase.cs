@@ -77,7 +77,7 @@ namespace SelveVia.Flows
             var versioningManager = Container.Get<VersionRelatedStartupManagerBase>();
             // Requests the startup action only once; the call is not awaited, so login continues
             // while it runs.
-            if (versioningManager.ActionState == VersionRelatedStartupManagerBase.StateOfObtainingVersion.NotAttempted)
+            if (versioningManager.ActionState == StartupActionState.NotChecked)
             {
                 versioningManager.ObtainStartupActionFromServer();
             }

@@ -146,7 +146,7 @@ namespace SelveVia.Flows
 				var mgr = Container.Get<VersionRelatedStartupManagerBase>();
                 // The startup action is requested from the server only once, while its state is
                 // still Undetermined.
-                if(mgr.ActionState == VersionRelatedStartupManagerBase.StartupActionState.Undetermined)
+                if(mgr.ActionState == StartupActionState.NotChecked)
                 {
                     mgr.ObtainStartupActionFromServer();
                 }             

@@ -65,8 +65,8 @@ namespace SelveVia.Flows
 
                 // PrintUsingTicketLayout true maps to Itemized, false to Condensed.
                 viewModel.TicketPrintLayout = settingsModel.PrintUsingTicketLayout ?
-                    TicketPrintLayout.Itemized :
-                    TicketPrintLayout.Condensed;
+                    TicketPrintLayout.Ticket :
+                    TicketPrintLayout.Receipt;
 
                 // 4 inch printer?
                 if (settingsModel.IsPrintingOn4InchPrinter)

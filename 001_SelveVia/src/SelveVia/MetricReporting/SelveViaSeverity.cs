@@ -7,6 +7,8 @@ namespace SelveVia.MetricReporting
     {
         Warning,
         Error,
-        Critical
+        Critical,
+        Info,
+        Handled
     }
 }

@@ -9,5 +9,9 @@ namespace SelveVia.Models
         AnyNonNullValueAllowed = 1,
         MustBeGreaterThan0 = 2,
         Exclude = 3,
+        Possible = 4,
+        Required = 5,
+        Disable = 6,
+        MustBeGreaterThanWater = 7,
     }
 }

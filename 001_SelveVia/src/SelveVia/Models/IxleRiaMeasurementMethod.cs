@@ -11,5 +11,6 @@ namespace SelveVia.Models
         LeaseMeter = 3,
         TruckMeter = 4,
         WeightsAndGravity = 5,
+        UllageFlowMeter = 6,
     }
 }

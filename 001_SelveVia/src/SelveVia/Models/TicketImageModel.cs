@@ -40,6 +40,7 @@ namespace SelveVia.Models
 			ExpenseTicket,
 			ExpenseDeliveryTicket,
 			TicketReview,
+			Water,
 		}
 	}
 }

@@ -42,6 +42,7 @@ namespace SelveVia.Models
         ArrivedAtShop = 1100,
         TruckMeterStart = 1200,
         TruckMeterStop = 1300,
+        General = 1400,
     }
 
     public static class TimedEventExtensionMethods

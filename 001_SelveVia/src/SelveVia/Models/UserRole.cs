@@ -10,6 +10,10 @@ namespace SelveVia.Models
         Pumper = 2,
         WaterTrucker = 3,
         RecyclerTrucker = 4,
-        NotSpecified = 5
+        NotSpecified = 5,
+        Trucker = 6,
+        Driver = 7,
+        Supplier = 8,
+        Tech = 9
     }
 }

@@ -8,7 +8,7 @@ using SelveVia.Views;
 namespace SelveVia.Popups
 {
     /// <summary>
-    /// Base for stepped pages. With PageStyle.ContentPage it builds a subtitle bar above a main
+    /// Base for stepped pages. With PageStyle.FullPage it builds a subtitle bar above a main
     /// stack and behaves as a regular page; any other style uses CreateLayoutWithStack.
     /// </summary>
     public class FlowPopupPageBase : SelveViaPopupPageBase
@@ -34,7 +34,7 @@ namespace SelveVia.Popups
         {
             this.Title = "Replace Me";
 
-            if (pageStyle == PageStyle.ContentPage)
+            if (pageStyle == PageStyle.FullPage)
             {
                 this.CreateOuterStackLayoutAndSubtitleBar();
 

@@ -12,6 +12,7 @@ namespace SelveVia.ViewModels
         UnknownRejectedAccepted = 0,
         ForceRejected = 1,
         ForceAccepted = 2,
+        Validation = 3,
     }
 
     /// <summary>
@@ -47,7 +48,9 @@ namespace SelveVia.ViewModels
         NotStarted = 0,
         Sending = 1,
         Succeeded = 2,
-        Failed = 3
+        Failed = 3,
+        Completed = 4,
+        Hold = 5
     }
 
     /// <summary>
@@ -155,7 +158,8 @@ namespace SelveVia.ViewModels
         /// BSW values only, stored as observed values.
         /// </summary>
         BswValuesOnly = 1, // ONLY BSW (Saved as Obs)
-        ObservedValuesOnly = 2 // ONLY SG and Temp (No BSW entered)
+        ObservedValuesOnly = 2, // ONLY SG and Temp (No BSW entered)
+        UiForTank = 3
     }
 
     /// <summary>

@@ -57,7 +57,7 @@ namespace SelveVia.ViewModels
 
             // PINs are only checked when login is allowed; for any other behaviour validation
             // always succeeds.
-            if (LoginBehavior == LoginBehavior.AllowLogin)
+            if (LoginBehavior == LoginBehavior.PerformFullLogin)
             {
                 string whyPinIsntValid = GetWhyPinIsInvalid();
 

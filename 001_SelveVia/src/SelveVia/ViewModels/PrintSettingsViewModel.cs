@@ -191,7 +191,7 @@ namespace SelveVia.ViewModels
 
         [DependsOn(nameof(ShowTicketLayoutPrintUi))]
         [DependsOn(nameof(TicketPrintLayout))]
-        public bool EffectivePrintUsingTicketLayout => TicketPrintLayout == TicketPrintLayout.Alert && ShowTicketLayoutPrintUi;
+        public bool EffectivePrintUsingTicketLayout => TicketPrintLayout == TicketPrintLayout.Ticket && ShowTicketLayoutPrintUi;
 
         [DependsOn(nameof(SelectedPrinterDevice))]
         public bool ShowNumberOfCopiesUi =>

@@ -6,6 +6,7 @@ namespace WaterTicket.Flows
     public enum WellTankMeterSelectionStartLocation
     {
         Beginning = 0,
-        LeaseInfoPage = 1
+        LeaseInfoPage = 1,
+        BeginByWellTank = 2
     }
 }

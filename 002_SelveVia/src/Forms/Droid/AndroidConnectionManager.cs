@@ -61,10 +61,10 @@ namespace SelveVia.Forms.Droid
                     switch (info.TypeName.ToLower())
                     {
                         case "wifi":
-                            networkStatus = NetworkStatus.Wifi;
+                            networkStatus = NetworkStatus.ReachableViaWiFiNetwork;
                             break;
                         case "mobile":
-                            networkStatus = NetworkStatus.Cellular;
+                            networkStatus = NetworkStatus.ReachableViaCarrierDataNetwork;
                             break;
                         default:
                             networkStatus = NetworkStatus.Unknown;

@@ -8,5 +8,6 @@ namespace SelveVia.Models.Enums
         Production = 0,
         Debug = 1,
         Staging = 2,
+        Trucker = 3,
     }
 }

@@ -140,7 +140,7 @@ namespace SelveVia.Shared.Syncing
             }
 
             var startupManager = Container.Get<VersionRelatedStartupManagerBase>();
-            if (startupManager.ActionState == StartupActionState.NotRequested)
+            if (startupManager.ActionState == StartupActionState.NotChecked)
             {
                 startupManager.ObtainStartupActionFromServer();
             }
