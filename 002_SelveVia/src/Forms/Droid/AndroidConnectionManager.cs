@@ -50,7 +50,7 @@ namespace SelveVia.Forms.Droid
             var info = connectivityManager?.ActiveNetworkInfo;
             var isConnected = info != null && info.IsConnected;
 
-            NetworkStatus networkStatus = NetworkStatus.NotReachable;
+            NetworkStatus networkStatus = NetworkStatus.Unknown;
 
             if (info != null)
             {
@@ -67,7 +67,7 @@ namespace SelveVia.Forms.Droid
                             networkStatus = NetworkStatus.ReachableViaCarrierDataNetwork;
                             break;
                         default:
-                            networkStatus = NetworkStatus.NotReachable;
+                            networkStatus = NetworkStatus.Unknown;
                             break;
                     }
                 }
