@@ -27,6 +27,7 @@ using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 using Xamarin.Forms;
 using SignaturePad.Forms;
+using SignaturePadView = SignaturePad.Forms.SignaturePadView;
 using SelveVia.ViewModels;
 
 
