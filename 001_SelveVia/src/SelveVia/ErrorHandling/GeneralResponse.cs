@@ -111,6 +111,17 @@ namespace SelveVia.ErrorHandling
         }
 
         /// <summary>
+        /// Copies the four shared fields of another response.
+        /// </summary>
+        public void SetFrom(GeneralResponse otherResponse)
+        {
+            Identifier = otherResponse.Identifier;
+            Succeeded = otherResponse.Succeeded;
+            Message = otherResponse.Message;
+            ContextualId = otherResponse.ContextualId;
+        }
+
+        /// <summary>
         /// Identifier is not touched here, so it keeps whatever value it had before.
         /// </summary>
         public void SetFrom(GeneralNetworkResponse networkResponse)

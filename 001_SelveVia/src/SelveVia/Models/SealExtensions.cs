@@ -115,7 +115,7 @@ namespace SelveVia.Models
         /// Returns a sort position for a seal, where a lower value sorts first. Pumpers use one
         /// sequence and every other role uses a second one.
         /// </summary>
-        public static int SealToSortIndex(Seal seal, UserRole userRole)
+        public static int SealToSortIndex(this Seal seal, UserRole userRole)
         {
             var v = seal.ValveType;
             var st = seal.SealType;

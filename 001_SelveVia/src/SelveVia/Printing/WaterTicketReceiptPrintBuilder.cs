@@ -163,19 +163,19 @@ namespace SelveVia.Printing
 			var stringToUse = loadingOrDelivery == LoadingOrDelivering.Loading ? "Opening" : "Beginning";
 			if (waterTicketBase.OpeningTankHeightInches.HasValue)
 			{
-				toReturn.Add($"{stringToUse} Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.OpeningTankHeightInches.Value));
+				toReturn.Add($"{stringToUse} Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.OpeningTankHeightInches.Value, 2));
 			}
 			if (waterTicketBase.OpeningColorCutHeightInches.HasValue)
 			{
-				toReturn.Add("Color Cut Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.OpeningColorCutHeightInches.Value));
+				toReturn.Add("Color Cut Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.OpeningColorCutHeightInches.Value, 2));
 			}
 			if (waterTicketBase.ClosingTankHeightInches.HasValue)
 			{
-				toReturn.Add("Closing Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.ClosingTankHeightInches.Value));
+				toReturn.Add("Closing Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.ClosingTankHeightInches.Value, 2));
 			}
 			if (waterTicketBase.ClosingColorCutHeightInches.HasValue)
 			{
-				toReturn.Add("Closing Color Cut Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.ClosingColorCutHeightInches.Value));
+				toReturn.Add("Closing Color Cut Height", () => LoadRequestDetailViewModel.FullInchesToDisplayString(waterTicketBase.ClosingColorCutHeightInches.Value, 2));
 			}
 		}
 
