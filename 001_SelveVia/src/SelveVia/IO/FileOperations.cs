@@ -6,7 +6,6 @@ using System.Threading;
 using SelveVia.ErrorHandling;
 using SelveVia.Interfaces;
 using SelveVia.MetricReporting;
-using SelveVia.Utilities;
 using SelveVia.Threading;
 
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using SelveVia.Enums;
-using SelveVia.Utilities;
 using SelveVia.Interfaces;
 
 namespace SelveVia.IO
