@@ -25,9 +25,9 @@ namespace SelveVia.Models
         public bool IsSent { get; set; }
 
         /// <summary>
-        /// The older name of IsSent; both read and write the same value.
+        /// The older name of IsSent; both read and write the same value, and both are stored so
+        /// data saved under either name reads back.
         /// </summary>
-        [XmlIgnore, JsonIgnore]
         public bool HasBeenSent { get => IsSent; set => IsSent = value; }
 
         /// <summary>
