@@ -1,5 +1,6 @@
 using System.ComponentModel;
 using SelveVia;
+using Container = SelveVia.Container;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;

@@ -8,7 +8,6 @@ using SelveVia.Forms;
 using SelveVia.Pages;
 using IxleRia.ViewModels;
 using SelveVia.Managers;
-using SelveVia.Parsing;
 using SelveVia.ValueConverters;
 using SelveVia.Views;
 
@@ -152,7 +151,7 @@ namespace IxleRia.Pages
 			};
 			// Only the name "Date" is taken from ListItemVm; at runtime it binds to the
 			// SplitTicketViewModel's own Date property.
-			dateLabel.SetBinding(Label.TextProperty, nameof(ListTransactionsVmViewModel.ListItemVm.Date));
+			dateLabel.SetBinding(Label.TextProperty, nameof(SplitTicketViewModel.Date));
 
 			var detailLabel = new StyledLabel
 			{

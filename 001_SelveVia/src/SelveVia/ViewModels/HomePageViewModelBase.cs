@@ -12,7 +12,7 @@ namespace SelveVia.ViewModels
     /// Base for home page view models. Sync, unsent ticket and startup state are shown here, and
     /// subclasses supply the title, the ticket count and any company text.
     /// </summary>
-    public abstract class HomePageViewModelBase : ViewModel
+    public abstract class HomePageViewModelBase : ScreenViewModelBase
     {
         public abstract string HomePageTitleText { get; }
 
@@ -167,7 +167,7 @@ namespace SelveVia.ViewModels
             => Styling.ButtonTextColor;
 
         [DependsOn(nameof(IsThemeSwitchOn))]
-        public Color PageBackgroundColor
+        public override Color PageBackgroundColor
             => Styling.PageBackgroundColor;
 
         protected string GetDisplayForSyncDate(DateTime? utcDate)

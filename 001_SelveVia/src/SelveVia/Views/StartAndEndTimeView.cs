@@ -317,7 +317,7 @@ namespace SelveVia.Views
             timeZoneWarning.SetBinding(StyledWarning.TextProperty, nameof(EnterStartEndTimesViewModel.TimeZoneText));
             // Inverted binding: the warning appears exactly when the time zone differs from the
             // device's, in the same grid cell as the plain label.
-            timeZoneWarning.SetBinding(IsVisibleProperty, nameof(EnterStartEndTimesViewModel.TimeZoneMatchesDevice), BindingMode.OneWay, new SelveVia.Forms.ValueConverters.BooleanInversionConverter());
+            timeZoneWarning.SetBinding(IsVisibleProperty, nameof(EnterStartEndTimesViewModel.TimeZoneMatchesDevice), BindingMode.OneWay, new SelveVia.Forms.ValueConverters.InverterConverter());
             timeZoneWarning.AutomationId = Ids.TimeZoneLabel;
             timeZoneWarning.FontSize = 12;
             return timeZoneWarning;

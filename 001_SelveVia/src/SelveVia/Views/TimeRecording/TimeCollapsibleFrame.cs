@@ -11,6 +11,7 @@ namespace SelveVia.Views.TimeRecording
     using Models;
     using ViewModels;
     using Xamarin.Forms;
+    using Container = SelveVia.Container;
 
     /// <summary>
     /// Collapsible timer box: the header row shows the running time, a label shows the latest

@@ -1,0 +1,60 @@
+using Xamarin.Forms;
+
+namespace SelveVia.Forms.Views
+{
+    /// <summary>
+    /// A label and a switch side by side; the label's column is TextCellWidth wide (a star by
+    /// default) and the switch takes what it needs.
+    /// </summary>
+    public class SwitchWithLabel : Grid
+    {
+        public static readonly BindableProperty TextProperty = BindableProperty.Create(nameof(Text), typeof(string), typeof(SwitchWithLabel), null, propertyChanged: HandleTextChanged);
+
+        public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(SwitchWithLabel), false, BindingMode.TwoWay);
+
+        private readonly StyledLabel label;
+        private readonly Switch toggle;
+
+        public string Text
+        {
+            get => (string)GetValue(TextProperty);
+            set => SetValue(TextProperty, value);
+        }
+
+        public bool IsToggled
+        {
+            get => (bool)GetValue(IsToggledProperty);
+            set => SetValue(IsToggledProperty, value);
+        }
+
+        public GridLength TextCellWidth
+        {
+            get => ColumnDefinitions[0].Width;
+            set => ColumnDefinitions[0].Width = value;
+        }
+
+        public string SwitchAutomationId
+        {
+            get => toggle.AutomationId;
+            set => toggle.AutomationId = value;
+        }
+
+        public SwitchWithLabel()
+        {
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Star });
+            ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
+
+            label = new StyledLabel { VerticalOptions = LayoutOptions.Center };
+            Children.Add(label, 0, 0);
+
+            toggle = new Switch { VerticalOptions = LayoutOptions.Center };
+            toggle.SetBinding(Switch.IsToggledProperty, new Binding(nameof(IsToggled), BindingMode.TwoWay, source: this));
+            Children.Add(toggle, 1, 0);
+        }
+
+        private static void HandleTextChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            ((SwitchWithLabel)bindable).label.Text = (string)newValue;
+        }
+    }
+}
