@@ -23,6 +23,7 @@ using SelveVia.Views;
 using SelveVia.Pages;
 
 using Device = Xamarin.Forms.Device;
+using Switch = Xamarin.Forms.Switch;
 using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 using Xamarin.Forms;
