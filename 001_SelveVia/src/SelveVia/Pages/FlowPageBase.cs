@@ -146,7 +146,7 @@ namespace SelveVia.Pages
             return gap;
         }
 
-        protected BoxView AddGap(float size, string visibilityBinding = null)
+        protected BoxView AddGap(float size = 10, string visibilityBinding = null)
         {
             return AddGap(size, MainStackLayout, visibilityBinding);
         }

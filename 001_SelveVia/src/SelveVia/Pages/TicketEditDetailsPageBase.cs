@@ -238,8 +238,8 @@ namespace SelveVia.Pages
 				hasAddedBottomUi = true;
 
 				var regularButtonsLayout = AddBackNextButtons(
-					nextClicked: () => NextClicked(),
-					backClicked: async () =>
+					afterSuccessfulNextValidation: () => NextClicked(),
+					overrideBackClicked: async () =>
 					 {
 						 if (BackClicked != null)
 						 {
@@ -250,7 +250,7 @@ namespace SelveVia.Pages
 							 await PopConsideringModal();
 						 }
 					 },
-					 failedValidation: async () =>
+					 afterFailedNextValidation: async () =>
 					 {
 						 if (FailedValidation != null)
 						 {

@@ -1,3 +1,4 @@
+using System;
 using SelveVia.Managers;
 
 namespace SelveVia.ViewModels

@@ -161,7 +161,7 @@ namespace SelveVia.ViewModels
         public async Task<GeneralResponse> PerformLoginAsync()
         {
             GeneralResponse response = new GeneralResponse();
-            LoginResponse login = await this.Container.Get<IPasswordLoginManager>().TryPerformLoginAsync(UsernameEntryText, PasswordEntryText, IsRememberMeOn, ShouldCheckServer);
+            LoginResponse login = await Container.Get<IPasswordLoginManager>().TryPerformLoginAsync(UsernameEntryText, PasswordEntryText, IsRememberMeOn, ShouldCheckServer);
 
             response.ContextualId = login.ContextualId;
             response.Identifier = login.Identifier;

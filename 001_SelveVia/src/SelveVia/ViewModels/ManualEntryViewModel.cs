@@ -3,7 +3,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Collections.ObjectModel;
 using System.Linq;
-using ZXing;
 using Newtonsoft.Json;
 using Plugin.Geolocator.Abstractions;
 using SelveVia.Models;

@@ -11,6 +11,7 @@ using System.Collections.ObjectModel;
 using SelveVia.Models.Interfaces;
 using System.Collections.Specialized;
 using SelveVia.Dto.Enums;
+using SelveVia.Enums;
 using SelveVia.DataAccess;
 
 namespace SelveVia.ViewModels

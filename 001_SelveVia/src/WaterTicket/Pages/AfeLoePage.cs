@@ -40,7 +40,7 @@ namespace WaterTicket.Pages
             AddGap();
             // Next throws if no handler is subscribed to NextClicked, since the event is invoked
             // without a null check.
-            AddBackNextButtons(nextFunc: () => NextClicked());
+            AddBackNextButtons(afterSuccessfulNextValidation: () => NextClicked());
         }
         #endregion Layout
 

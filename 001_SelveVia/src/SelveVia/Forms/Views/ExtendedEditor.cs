@@ -98,7 +98,7 @@ namespace SelveVia.Forms.Views
 		/// </summary>
 		public void SetTextAndErrorBinding(string propertyName, BindingMode bindingMode = BindingMode.TwoWay, IValueConverter converter = null)
 		{
-			SetBinding(Entry.TextProperty, propertyName, bindingMode, converter);
+			this.SetBinding(Entry.TextProperty, propertyName, bindingMode, converter);
 			textBinding = propertyName;
 		}
     }

@@ -1,3 +1,4 @@
+using System;
 using SelveVia.Models;
 
 namespace SelveVia.ViewModels.DocumentSubmission
