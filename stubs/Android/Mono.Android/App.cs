@@ -48,8 +48,6 @@ namespace Android.App
 
     public class Activity : Context
     {
-        private readonly List<WindowFeatures> windowFeatures = new List<WindowFeatures>();
-
         public Activity()
         {
             Application = (Application)global::Android.App.Application.Context;
@@ -76,16 +74,14 @@ namespace Android.App
 
         public int ThemeResId { get; private set; }
 
-        public IReadOnlyList<WindowFeatures> WindowFeatures => windowFeatures;
-
         public virtual void SetTheme(int resid)
         {
             ThemeResId = resid;
         }
 
+        /// <summary>Headless the window has no decor to change; the feature is granted.</summary>
         public bool RequestWindowFeature(WindowFeatures featureId)
         {
-            windowFeatures.Add(featureId);
             return true;
         }
 
