@@ -4,6 +4,7 @@ using SelveVia.Forms.Views;
 using SelveVia.Managers;
 using SelveVia.Pages;
 using Xamarin.Forms;
+using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 namespace WaterTicket.Pages
 {

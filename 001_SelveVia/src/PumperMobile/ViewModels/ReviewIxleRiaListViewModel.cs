@@ -10,6 +10,7 @@ using PumperMobile.Data;
 
 using SelveVia.Models;
 using SelveVia.Content;
+using SelveVia.Enums;
 
 namespace PumperMobile.ViewModels
 {

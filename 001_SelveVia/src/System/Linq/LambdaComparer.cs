@@ -45,5 +45,22 @@ namespace System.Linq
 
             return result;
         }
+
+        /// <summary>
+        /// FirstOrDefault for a sequence that is not generic: the first item the predicate
+        /// accepts, or null.
+        /// </summary>
+        public static object FirstOrDefaultEnum(this System.Collections.IEnumerable enumerable, Func<object, bool> predicate)
+        {
+            foreach (var item in enumerable)
+            {
+                if (predicate(item))
+                {
+                    return item;
+                }
+            }
+
+            return null;
+        }
     }
 }

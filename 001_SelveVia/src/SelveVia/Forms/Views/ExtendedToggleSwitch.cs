@@ -1,12 +1,14 @@
 using System;
+using SelveVia.Managers;
 using Xamarin.Forms;
 
 namespace SelveVia.Forms.Views
 {
     /// <summary>
-    /// A switch followed by the name of its current state (OnText while toggled, OffText
-    /// otherwise; nothing is shown for an empty name). The switch part carries ToggleAutomationId,
-    /// so UI automation finds the control by either id.
+    /// A toggle shown as a button that names its current state (OnText while toggled, OffText
+    /// otherwise; Yes and No when not given); a tap flips it. The button carries
+    /// ToggleAutomationId, which the control also takes as its own id when it has none, so UI
+    /// automation finds it by either id.
     /// </summary>
     public class ExtendedToggleSwitch : ContentView
     {
@@ -16,8 +18,7 @@ namespace SelveVia.Forms.Views
 
         public static readonly BindableProperty OffTextProperty = BindableProperty.Create(nameof(OffText), typeof(string), typeof(ExtendedToggleSwitch), null, propertyChanged: HandleStateTextChanged);
 
-        private readonly Switch toggle;
-        private readonly StyledLabel stateLabel;
+        private readonly StyledButton toggleButton;
 
         /// <summary>
         /// Raised after IsToggled changes, whether by a tap, a binding or code.
@@ -46,24 +47,26 @@ namespace SelveVia.Forms.Views
 
         public string ToggleAutomationId
         {
-            get => toggle.AutomationId;
-            set => toggle.AutomationId = value;
+            get => toggleButton.AutomationId;
+            set
+            {
+                toggleButton.AutomationId = value;
+                AutomationId ??= value;
+            }
         }
 
         public ExtendedToggleSwitch()
         {
-            toggle = new Switch { VerticalOptions = LayoutOptions.Center };
-            // Bound to this control rather than the binding context, so the switch and IsToggled
-            // always agree in both directions.
-            toggle.SetBinding(Switch.IsToggledProperty, new Binding(nameof(IsToggled), BindingMode.TwoWay, source: this));
-            toggle.SetBinding(IsEnabledProperty, new Binding(nameof(IsEnabled), source: this));
-
-            stateLabel = new StyledLabel { VerticalOptions = LayoutOptions.Center, IsVisible = false };
+            toggleButton = new StyledButton { HorizontalOptions = LayoutOptions.Start, VerticalOptions = LayoutOptions.Center };
+            toggleButton.Clicked += (not, used) => IsToggled = !IsToggled;
+            // Bound to this control rather than the binding context.
+            toggleButton.SetBinding(IsEnabledProperty, new Binding(nameof(IsEnabled), source: this));
 
             SwitchStack = new StackLayout { Orientation = StackOrientation.Horizontal };
-            SwitchStack.Children.Add(toggle);
-            SwitchStack.Children.Add(stateLabel);
+            SwitchStack.Children.Add(toggleButton);
             Content = SwitchStack;
+
+            UpdateStateText();
         }
 
         private static void HandleIsToggledChanged(BindableObject bindable, object oldValue, object newValue)
@@ -80,8 +83,7 @@ namespace SelveVia.Forms.Views
 
         private void UpdateStateText()
         {
-            stateLabel.Text = IsToggled ? OnText : OffText;
-            stateLabel.IsVisible = !string.IsNullOrEmpty(stateLabel.Text);
+            toggleButton.Text = IsToggled ? OnText ?? Strings.Get("T_Yes") : OffText ?? Strings.Get("T_No");
         }
     }
 }

@@ -3,8 +3,9 @@ using Xamarin.Forms;
 namespace SelveVia.Forms.Views
 {
     /// <summary>
-    /// A label and a switch side by side; the label's column is TextCellWidth wide (a star by
-    /// default) and the switch takes what it needs.
+    /// A label and a toggle side by side; the label's column is TextCellWidth wide (a star by
+    /// default) and the toggle takes what it needs. SwitchAutomationId names the toggle, and the
+    /// control too when it has no id of its own.
     /// </summary>
     public class SwitchWithLabel : Grid
     {
@@ -13,7 +14,7 @@ namespace SelveVia.Forms.Views
         public static readonly BindableProperty IsToggledProperty = BindableProperty.Create(nameof(IsToggled), typeof(bool), typeof(SwitchWithLabel), false, BindingMode.TwoWay);
 
         private readonly StyledLabel label;
-        private readonly Switch toggle;
+        private readonly ExtendedToggleSwitch toggle;
 
         public string Text
         {
@@ -35,8 +36,12 @@ namespace SelveVia.Forms.Views
 
         public string SwitchAutomationId
         {
-            get => toggle.AutomationId;
-            set => toggle.AutomationId = value;
+            get => toggle.ToggleAutomationId;
+            set
+            {
+                toggle.ToggleAutomationId = value;
+                AutomationId ??= value;
+            }
         }
 
         public SwitchWithLabel()
@@ -47,8 +52,8 @@ namespace SelveVia.Forms.Views
             label = new StyledLabel { VerticalOptions = LayoutOptions.Center };
             Children.Add(label, 0, 0);
 
-            toggle = new Switch { VerticalOptions = LayoutOptions.Center };
-            toggle.SetBinding(Switch.IsToggledProperty, new Binding(nameof(IsToggled), BindingMode.TwoWay, source: this));
+            toggle = new ExtendedToggleSwitch { VerticalOptions = LayoutOptions.Center };
+            toggle.SetBinding(ExtendedToggleSwitch.IsToggledProperty, new Binding(nameof(IsToggled), BindingMode.TwoWay, source: this));
             Children.Add(toggle, 1, 0);
         }
 

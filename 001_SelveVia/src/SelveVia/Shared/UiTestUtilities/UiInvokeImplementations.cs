@@ -24,6 +24,8 @@ using SelveVia.Pages;
 
 using Device = Xamarin.Forms.Device;
 using Switch = Xamarin.Forms.Switch;
+using Cell = Xamarin.Forms.Cell;
+using SignaturePadView = SignaturePad.Forms.SignaturePadView;
 using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 using Xamarin.Forms;
@@ -1308,9 +1310,9 @@ namespace SelveVia.Shared.UiTestUtilities {
             List<String> textListForFillCall = new List<string>();
 
             if (!combined.Contains(MarkedAndTextSeparator)) {
-                var response = GeneralResponse.UnsuccessfulResponse;
-                response.Message = $"Error trying to get text for combined because the separator is not present: \"{combined}\"";
-                return response;
+                var separatorResponse = GeneralResponse.UnsuccessfulResponse;
+                separatorResponse.Message = $"Error trying to get text for combined because the separator is not present: \"{combined}\"";
+                return separatorResponse;
             }
             var split = SplitBySeparator(combined);
             var textOrMarked = split[0];
@@ -1425,9 +1427,9 @@ namespace SelveVia.Shared.UiTestUtilities {
             string text = null;
 
             if (!combined.Contains(MarkedAndTextSeparator)) {
-                var response = GeneralResponse.UnsuccessfulResponse;
-                response.Message = $"Error trying to get text for combined because the separator is not present: \"{combined}\"";
-                return response;
+                var separatorResponse = GeneralResponse.UnsuccessfulResponse;
+                separatorResponse.Message = $"Error trying to get text for combined because the separator is not present: \"{combined}\"";
+                return separatorResponse;
             }
             var split = SplitBySeparator(combined);
             var marked = split[0];
