@@ -161,7 +161,7 @@ namespace SelveVia.ViewModels
                 // it is shown when any visibility flag is set.
                 if (configuration == null) return !string.IsNullOrEmpty(AfeLoe);
 
-                return configuration.AfeLoeNumberFlags != ExpenseTicketFieldVisibilityFlags.None;
+                return configuration.AfeLoeNumberFlags != AvailableRequiredFlags.None;
             }
         }
         
@@ -219,7 +219,7 @@ namespace SelveVia.ViewModels
         public string TruckNumber { get => Get<string>(); set => Set(value); }
 
         [DependsOn("TruckNumber")]
-        public bool IsTruckNumberVisible => (configuration == null) ? !string.IsNullOrEmpty(TruckNumber) : configuration.TruckNumberFlags != ExpenseTicketFieldVisibilityFlags.None;
+        public bool IsTruckNumberVisible => (configuration == null) ? !string.IsNullOrEmpty(TruckNumber) : configuration.TruckNumberFlags != AvailableRequiredFlags.None;
 
         [DependsOn("CanEdit"), DependsOn("HasParentTicket")]
         public bool IsTruckNumberEditable => CanEdit && !HasParentTicket;
@@ -227,7 +227,7 @@ namespace SelveVia.ViewModels
         public string TrailerNumber { get => Get<string>(); set => Set(value); }
 
         [DependsOn("TrailerNumber")]
-        public bool IsTrailerNumberVisible => (configuration == null) ? !string.IsNullOrEmpty(TrailerNumber) : configuration.TrailerNumberFlags != ExpenseTicketFieldVisibilityFlags.None;
+        public bool IsTrailerNumberVisible => (configuration == null) ? !string.IsNullOrEmpty(TrailerNumber) : configuration.TrailerNumberFlags != AvailableRequiredFlags.None;
 
         public string ManualBillOfLadingNumber { get => Get<string>(); set => Set(value); }
 
