@@ -1,8 +1,6 @@
 using SelveVia.Flows;
 using System.Threading.Tasks;
 using WaterTicket.Models;
-using ExpectedTicketData = System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<SelveVia.Models.SelveViaSearchModel>>;
-using ExpectedProductAvailability = System.Collections.Generic.Dictionary<SelveVia.Dto.ProductTypes, double>;
 using Xamarin.Forms;
 using WaterTicket.Pages;
 using System.Collections.Generic;
@@ -18,6 +16,7 @@ using SelveVia.ViewModels.DocumentSubmission;
 using System.Linq;
 using WaterTicket.Remote;
 using SelveVia.Utilities;
+using SelveVia;
 
 namespace WaterTicket.Flows
 {
@@ -187,7 +186,7 @@ namespace WaterTicket.Flows
                     {
                         BackingDocument = image,
                         MustBeSentFirst = containerViewModel,
-                        SendingFunc = () => Container.Get<TicketSenderWater>().SendTicketImage(image, containerViewModel.WaterTicket.SelveViaTicketNumber),
+                        SendingFunc = () => Container.Get<TicketSenderWater>().SendTicketImage(image, containerViewModel.WaterTicket.SelveViaTicketNumber, null),
                         GetDocumentTitleFunc = () => Strings.Format("T_ImageNumber_TicketImages", (copyOfI + 1).ToString()),
                         GetDocumentDetailsFunc = () => image.TimeTakenUtc.ToLocalTime().ToString("G")
                     };

@@ -98,7 +98,7 @@ namespace WaterTicket.Flows
                 flow.NextClicked += () => nextClickFunc.Invoke(flow.BswValues);
             }
 
-            await flow.StartFlow();
+            await flow.StartFlow(GrindOutFlow.StartLocation.GrindOutPage);
         }
 
         private async Task HandleGrindoutFlowProceed(ObsBswViewModel viewModel)
@@ -410,7 +410,7 @@ namespace WaterTicket.Flows
         
         private async Task GoToDestinationFlow(Func<DestinationFlowWater, WaterTicketDestinationPageViewModel, Task> nextClicked = null, WaterTicketDestinationPageViewModel viewModel = null)
         {
-            var customerId = Container.Get<IFinder>().GetWellByKey(currentTicket.SourceWellId).CompanyId;
+            var customerId = (int)Container.Get<IFinder>().GetWellByKey(currentTicket.SourceWellId).CompanyId;
             // A ticket without a primary trucking company is passed on as id 0.
             var ticketTruckingCompanyId = currentTicket.PrimaryTruckingCompanyId ?? 0;
             // The destination view model is built once and kept on the ticket view model.

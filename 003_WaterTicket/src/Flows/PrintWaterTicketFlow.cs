@@ -228,7 +228,7 @@ namespace WaterTicket.Flows
 
 			if (response.Succeeded)
 				popup.ShowMessage(Strings.Get("T_PrintSucceeded_Printing"));
-			else if (response.Identifier != GeneralResponse.ErrorType.NetworkDisconnected)
+			else if (response.Identifier != GeneralResponse.ErrorType.NoConnection)
 				popup.ShowMessage(response.Message);
 
 			await PopAsync();

@@ -234,7 +234,7 @@ namespace IxleRia.Flows
 
 		private async Task GoToCrudeTypePage(Action afterPop)
 		{
-			var listPage = new ListViewPage<TwoTextCell, CrudeTypeViewModel>(hasUnevenRows: false);
+			var listPage = new ListViewPage<TwoTextCell, CrudeTypeViewModel>();
 			listPage.Title = Strings.Get("T_SelectCrudeType_ObsBswView");
 
 			var ticket = GrindOutFlowModel.CurrentTicket;

@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Container = SelveVia.Container;
 using System.Linq;
 using System.Threading.Tasks;
 using SelveVia;
@@ -44,7 +45,7 @@ namespace IxleRia.Flows
 				// if multiple tanks share a producer. This complements the second round of filtering that we
 				// run later because tank database doesn't explicitly link tanks to wells, so only covering
 				// one half of the empirically observed overlapping scenarios of tanks and wells.
-				tanks = Container.Get<IFinder>().GetAllTanks().Where(tank => !tank.WellId.HasValue || tank.WellId == well.ServerKey).OrderBy(tank => tank.ProducerId).ToArray();
+				tanks = Container.Get<IFinder>().GetAllTanks().Where(tank => tank.WellId == well.ServerKey).OrderBy(tank => tank.ProducerId).ToArray();
 			}
 
 			// Only use allowed producers, to fix that a facility producer was being selected, 
@@ -54,12 +55,12 @@ namespace IxleRia.Flows
 			{
 				// A split ticket must keep its parent's producer, so tanks of any other producer
 				// are dropped.
-				tanks = tanks?.Where(item => item.ProducerId == producerRequired).ToArray();
+				tanks = tanks?.Where(item => finder.GetWellByKey(item.WellId)?.CompanyId == producerRequired).ToArray();
 			}
 
 			// Tanks tied to these shared wells stay in the list even when their WellId differs
 			// from the selected well.
-			var sharedWellIds = WellSharingLogic.GetWellIdsForIxleRias().ToHashSet();
+			var sharedWellIds = WellSharingLogic.GetWellIdsForIxleRias(null).ToHashSet();
 
 			// Second pass used to narrow down tanks on well main id
 			tanks = tanks?.Where(item => item.WellId == null || item.WellId == well.ServerKey || sharedWellIds.Any(everyWell => everyWell == item.WellId)).OrderBy(item => item?.ProducerId).ToArray();
@@ -363,7 +364,7 @@ namespace IxleRia.Flows
 		{
 			// Starting the ticket timer here means it runs from the moment lease info is
 			// confirmed.
-			TimerViewModel.AddOrUpdate(TimedEventType.TicketStart, shouldStopOnTimeReset: true);
+			TimerViewModel.AddOrUpdate(TimedEventType.TicketStart, forceAutomatic: true);
 
 			await ProceedAfterLeaseInfo();
 		}

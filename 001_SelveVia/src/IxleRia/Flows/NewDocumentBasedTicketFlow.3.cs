@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
+using Container = SelveVia.Container;
 using System.Linq;
 using System.Threading.Tasks;
 using SelveVia;

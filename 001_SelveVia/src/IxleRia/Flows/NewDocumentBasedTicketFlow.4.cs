@@ -152,7 +152,7 @@ namespace IxleRia.Flows
 
         private IReadOnlyCollection<Company> GetEligibleOilMarketers()
         {
-            var marketersList = Container.Get<IFinder>().GetMarketingCompaniesSharingTankToUserCompany()
+            var marketersList = Container.Get<IFinder>().GetMarketingCompaniesSharingTankToUserCompany(GetSelectedTank())
                 .OrderBy(item => item.CompanyName).ToArray();
             if (IsSplitTicket)
             {

@@ -171,7 +171,7 @@ namespace IxleRia.Flows
         {
             // Changing the truck on a truck-meter ticket requires confirmation, because the meter
             // readings must be re-entered. Answering no leaves everything as it was.
-            if ((this.bus()) && (this.currentTicketBase.IxleRiaMeasurementMethod == IxleRiaMeasurementMethod.TruckMeter))
+            if ((this.DoesTicketHaveAnyMeterValues()) && (this.currentTicketBase.IxleRiaMeasurementMethod == IxleRiaMeasurementMethod.TruckMeter))
             {
                 string message = Strings.Get("T_ChangeTruckMeterReEnter_TicketDetails", null);
                 await Popup.ShowYesNoMessage(message, AskIfTruckMeterHasBarcode, null);

@@ -127,7 +127,7 @@ namespace IxleRia.Flows
 			}
 		}
 
-		public NewDocumentBasedTicketFlow() : base(trackDataCreation: true)
+		public NewDocumentBasedTicketFlow() : base(trackFlow: true)
 		{
 			TimerViewModel = new TimerViewModel(DateTime.UtcNow);
 			TimerViewModel.PropertyChanged += HandleTimerViewModelPropertyChanged;

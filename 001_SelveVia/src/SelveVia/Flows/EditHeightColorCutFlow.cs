@@ -21,6 +21,8 @@ namespace SelveVia.Flows
 
         public event Func<Task> FlowFinished;
 
+        public EditHeightFlowResult Result { get; } = new EditHeightFlowResult();
+
         public TankHeightViewModel OpeningTankHeightViewModel { get; private set; }
         public TankHeightViewModel OpeningColorCutHeightViewModel { get; private set; }
         public ColorCutConsideringTankHeightViewModel ClosingTankHeightViewModel { get; private set; }
@@ -533,6 +535,7 @@ namespace SelveVia.Flows
                 }
             }
 
+            Result.FinishAction = EditHeightFlowResult.AfterFlowAction.Continue;
             await FlowFinished();
         }
     }

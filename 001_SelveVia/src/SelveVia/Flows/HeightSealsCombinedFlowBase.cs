@@ -156,7 +156,7 @@ namespace SelveVia.Flows
                 this.heightSealsMainPage.OpenHeightClicked += (not, used) => this.OnOpenHeightClicked();
                 this.heightSealsMainPage.CloseHeightClicked += (not, used) => this.OnCloseHeightClicked();
                 this.heightSealsMainPage.NextClicked += OnMainPageNextClicked;
-                this.heightSealsMainPage.BackClicked += this.Container.Get<INavigation>().PopAsync;
+                this.heightSealsMainPage.BackClicked += Container.Get<INavigation>().PopAsync;
             });
         }
 
@@ -233,7 +233,7 @@ namespace SelveVia.Flows
                     this.HeightSealsMainPageViewModel.FirstLiquidRemoved = WaterOrOil.Water;
                     // A water ticket whose product type has a grindout is treated as removing oil
                     // first. An unknown product type id falls back to water.
-                    if (ticket is WaterTicketModel waterTicket && this.Container.Get<IFinder>().GetProductTypeById(waterTicket.ProductTypeId)?.HasGrindoutOnWaterTicket() == true)
+                    if (ticket is WaterTicketModel waterTicket && Container.Get<IFinder>().GetProductTypeById(waterTicket.ProductTypeId)?.HasGrindoutOnWaterTicket() == true)
                     {
                         this.HeightSealsMainPageViewModel.FirstLiquidRemoved = WaterOrOil.Oil;
                     }
@@ -255,7 +255,7 @@ namespace SelveVia.Flows
 
                 this.HeightSealsMainPageViewModel.HeightInformationStackViewModel.ShouldShowOpenColorCut = this.colorCutRequirement != ColorCutRequirement.Exclude;
 
-                var xmlManager = this.Container.Get<IXmlManager>();
+                var xmlManager = Container.Get<IXmlManager>();
                 // Seals are cloned so edits in this flow do not touch the ticket's own Seal
                 // objects until it is saved.
                 this.AllSeals.AddRange(ticket.AllSeals.Select(item => xmlManager.Clone(item)));

@@ -10,6 +10,7 @@ using Xamarin.Forms;
 using IxleRia.Pages;
 using Rg.Plugins.Popup.Extensions;
 using SelveVia.Interfaces;
+using OpenOrClose = SelveVia.ViewModels.OpenOrClose;
 
 namespace SelveVia.Flows
 {

@@ -86,7 +86,7 @@ namespace SelveVia.Flows
         /// </summary>
         public static bool HasProceededToHomePage { get; private set; }
 
-		public PinLoginFlowBase() : base(listenForRootViewModelChanges: true)
+		public PinLoginFlowBase() : base(trackFlow: true)
 		{
 			AfterFinished += HandleAfterFinished;
 		}
@@ -176,7 +176,7 @@ namespace SelveVia.Flows
             // Push the screen
             await PushPageModalAsync(loginPage, animated);
 
-            var spinner = await Popup.ShowSpinner();
+            var spinner = await Popup.ShowSpinner(null);
             // Do all the viewModel setup / creation 
             var viewModel = await CreateMultiUserPinLoginViewModel();
             loginPage.BindingContext = viewModel;
@@ -200,7 +200,7 @@ namespace SelveVia.Flows
                 viewModel.AlphabetizedUserList == null ||
                 viewModel.AlphabetizedUserList.Count == 0) //Or (the user is downloaded from our server OR we're in offline mode)
             {
-                viewModel.TryDownloadUsers(isOffline: false);
+                viewModel.TryDownloadUsers(force: false);
             }
         }
 

@@ -42,7 +42,7 @@ namespace SelveVia.Flows {
 		public RegistrationType SelectedRegistrationType { get; set; }
 		string AppName;
 
-		public RegisterNewPinUserFlow(Func<Task> overrideBackButtonClicked,string appName) : base(pushOnNavigationStack: true) {
+		public RegisterNewPinUserFlow(Func<Task> overrideBackButtonClicked,string appName) : base(trackFlow: true) {
 			AppName = appName;
 			this.overrideBackButtonClicked = overrideBackButtonClicked;
 		}
@@ -149,7 +149,7 @@ namespace SelveVia.Flows {
 		/// its own key so one step's guard doesn't block the next.
 		/// </summary>
 		void DecideOnUseOfSmartPhone() {
-			DoOnce(action: ShowUseOfSmartPhone, key: "DecideOnUseOfSmartPhone");
+			DoOnce(function: ShowUseOfSmartPhone, caller: "DecideOnUseOfSmartPhone");
 		}
 
 		async Task ShowUseOfSmartPhone() {
@@ -176,7 +176,7 @@ namespace SelveVia.Flows {
 		}
 
 		void DecideOnEula() {
-			DoOnce(action: ShowEULA, key: "DecideOnEula");
+			DoOnce(function: ShowEULA, caller: "DecideOnEula");
 		}
 
 		async Task ShowEULA() {
@@ -191,7 +191,7 @@ namespace SelveVia.Flows {
 			// Accept is wrapped in DoOnce here as well, because moving on pushes the registration
 			// page and a second tap would push it twice.
 			viewModel.AcceptClick = async () => {
-				await DoOnce(action: ProceedAfterEula, key: "ShowEULA");
+				await DoOnce(function: ProceedAfterEula, caller: "ShowEULA");
 			};
 			var page = new GeneralTextPage();
 			page.Title = pageTitle;
@@ -210,11 +210,11 @@ namespace SelveVia.Flows {
 		/// </summary>
 		async Task DecideOnRegistrationType() {
 			if(SelectedRegistrationType == RegistrationType.Individual) {
-				await DoOnce(action: ShowIndividualRegistration, key: "DecideOnRegistrationType");
+				await DoOnce(function: ShowIndividualRegistration, caller: "DecideOnRegistrationType");
 			} else if(SelectedRegistrationType == RegistrationType.Company) {
-				await DoOnce(action: GoToMultiUserRegistration, key: "DecideOnRegistrationType");
+				await DoOnce(function: GoToMultiUserRegistration, caller: "DecideOnRegistrationType");
 			} else {
-				await DoOnce(action: GoToMultiUserRegistration, key: "DecideOnRegistrationType");
+				await DoOnce(function: GoToMultiUserRegistration, caller: "DecideOnRegistrationType");
 			}
 		}
 
@@ -228,7 +228,7 @@ namespace SelveVia.Flows {
 			// Success handling is guarded so repeated submit events fire AfterRegistrationSuccess
 			// and the pop to root only once.
 			page.SubmitClicked += async (notused, used) => {
-				await DoOnce(action: HandleRegistrationSuccess, key: "ShowIndividualRegistration");
+				await DoOnce(function: HandleRegistrationSuccess, caller: "ShowIndividualRegistration");
 			};
 
 			NavigationPage.SetHasBackButton(page, false);
@@ -242,7 +242,7 @@ namespace SelveVia.Flows {
 			page.Title = pageTitle;
 
 			page.NextClicked += async (notused, used) => {
-				await DoOnce(action: PerformRegistration, value: viewModel, key: "GoToMultiUserRegistration");
+				await DoOnce(function: PerformRegistration, value: viewModel, caller: "GoToMultiUserRegistration");
 			};
 
 			page.BindingContext = viewModel;
@@ -367,7 +367,7 @@ namespace SelveVia.Flows {
 		async Task HandleRegistrationSuccess() {
 			PinLoginFlowBase.IsActive = false;
 			if(Container.Has<IAzureNotificationHub>()) {
-				await Container.Get<IAzureNotificationHub>().RefreshDeviceSubscriptionTags(force: false);
+				await Container.Get<IAzureNotificationHub>().RefreshDeviceSubscriptionTags(forceRefresh: false);
 			}
 			AfterRegistrationSuccess?.Invoke(this, EventArgs.Empty);
 			await Container.Get<INavigation>().PopToRootAsync(animated: false);

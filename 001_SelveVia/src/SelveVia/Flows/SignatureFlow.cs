@@ -42,7 +42,7 @@ namespace SelveVia.Flows {
 			if(!response.Succeeded) {
 				// On failure the page is popped only once the message is dismissed, so the user
 				// sees the error over the signature page.
-				await Container.Get<IPopup>().ShowMessage(response.Message, callback: async () => {
+				await Container.Get<IPopup>().ShowMessage(response.Message, continueCallback: async () => {
 					await Container.Get<INavigation>().PopAsync();
 				});
 			} else {

@@ -5,6 +5,7 @@ using SelveVia.Pages;
 using SelveVia.ViewModels;
 using System;
 using System.Threading.Tasks;
+using Xamarin.Forms;
 
 namespace SelveVia.Flows {
 	/// <summary>
@@ -13,7 +14,7 @@ namespace SelveVia.Flows {
 	/// throws.
 	/// </summary>
 	public class SubmissionCredentialsEntryFlowBase : FlowBase {
-		public SubmissionCredentialsEntryFlowBase() : base(pushOnNavigationStack: true) { }
+		public SubmissionCredentialsEntryFlowBase() : base(trackFlow: true) { }
 		public string TicketType { get; set; }
 		public string PageTitle { get; set; }
 		public Func<Task> SuccessfulCredentialsEntered;
@@ -22,9 +23,9 @@ namespace SelveVia.Flows {
 			// The username/password page is used only when a password login manager exists and no
 			// PIN is set; otherwise the PIN page is shown.
 			if(Container.Has<IPasswordLoginManager>() && string.IsNullOrEmpty(Container.Get<IPasswordLoginManager>().PIN)) {
-				await DoOnce(action: GoToUsernamePasswordPage);
+				await DoOnce(function: GoToUsernamePasswordPage);
 			} else {
-				await DoOnce(action: GoToPinPage);
+				await DoOnce(function: GoToPinPage);
 			}
 		}
 

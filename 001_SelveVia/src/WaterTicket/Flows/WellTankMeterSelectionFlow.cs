@@ -109,7 +109,7 @@ namespace WaterTicket.Flows
 
         private async Task DecideOnWellTankSelectionPage()
         {
-            if (this.startLocation == WellTankMeterSelectionStartLocation.BeginByWellTank)
+            if (this.startLocation != WellTankMeterSelectionStartLocation.LeaseInfoPage)
             {
                 // A preselected well in meter mode skips the choice page and goes straight to that
                 // well's meters.
