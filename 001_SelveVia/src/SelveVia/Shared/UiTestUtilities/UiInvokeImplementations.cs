@@ -25,7 +25,6 @@ using SelveVia.Pages;
 using Device = Xamarin.Forms.Device;
 using Switch = Xamarin.Forms.Switch;
 using Cell = Xamarin.Forms.Cell;
-using SignaturePadView = SignaturePad.Forms.SignaturePadView;
 using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 using Xamarin.Forms;

@@ -25,7 +25,6 @@ using Plugin.Permissions;
 
 using SelveVia.Interfaces;
 using SelveVia.Pages;
-using SelveVia.UITests.Shared.FlowAutomation;
 using SelveVia.Forms.BackgroundService.Droid;
 using SelveVia.Forms.ContainerModels.Droid;
 
