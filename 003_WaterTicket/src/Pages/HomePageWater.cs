@@ -8,6 +8,7 @@ using WaterTicket.Cells;
 using WaterTicket.Syncing;
 using WaterTicket.ViewModels;
 using Xamarin.Forms;
+using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 namespace WaterTicket.Pages
 {

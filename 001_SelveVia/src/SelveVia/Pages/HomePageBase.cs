@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq.Expressions;
 using System.Threading.Tasks;
 using SelveVia.Content;
 using SelveVia.Flows;
@@ -45,6 +46,16 @@ namespace SelveVia.Pages
 		#endregion
 
 		private HomePageViewModelBase ViewModel => BindingContext as HomePageViewModelBase;
+
+		/// <summary>
+		/// The name of the view model property the expression reads, for bindings to the page's
+		/// BindingContext.
+		/// </summary>
+		static string GetPropertyNameFromContext(Expression<Func<HomePageViewModelBase, object>> property)
+		{
+			var body = property.Body is UnaryExpression boxed ? boxed.Operand : property.Body;
+			return ((MemberExpression)body).Member.Name;
+		}
 
 		protected HomePageSyncLogicBase SyncLogic; 
 		static DateTime? lastSyncThisExecution;

@@ -432,7 +432,7 @@ namespace SelveVia.Pages
         {
             if (this.BindingContext != null)
             {
-                (this.BindingContext as MultiUserPinLoginViewModelBase).TryDownloadUsers(forceShowErrors: true);
+                (this.BindingContext as MultiUserPinLoginViewModelBase).TryDownloadUsers(force: true);
             }
         }
 

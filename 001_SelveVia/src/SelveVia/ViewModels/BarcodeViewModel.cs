@@ -226,6 +226,12 @@ namespace SelveVia.ViewModels
             set => SetProperty(ref gaugerCommentText, value);
         }
 
+        /// <summary>
+        /// A driver who has left the gauger's value (there is one, and it is not being reviewed) has
+        /// to say why.
+        /// </summary>
+        public bool NeedsDisagreementComment => HasGaugerBackingInfo && !IsReviewingGauger;
+
         public string CommentLabel
         {
             get => Managers.Strings.Get("T_EnterDisagreementComment_Common");

@@ -1,3 +1,4 @@
+using System;
 using SelveVia.Dto;
 using SelveVia.Managers;
 using SelveVia.Models;
