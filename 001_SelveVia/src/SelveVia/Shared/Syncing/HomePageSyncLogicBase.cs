@@ -10,6 +10,7 @@ using SelveVia.Popups;
 using SelveVia.ViewModels;
 using SelveVia.ErrorHandling;
 using SelveVia.Dto;
+using SelveVia.Pages;
 
 namespace SelveVia.Shared.Syncing
 {
