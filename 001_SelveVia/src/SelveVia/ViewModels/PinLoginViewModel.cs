@@ -55,9 +55,9 @@ namespace SelveVia.ViewModels
 
             GeneralResponse response = GeneralResponse.SuccessfulResponse;
 
-            // PINs are only checked when login is allowed; for any other behaviour validation
+            // PINs are only checked against the logged-in user's; for any other behaviour validation
             // always succeeds.
-            if (LoginBehavior == LoginBehavior.PerformFullLogin)
+            if (LoginBehavior == LoginBehavior.CompareToLoggedInUsernamePass)
             {
                 string whyPinIsntValid = GetWhyPinIsInvalid();
 
