@@ -48,6 +48,8 @@ namespace StandIn.Host
                     var words = Regex.Matches(line, "\"([^\"]*)\"|(\\S+)").Select(m => m.Groups[1].Success ? m.Groups[1].Value : m.Groups[2].Value).ToArray();
                     if (words.Length == 0)
                         continue;
+                    if (Console.IsInputRedirected)
+                        Console.WriteLine("> " + line);
                     if (words[0] == "quit")
                         break;
                     try

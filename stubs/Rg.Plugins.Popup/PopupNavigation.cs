@@ -40,9 +40,10 @@ namespace Rg.Plugins.Popup.Services
             });
         }
 
-        public Task PopAsync(bool animate = true)
+        public async Task PopAsync(bool animate = true)
         {
-            return OnMainThread(() =>
+            await Disappearing(animate);
+            await OnMainThread(() =>
             {
                 if (stack.Count == 0)
                     throw new IndexOutOfRangeException("No Page in PopupStack");
@@ -50,9 +51,10 @@ namespace Rg.Plugins.Popup.Services
             });
         }
 
-        public Task PopAllAsync(bool animate = true)
+        public async Task PopAllAsync(bool animate = true)
         {
-            return OnMainThread(() =>
+            await Disappearing(animate);
+            await OnMainThread(() =>
             {
                 if (stack.Count == 0)
                     throw new IndexOutOfRangeException("No Page in PopupStack");
@@ -61,9 +63,10 @@ namespace Rg.Plugins.Popup.Services
             });
         }
 
-        public Task RemovePageAsync(PopupPage page, bool animate = true)
+        public async Task RemovePageAsync(PopupPage page, bool animate = true)
         {
-            return OnMainThread(() =>
+            await Disappearing(animate);
+            await OnMainThread(() =>
             {
                 if (!stack.Contains(page))
                     throw new InvalidOperationException("The page has not been pushed yet or has been removed already");
@@ -76,6 +79,14 @@ namespace Rg.Plugins.Popup.Services
             stack.Remove(page);
             page.SendDisappearing();
             page.Parent = null;
+        }
+
+        /// <summary>The disappearing animation: the page stays on the stack while the main loop runs
+        /// what it already holds, as on a phone.</summary>
+        private static async Task Disappearing(bool animate)
+        {
+            if (animate)
+                await Task.Yield();
         }
 
         private static async Task OnMainThread(Action action)

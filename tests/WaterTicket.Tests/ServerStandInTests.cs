@@ -57,7 +57,7 @@ namespace WaterTicket.Tests
         [Fact]
         public async Task ADeviceRegistersWithItsCompanysCodeAndIsRefusedWithAWrongOne()
         {
-            var good = await Post("register/device", new RegisterMultiDTO { AuthCode = "MSIWT1-DEVICE", DeviceName = "cab 7" });
+            var good = await Post("register/device", new RegisterMultiDTO { AuthCode = "120701", DeviceName = "cab 7" });
             var registered = new ResponseMultiDTO();
             JsonConvert.PopulateObject(await good.Content.ReadAsStringAsync(), registered);
             Assert.Equal(HttpStatusCode.OK, good.StatusCode);
