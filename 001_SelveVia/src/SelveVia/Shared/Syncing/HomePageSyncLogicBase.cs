@@ -11,7 +11,6 @@ using SelveVia.Popups;
 using SelveVia.ViewModels;
 using SelveVia.ErrorHandling;
 using SelveVia.Dto;
-using SelveVia.Pages;
 
 namespace SelveVia.Shared.Syncing
 {
