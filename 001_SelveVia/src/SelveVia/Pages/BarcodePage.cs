@@ -32,7 +32,7 @@ namespace SelveVia.Pages
 		public event Func<Task> NextClicked;
 
 		public BarcodePage()
-			: base(acceptsTemperatureChanges: true, showScrollbar: false, showKeyboardOnAppear: true)
+			: base(shouldScroll: false)
 		{
 			CreateLayout();
 		}

@@ -12,7 +12,7 @@ namespace SelveVia.Pages
 		/// </summary>
 		public abstract void Deselect();
 
-		public ListViewPage() : base(doListenForBackPress: false, displayStartResumeButton: true)
+		public ListViewPage() : base(shouldScroll: false)
 		{
 		}
 	}
