@@ -63,8 +63,9 @@ namespace StandIn.Host
         /// <summary>Launches the app: the activity marked MainLauncher is created, started and resumed.</summary>
         public void Launch()
         {
-            var launcher = Types().First(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract
-                && t.GetCustomAttribute<ActivityAttribute>(false)?.MainLauncher == true);
+            var launcher = Types().FirstOrDefault(t => typeof(Activity).IsAssignableFrom(t) && !t.IsAbstract
+                && t.GetCustomAttribute<ActivityAttribute>(false)?.MainLauncher == true)
+                ?? throw new InvalidOperationException("The app declares no launcher activity (an Activity with MainLauncher = true)");
             OnMain(() =>
             {
                 Activity = (Activity)Activator.CreateInstance(launcher);

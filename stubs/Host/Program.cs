@@ -41,7 +41,7 @@ namespace StandIn.Host
             using (var session = Session.Start(data, args.Contains("--clean")))
             {
                 Console.WriteLine("Data folder: " + HostDevice.DataFolder + "; backend: " + session.ServerUrl + " (type help for commands)");
-                Console.Write(session.Settle(20));
+                Show(session, 20);
                 string line;
                 while ((line = Console.ReadLine()) != null)
                 {
@@ -62,10 +62,18 @@ namespace StandIn.Host
                     {
                         Console.WriteLine("! " + ex.Message);
                     }
-                    Console.Write(session.Settle());
+                    Show(session, 10);
                 }
             }
             return 0;
+        }
+
+        /// <summary>Shows the screen once it has settled, and the errors the app reported meanwhile.</summary>
+        private static void Show(Session session, double maxSeconds)
+        {
+            Console.Write(session.Settle(maxSeconds));
+            while (Microsoft.AppCenter.Crashes.Crashes.TrackedErrors.TryDequeue(out var reported))
+                Console.WriteLine("! the app reported: " + reported.Error.GetType().Name + ": " + reported.Error.Message);
         }
 
         /// <summary>Carries out one command; returns what to tell the user, if anything.</summary>
