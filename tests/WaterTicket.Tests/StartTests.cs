@@ -59,6 +59,8 @@ namespace WaterTicket.Tests
             if (app.GetCurrentPageType() == "RegisterChoicePageBase")
             {
                 app.TapCustomUi("Multi-User Device");
+                app.WaitForElementExact("Use of Electronic Signature");
+                Assert.Contains("your electronic signature is the legal equivalent", app.GetGeneralTextPageMessage());
                 foreach (var text in new[] { "Use of Electronic Signature", "Use of Smart Phone", "License Agreement" })
                 {
                     app.WaitForElementExact(text);

@@ -1581,20 +1581,19 @@ namespace SelveVia.Shared.UiTestUtilities {
         /// <summary>
         /// Reads the message labels "&lt;id&gt;_0", "&lt;id&gt;_1" and so on until a lookup fails,
         /// and joins their texts. The final response is the failed lookup with the joined text
-        /// placed in Message, so Succeeded is always false.
+        /// placed in Message, succeeded when at least one label was read.
         /// </summary>
         public static GeneralResponse GetGeneralTextPageMessage() {
             var text = "";
             var x = new GeneralResponse();
             var i = 0;
             do {
-                // GetText is given no "~~~true" part, so split[1] throws. The exception is not
-                // caught here.
-                x = GetText($"{GeneralTextPage.Ids.GeneralTextPageMessage}_{i}");
+                x = GetText($"{GeneralTextPage.Ids.GeneralTextPageMessage}_{i}{MarkedAndTextSeparator}false");
                 text += x.Message;
                 i++;
             } while (x.Succeeded);
             x.Message = text;
+            x.Succeeded = i > 1;
             return x;
         }
         #endregion CustomInputFunctions
