@@ -11,6 +11,7 @@ using SelveVia.Popups;
 using SelveVia.ViewModels;
 using SelveVia.ErrorHandling;
 using SelveVia.Dto;
+using SelveVia.Pages;
 
 namespace SelveVia.Shared.Syncing
 {
