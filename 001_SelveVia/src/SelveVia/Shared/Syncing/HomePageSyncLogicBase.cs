@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using SelveVia.Interfaces;
 using SelveVia.Managers;
 using SelveVia.Models;
+using SelveVia.Pages;
 using SelveVia.MetricReporting;
 using SelveVia.Popups;
 using SelveVia.ViewModels;
