@@ -142,7 +142,7 @@ namespace SelveVia.Dto
         /// The order here is the order the valves are shown in. Roles without a case, including
         /// NotSpecified, throw, but only when enumeration starts, because this is an iterator.
         /// </summary>
-        public static IEnumerable<ValveTypes> GetValveTypesForUser(UserRole userRole)
+        public static IEnumerable<ValveTypes> GetValveTypesForUser(this UserRole userRole)
         {
             switch (userRole)
             {

@@ -73,7 +73,7 @@ namespace SelveVia.Math
             return (degrees * PIx) / 180.0;
         }
 
-        public static double ToMiles(double kilometers)
+        public static double ToMiles(this double kilometers)
         {
             // Multiplying by 0.62137119 turns kilometres into miles, so 10 km → 6.2137 mi.
             return kilometers * 0.62137119;

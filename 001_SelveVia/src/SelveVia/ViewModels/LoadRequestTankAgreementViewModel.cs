@@ -1,3 +1,4 @@
+using SelveVia.Interfaces;
 using SelveVia.Models;
 using System;
 

@@ -625,7 +625,7 @@ namespace SelveVia.ViewModels
                     // measurement method.
                     if (TicketCreationMode == TicketCreationMode.TicketLayout)
                     {
-                        if (IxleRiaMeasurementMethod == IxleRiaMeasurementMethod.TruckMeter)
+                        if (IxleRiaMeasurementMethod == Models.IxleRiaMeasurementMethod.TruckMeter)
                         {
                             maxPercent = 100;
                         }

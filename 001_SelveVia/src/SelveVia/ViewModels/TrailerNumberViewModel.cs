@@ -30,7 +30,7 @@ namespace SelveVia.ViewModels
         {
             // A required-but-empty message takes priority; the 25-character limit is checked only
             // when that passes.
-            AddRule(nameof(TrailerNumber), (value) =>
+            AddRule<string>(nameof(TrailerNumber), (value) =>
             {
                 var response = GeneralResponse.SuccessfulResponse;
 

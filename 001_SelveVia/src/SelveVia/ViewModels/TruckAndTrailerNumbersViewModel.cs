@@ -176,7 +176,7 @@ namespace SelveVia.ViewModels
         {
             // Rules are registered in the constructor; AddValidationRules is left empty so they
             // are not added twice.
-            AddRule(nameof(TruckNumber), (value) =>
+            AddRule<string>(nameof(TruckNumber), (value) =>
             {
                 var response = GeneralResponse.SuccessfulResponse;
 
@@ -214,7 +214,7 @@ namespace SelveVia.ViewModels
                 return (response.Succeeded == true ? null : response.Message);
             });
 
-            AddRule(nameof(TrailerNumber), (value) =>
+            AddRule<string>(nameof(TrailerNumber), (value) =>
             {
                 var response = GeneralResponse.SuccessfulResponse;
 

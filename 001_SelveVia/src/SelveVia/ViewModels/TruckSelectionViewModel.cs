@@ -136,7 +136,7 @@ namespace SelveVia.ViewModels
 
         protected override void AddValidationRules()
         {
-            AddRule(nameof(TruckNumber), (value) =>
+            AddRule<string>(nameof(TruckNumber), (value) =>
             {
                 var response = GeneralResponse.SuccessfulResponse;
 

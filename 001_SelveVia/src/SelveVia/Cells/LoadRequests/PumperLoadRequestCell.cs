@@ -1,4 +1,5 @@
 using SelveVia.Forms;
+using SelveVia.Enums;
 using SelveVia.Forms.Views;
 using SelveVia.Managers;
 using SelveVia.Models;
