@@ -43,7 +43,7 @@ namespace IxleRia.Pages
 	        MainStackLayout.Children.Add(tankHeightView);
 
             // The first two arguments are literal property names and are not checked by nameof.
-            AddGaugerDisagreementCommentView("IsGaugerCommentsVisibile", "CommentText", nameof(ViewModel.DisagreementComments), MainStackLayout);
+            AddGaugerDisagreementCommentView("IsGaugerCommentsVisibile", "CommentText", Ids.DisagreementComments, MainStackLayout);
 
 
             AddBackNextButtons(() =>

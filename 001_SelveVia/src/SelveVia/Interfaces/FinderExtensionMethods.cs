@@ -300,6 +300,26 @@ namespace SelveVia.Interfaces
         }
 
         /// <summary>
+        /// The company owning the load request's well: the well of its tank, else of its meter, else
+        /// the well it names itself; null when none resolves.
+        /// </summary>
+        public static Company GetProducerForLoadRequest(this IFinder finder, LoadRequestModel model)
+        {
+            if (model == null)
+            {
+                return null;
+            }
+
+            var wellId = finder.GetTankByKey(model.TankId)?.WellId ?? finder.GetMeterByKey(model.MeterId)?.WellId ?? model.WellId;
+            return finder.GetCompanyByKey(finder.GetWellByKey(wellId)?.CompanyId);
+        }
+
+        public static Company GetMarketerForLoadRequest(this IFinder finder, LoadRequestModel model)
+        {
+            return finder.GetCompanyByKey(model?.MarketingCompanyId);
+        }
+
+        /// <summary>
         /// Get the TankType associated with Tank Id by the model_id
         /// </summary>
         /// <param name="finder">Finder to UI database</param>

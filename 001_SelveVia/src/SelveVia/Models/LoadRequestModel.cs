@@ -241,6 +241,13 @@ namespace SelveVia.Models
         public string AfeLoe { get; set; }
 
         /// <summary>
+        /// Barrels shipped from and received at the destination; null until known.
+        /// </summary>
+        public decimal? OilShipped { get; set; }
+
+        public decimal? OilReceived { get; set; }
+
+        /// <summary>
         /// Copying from itself is a no-op; without this check the comment list would be replaced
         /// before the loop walks it.
         /// </summary>

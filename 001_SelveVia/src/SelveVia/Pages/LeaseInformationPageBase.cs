@@ -1,4 +1,5 @@
 using System;
+using System.Linq.Expressions;
 using System.Threading.Tasks;
 using SelveVia.ErrorHandling;
 using SelveVia.Forms.ValueConverters;
@@ -40,6 +41,16 @@ namespace SelveVia.Pages
 
 		public LeaseViewViewModel ViewModel => BindingContext as LeaseViewViewModel;
 		bool hasCreated;
+
+		/// <summary>
+		/// The name of the view model property the expression reads, for bindings to the page's
+		/// BindingContext.
+		/// </summary>
+		static string GetPropertyNameFromContext(Expression<Func<LeaseViewViewModel, object>> property)
+		{
+			var body = property.Body is UnaryExpression boxed ? boxed.Operand : property.Body;
+			return ((MemberExpression)body).Member.Name;
+		}
 
 		private void CreateLayout()
 		{

@@ -60,7 +60,7 @@ namespace SelveVia.Pages
 
       // Reads the IsGaugerCommentsVisibile property by nameof, so the spelling must match the view
       // model member.
-      AddGaugerDisagreementCommentView(nameof(ViewModel.IsGaugerCommentsVisibile), nameof(ViewModel.CommentText), nameof(ViewModel.GaugerDisagreementComment));
+      AddGaugerDisagreementCommentView(nameof(ViewModel.IsGaugerCommentsVisibile), nameof(ViewModel.CommentText), Ids.GaugerDisagreementComment);
 
       AddGap(30);
 

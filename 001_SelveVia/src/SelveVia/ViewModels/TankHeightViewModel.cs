@@ -145,6 +145,14 @@ namespace SelveVia.ViewModels
 
         public bool IsTemperatureWarningMessageShown => false;
 
+        public string TemperatureWarning => null;
+
+        public bool IsTemperatureEntryFocused
+        {
+            get => Get<bool>();
+            set => Set(value);
+        }
+
         GaugerTicketModelBase gaugerBackingData = null;
         public GaugerTicketModelBase GaugerBackingData
         {

@@ -1,5 +1,6 @@
 using SelveVia.Forms.Pages;
 using SelveVia.Forms.Views;
+using SelveVia.ViewModels;
 using Xamarin.Forms;
 
 namespace SelveVia.Forms.Views
@@ -27,9 +28,9 @@ namespace SelveVia.Forms.Views
                 AutomationId = "StatePicker",
             };
 
-            searchPicker.SetBinding(Picker.TitleProperty, nameof(PickerTitle));
-            searchPicker.SetBinding(Picker.ItemsSourceProperty, nameof(PickerItems));
-            searchPicker.SetBinding(Picker.SelectedIndexProperty, nameof(SelectedPickerIndex));
+            searchPicker.SetBinding(Picker.TitleProperty, nameof(WellSelectionViewModel<>.PickerTitle));
+            searchPicker.SetBinding(Picker.ItemsSourceProperty, nameof(WellSelectionViewModel<>.PickerItems));
+            searchPicker.SetBinding(Picker.SelectedIndexProperty, nameof(WellSelectionViewModel<>.SelectedPickerIndex));
 
             VerticalOptions = LayoutOptions.FillAndExpand;
             // Fill the page height so the list gets the remaining space.
