@@ -10,7 +10,7 @@ namespace WaterTicket.Pages
     /// </summary>
     public class PrimaryTruckingCompanyListPage : FilterableListViewPage<BasicTextCell>
     {
-        public PrimaryTruckingCompanyListPage() : base(usesOneSelectionOnly: true)
+        public PrimaryTruckingCompanyListPage() : base(true)
         {
         }
     }

@@ -25,7 +25,7 @@ namespace WaterTicket.Pages
             get { return BindingContext as ProductTypeListViewModel; }
         }
 
-        public ProductTypeListPage() : base(usesOneSelectionOnly: true)
+        public ProductTypeListPage() : base(true)
         {
             // The constructor builds the page top to bottom; the add order sets the on-screen
             // order.

@@ -21,7 +21,7 @@ namespace WaterTicket.Pages
         /// </summary>
         bool isFirstTimeShown = true;
 
-        public TicketListPage() : base(allowsMultipleSelection: false)
+        public TicketListPage() : base(false)
         {
             AddTopGap();
             CreateSendButton();

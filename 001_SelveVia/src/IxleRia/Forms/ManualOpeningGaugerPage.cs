@@ -16,9 +16,7 @@ namespace IxleRia.Forms
 			public const string ManualGaugerEntry = "ManualGaugerEntry";
 		}
 
-		public ManualOpeningGaugerPage() : base(hasNavigationBar: true,
-			hasBackButton: false,
-			shouldShowFlowContents: true)
+		public ManualOpeningGaugerPage() : base(true, false, true)
 		{
 			// Unlike the other pages, the layout is built in the constructor, before any binding
 			// context exists; the bindings resolve once one is set.

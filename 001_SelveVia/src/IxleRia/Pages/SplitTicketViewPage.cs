@@ -24,9 +24,7 @@ namespace IxleRia.Pages
 		public Func<Task> YesClicked;
 		public Func<Task> NoClicked;
 
-		public SplitTicketViewPage() : base(hasNavigationBar: true, 
-											hasBackButton: false, 
-											shouldShowFlowContents: true)
+		public SplitTicketViewPage() : base(true, false, true)
 		{
 			// The static question label is built once; the ticket rows and buttons depend on the
 			// view model and are added after binding.

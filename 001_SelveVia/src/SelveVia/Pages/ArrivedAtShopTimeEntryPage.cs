@@ -16,7 +16,7 @@ namespace SelveVia.Pages
 
 		public ArrivedAtShopTimeEntryViewModel ViewModel { get { return BindingContext as ArrivedAtShopTimeEntryViewModel; } }
 
-		public ArrivedAtShopTimeEntryPage() :base(acceptsTemperatureChanges: true, showScrollbar: false, showKeyboardOnAppear: true)
+		public ArrivedAtShopTimeEntryPage() :base(true, false, true)
 		{
 			CreateLayout();
 		}

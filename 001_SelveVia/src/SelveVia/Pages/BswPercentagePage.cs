@@ -23,7 +23,7 @@ namespace SelveVia.Pages
 
 		BswPercentageView percentageView;
 		public event EventHandler NextClicked;
-		public BswPercentagePage() : base(acceptsTemperatureChanges: true)
+		public BswPercentagePage() : base(true)
 		{
 			CreateLayout();
 		}

@@ -15,7 +15,7 @@ namespace SelveVia.Pages
 		public event Func<Task> AcceptImageClicked;
 		public event Func<Task> RejectImageClicked;
 
-		public CameraPage() : base(acceptsTemperatureChanges: true, showScrollbar: false, showKeyboardOnAppear: true)
+		public CameraPage() : base(true, false, true)
 		{
 			CreateLayout();
 		}

@@ -23,7 +23,7 @@ namespace SelveVia.Pages
 		public event Func<Task> NextClicked;
 		public event Func<Task> BackClicked;
 
-		public CommentsPage() : base(acceptsTemperatureChanges: true, showScrollbar: false, showKeyboardOnAppear: true)
+		public CommentsPage() : base(true, false, true)
 		{
 			// The layout is built only once a CommentViewModel is set, because it reads
 			// CommentType. Each later non-null context change adds the controls again.

@@ -19,7 +19,7 @@ namespace SelveVia.Pages
 		/// The page requires a selected truck and a current load request, and auto-submits on
 		/// navigation.
 		/// </summary>
-		public LoadRequestDetailsPage() : base(doesNeedTruckToBeSelected: true, shouldAutoSubmitOnNavigate: true, doesNeedCurrentLrToBeSet: true)
+		public LoadRequestDetailsPage() : base(true, true, true)
 		{
 			// The layout is built only once a view model of the expected type is bound, not in the
 			// constructor.

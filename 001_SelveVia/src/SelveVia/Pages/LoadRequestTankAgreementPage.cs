@@ -19,7 +19,7 @@ namespace SelveVia.Pages
 		/// <summary>
 		/// Auto-submit on navigation is off, so the outcome comes only from Agree or Disagree.
 		/// </summary>
-		public LoadRequestTankAgreementPage () : base(doesNeedTruckToBeSelected:true, shouldAutoSubmitOnNavigate:false , doesNeedCurrentLrToBeSet:true)
+		public LoadRequestTankAgreementPage () : base(true, false, true)
 		{
 			CreateLayout ();
 		}
@@ -44,7 +44,7 @@ namespace SelveVia.Pages
     			HandleAgreeClicked,
 	    		HandleDisagreeClicked,
                 null,
-                agreeText: Strings.Get("T_Agree_AgreeDisagree"),
+                acceptText: Strings.Get("T_Agree_AgreeDisagree"),
 		    	rejectText: Strings.Get("T_Disagree_AgreeDisagree")
                 );
 

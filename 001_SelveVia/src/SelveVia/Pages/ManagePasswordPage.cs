@@ -15,7 +15,7 @@ namespace SelveVia.Pages
 		/// </summary>
 		public event EventHandler NextClicked;
 
-		public ManagePasswordPage () : base(doesNeedTruckToBeSelected:true, shouldAutoSubmitOnNavigate:false , doesNeedCurrentLrToBeSet:true)
+		public ManagePasswordPage () : base(true, false, true)
 		{
 			CreateLayout ();
 		}

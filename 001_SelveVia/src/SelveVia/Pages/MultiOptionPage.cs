@@ -17,7 +17,7 @@ namespace SelveVia.Pages
 				messageLabel.Text = value;
 			}
 		}
-		public MultiOptionPage () : base(doesNeedTruckToBeSelected:true, shouldAutoSubmitOnNavigate:false , doesNeedCurrentLrToBeSet:true)
+		public MultiOptionPage () : base(true, false, true)
 		{
 			// This is a default title; callers are expected to set Title.
 			Title = "Change Title property";

@@ -15,7 +15,7 @@ namespace SelveVia.Pages
     /// </summary>
     public class WellSelectionPage : FlowGridPageBase
     {
-        public WellSelectionPage() : base(shouldScroll:false, hasNextButton:true)
+        public WellSelectionPage() : base(false, true)
         {
             BindingContextChanged += HandleBindingContextChangedInternal;
         }

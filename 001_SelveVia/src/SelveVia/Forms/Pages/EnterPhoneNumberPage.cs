@@ -15,7 +15,7 @@ namespace SelveVia.Forms.Pages
         /// </summary>
         private IEnterPhoneVM EnterPhoneVM { get => BindingContext as IEnterPhoneVM; }
 
-        public EnterPhoneNumberPage(IEnterPhoneVM enterPhoneVM) : base(shouldHideNavBar: true)
+        public EnterPhoneNumberPage(IEnterPhoneVM enterPhoneVM) : base(true)
         {
             // With a null view model the page stays empty, because CreateLayout reads from
             // EnterPhoneVM and would fail.
