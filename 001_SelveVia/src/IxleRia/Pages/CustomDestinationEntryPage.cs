@@ -61,7 +61,7 @@ namespace IxleRia.Pages
 					ViewModel.DisagreeWithLoadRequestClicked.Invoke();
 					return Task.CompletedTask;
 	            },
-	            isVisibleBindingPath: nameof(ViewModel.IsReviewingLoadRequest),
+	            visibilityBinding: nameof(ViewModel.IsReviewingLoadRequest),
 	            stackLayout: MainStackLayout,
 				alternateWarningText: ViewModel.AlternateWarningText);
 

@@ -553,7 +553,7 @@ namespace IxleRia.Printing
                 // never looked up and are always printed as manual events.
                 if ((seekTicketNumberInCells ? currentTable.Cells.FirstOrDefault(item => item.ValueText?.StartsWith(sealKey) == true) : null) == null)
                 {
-                    var dateText = sealEvent.RecordedDateTimeUtc.UtcToLocalDisplayString(timeZoneId, doubleLineFormat: false);
+                    var dateText = sealEvent.RecordedDateTimeUtc.UtcToLocalDisplayString(timeZoneId);
                     string eventTypeText = "";
                     string openSealText = "";
                     string closeSealText = "";
@@ -1558,10 +1558,10 @@ namespace IxleRia.Printing
                         false,
                         "Seal Time",
                         openSealRecordedTime.HasValue
-                            ? openSealRecordedTime.GetValueOrDefault().LocalToLocalDisplayString(timeZoneId, doubleLineFormat: false)
+                            ? openSealRecordedTime.GetValueOrDefault().LocalToLocalDisplayString(timeZoneId)
                             : null,
                         closeSealRecordedTime.HasValue
-                            ? closeSealRecordedTime.GetValueOrDefault().LocalToLocalDisplayString(timeZoneId, doubleLineFormat: false)
+                            ? closeSealRecordedTime.GetValueOrDefault().LocalToLocalDisplayString(timeZoneId)
                             : null, ""
                         );
 

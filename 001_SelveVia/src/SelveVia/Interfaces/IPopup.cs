@@ -25,7 +25,7 @@ namespace SelveVia.Interfaces
         /// The no action is optional; with none given, No only closes the message.
         /// </summary>
         Task ShowYesNoMessage(string message, Action yesClick, Action noClick = null);
-        Task ShowYesNoMessage(string message, Func<Task> yesClick, Func<Task> noClick = null);
+        Task ShowYesNoMessage(string message, Func<Task> yesClicked, Func<Task> noClicked = null);
         Task ShowOkCancelMessage(string message, Action okClick, Action cancelClick = null);
         Task ShowOkCancelMessage(string message, Func<Task> okClick, Func<Task> cancelClick = null);
         /// <summary>

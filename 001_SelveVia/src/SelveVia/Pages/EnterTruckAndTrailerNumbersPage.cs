@@ -116,7 +116,7 @@ namespace SelveVia.Pages
             // A null errorMessageProperty binds only the text, so this entry shows no validation
             // message.
             manualEntry.SetTextAndErrorBinding(
-                text: nameof(ViewModel.TruckNumber), mode: BindingMode.TwoWay, errorMessageProperty: null);
+                nameof(ViewModel.TruckNumber), BindingMode.TwoWay);
             manualEntry.SetBinding(IsVisibleProperty, nameof(ViewModel.ShowTruckEntryUi));
             manualEntry.AutomationId = Ids.ManualTruckNumberEntry;
             MainStackLayout.Children.Add(manualEntry);
@@ -144,7 +144,7 @@ namespace SelveVia.Pages
                 DefaultShowNumberKeyboardMode = true,
             };
             entry.SetTextAndErrorBinding(
-                text: nameof(ViewModel.TrailerNumber), mode: BindingMode.TwoWay, errorMessageProperty: null);
+                nameof(ViewModel.TrailerNumber), BindingMode.TwoWay);
             entry.SetBinding(IsVisibleProperty, nameof(ViewModel.ShowTrailerUi));
             entry.AutomationId = Ids.TrailerNumberEntry;
             entry.Placeholder = Strings.Get("T_TapToEnterTrailerNumber_TruckAndTrailerNumber");

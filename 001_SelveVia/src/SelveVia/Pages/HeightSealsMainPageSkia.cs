@@ -103,7 +103,7 @@ namespace SelveVia.Pages
             additionalSealsGrid.Children.Add(nextButton, 0, 0);
 
             // No handler is passed to this back button.
-            var backButton = CreateBackButton(null, text: Managers.Strings.Get("T_Back"));
+            var backButton = CreateBackButton(null, backText: Managers.Strings.Get("T_Back"));
             additionalSealsGrid.Children.Add(backButton, 0, 1);
 
             MainStackLayout.Children.Add(additionalSealsGrid);
@@ -527,8 +527,8 @@ namespace SelveVia.Pages
             // Setting this changes spacing for the whole main stack, including rows added earlier
             // in the constructor.
             MainStackLayout.Spacing = 3;
-            adder.AddBoundLeftRightField(Managers.Strings.Get("T_Well_HeightSealsFlow"), nameof(ViewModel.LeasePadName), secondaryVisibleBinding: nameof(ViewModel.IsManualSealEvent));
-            adder.AddBoundLeftRightField(Managers.Strings.Get("T_Tank_HeightSealsFlow"), nameof(ViewModel.ProducerId), secondaryVisibleBinding: nameof(ViewModel.IsManualSealEvent));
+            adder.AddBoundLeftRightField(Managers.Strings.Get("T_Well_HeightSealsFlow"), nameof(ViewModel.LeasePadName), showBindingField: nameof(ViewModel.IsManualSealEvent));
+            adder.AddBoundLeftRightField(Managers.Strings.Get("T_Tank_HeightSealsFlow"), nameof(ViewModel.ProducerId), showBindingField: nameof(ViewModel.IsManualSealEvent));
 
             // The 20-unit gap is shown only for manual seal events.
             AddGap(20).SetBinding(IsVisibleProperty, nameof(ViewModel.IsManualSealEvent));

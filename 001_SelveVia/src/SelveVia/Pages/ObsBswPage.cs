@@ -86,7 +86,7 @@ namespace SelveVia.Pages
 
       AddGap();
 
-      Grid gaugerBackGrid = AddBackButton();
+      var gaugerBackGrid = AddBackButton();
       gaugerBackGrid.SetBinding(IsVisibleProperty, nameof(ViewModel.ShowGaugerReviewUi));
     }
 

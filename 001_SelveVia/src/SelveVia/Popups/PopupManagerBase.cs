@@ -252,10 +252,10 @@ namespace SelveVia.Popups
         {
             await ShowTwoButtonMessagebox(message, yesClick, noClick, Strings.Get("T_Yes"), Strings.Get("T_No"));
         }
-        public async Task ShowYesNoMessage(string message, Func<Task> yesClick,
-                                                           Func<Task> noClick = null)
+        public async Task ShowYesNoMessage(string message, Func<Task> yesClicked,
+                                                           Func<Task> noClicked = null)
         {
-            await ShowTwoButtonMessagebox(message, yesClick, noClick, Strings.Get("T_Yes"), Strings.Get("T_No"));
+            await ShowTwoButtonMessagebox(message, yesClicked, noClicked, Strings.Get("T_Yes"), Strings.Get("T_No"));
         }
 
         public async Task ShowMessage(string message,

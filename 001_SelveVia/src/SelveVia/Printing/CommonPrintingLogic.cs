@@ -10,7 +10,7 @@ namespace SelveVia.Printing
         public static void AddAdditionalFreightCharges(List<AdditionalFreightChargesModel> charges, Table currentTable)
         {
             // The heading takes no value space, so its printed height is only the title band.
-            currentTable.Add("Additional Freight Charges").IncludeSpaceForValue = false;
+            currentTable.Add("Additional Freight Charges", "").IncludeSpaceForValue = false;
             currentTable.LineBreak();
 
             // Sorting by type keeps the printed order stable whatever order the charges arrive in;
