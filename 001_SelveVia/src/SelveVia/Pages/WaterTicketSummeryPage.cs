@@ -16,7 +16,7 @@ namespace SelveVia.Pages
     /// </summary>
     public class WaterTicketSummeryPage : FlowPageBase
     {
-        public WaterTicketSummeryPage() : base(hasRedAllBackButton: true, hasBackButton: true, hasNextButton: true)
+        public WaterTicketSummeryPage() : base(true, true, true)
         {
             // The adder must point at MainStackLayout before CreateLayout runs, because every
             // bound field it adds goes into that stack.
@@ -104,12 +104,12 @@ namespace SelveVia.Pages
             adder.AddBoundLeftRightField(title: "Tank", property: "TankDisplay");
             adder.AddBoundLeftRightField(title: "Gross Barrels", property: "GrossBarrelsDisplay");
             adder.AddBoundLeftRightField(title: "Product Type", property: "ProductTypeDisplay");
-            // Rows with visibleWhen stay in the layout and are shown or hidden by the named
+            // Rows with showBindingField stay in the layout and are shown or hidden by the named
             // boolean on the view model.
-            adder.AddBoundLeftRightField(title: "Destination", property: "DestinationDisplay", visibleWhen: "ShowDestination");
-            adder.AddBoundLeftRightField(title: "Facility Operator", property: "FacilityOperatorDisplay", visibleWhen: "ShowFacilityOperator");
-            adder.AddBoundLeftRightField(title: "Destination Well", property: "DestintionWellDisplay", visibleWhen: "ShowDestinationWell");
-            adder.AddBoundLeftRightField(title: "Destination Tank", property: "DestinationTankDisplay", visibleWhen: "ShowDestinationTank");
+            adder.AddBoundLeftRightField(title: "Destination", property: "DestinationDisplay", showBindingField: "ShowDestination");
+            adder.AddBoundLeftRightField(title: "Facility Operator", property: "FacilityOperatorDisplay", showBindingField: "ShowFacilityOperator");
+            adder.AddBoundLeftRightField(title: "Destination Well", property: "DestintionWellDisplay", showBindingField: "ShowDestinationWell");
+            adder.AddBoundLeftRightField(title: "Destination Tank", property: "DestinationTankDisplay", showBindingField: "ShowDestinationTank");
         }
 
         private void CreateDeliveryUi()
@@ -130,10 +130,10 @@ namespace SelveVia.Pages
             adder.AddBoundLeftRightField(
                 title: Strings.Get("T_Title_DeliveryTicket"), 
                 property: "DeliveryTicketNumber",
-                visibleWhen: "ShowDeliverySection");
-            adder.AddBoundLeftRightField(title: "Start Unloading", property: "StartUnloadingDisplay", visibleWhen: "ShowStartEndDeliveryTimes");
-            adder.AddBoundLeftRightField(title: "Stop Unloading", property: "StopUnloadingDisplay", visibleWhen: "ShowStartEndDeliveryTimes");
-            adder.AddBoundLeftRightField(title: "Barrels", property: "DeliveryBarrelsDisplay", visibleWhen: "ShowDeliveryBarrels");
+                showBindingField: "ShowDeliverySection");
+            adder.AddBoundLeftRightField(title: "Start Unloading", property: "StartUnloadingDisplay", showBindingField: "ShowStartEndDeliveryTimes");
+            adder.AddBoundLeftRightField(title: "Stop Unloading", property: "StopUnloadingDisplay", showBindingField: "ShowStartEndDeliveryTimes");
+            adder.AddBoundLeftRightField(title: "Barrels", property: "DeliveryBarrelsDisplay", showBindingField: "ShowDeliveryBarrels");
         }
 
         private void CreateBottomUi()

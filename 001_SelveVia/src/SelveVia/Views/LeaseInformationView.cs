@@ -37,9 +37,9 @@ namespace SelveVia.Views
         {
             ReadonlyDisplayAdder readonlyDisplayAdder = new ReadonlyDisplayAdder { StackLayout = this };
             readonlyDisplayAdder.AddBoundTopBottomField(Strings.Get("T_LeasePadName_LeaseInfoPage"), nameof(LeaseViewViewModel.WellName));
-            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_TankNumber_LeaseInfoPage"), nameof(LeaseViewViewModel.TankName), showIf: nameof(LeaseViewViewModel.ShowTankValues));
-            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_TankCapacity_LeaseInfoPage"), nameof(LeaseViewViewModel.TankCapacity), showIf: nameof(LeaseViewViewModel.ShowTankValues));
-            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_Meter_LeaseInfoPage"), nameof(LeaseViewViewModel.MeterName), showIf: nameof(LeaseViewViewModel.ShowMeterValues));
+            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_TankNumber_LeaseInfoPage"), nameof(LeaseViewViewModel.TankName), showBindingField: nameof(LeaseViewViewModel.ShowTankValues));
+            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_TankCapacity_LeaseInfoPage"), nameof(LeaseViewViewModel.TankCapacity), showBindingField: nameof(LeaseViewViewModel.ShowTankValues));
+            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_Meter_LeaseInfoPage"), nameof(LeaseViewViewModel.MeterName), showBindingField: nameof(LeaseViewViewModel.ShowMeterValues));
 
             readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_FederalTribalNumber_LeaseInfoPage"), nameof(LeaseViewViewModel.FederalTribalName));
             readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_StateIdentifierNumber_LeaseInfoPage"), nameof(LeaseViewViewModel.StateIdentifier));
@@ -49,7 +49,7 @@ namespace SelveVia.Views
             readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_County_LeaseInfoPage"), nameof(LeaseViewViewModel.County));
             readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_State_LeaseInfoPage"), nameof(LeaseViewViewModel.State));
 
-            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_WellLatLong_LeaseInfoPage"), nameof(LeaseViewViewModel.WellLatAndLon), showIf: nameof(LeaseViewViewModel.ShowWellLatLong));
+            readonlyDisplayAdder.AddBoundLeftRightField(Strings.Get("T_WellLatLong_LeaseInfoPage"), nameof(LeaseViewViewModel.WellLatAndLon), showBindingField: nameof(LeaseViewViewModel.ShowWellLatLong));
 
             VerifyByScanningBarcodeView verifyByScanningBarcodeView = new VerifyByScanningBarcodeView();
             verifyByScanningBarcodeView.SetBinding(IsVisibleProperty, nameof(LeaseViewViewModel.ShowVerifyByScanningBarcode));

@@ -255,7 +255,7 @@ namespace SelveVia.Views
             adder.AddBoundLeftRightField(
                 Strings.Get("T_WitnessedLoad_LoadRequestDetails"),
                 nameof(LoadRequestDetailViewModel.IsWitnessed),
-                converter: new BoolToYesNoConverter());
+                textConverter: new BoolToYesNoConverter());
 
             adder.AddBoundLeftRightField(
                 Strings.Get("T_Destination_SharedTicketDetails"),
@@ -381,7 +381,7 @@ namespace SelveVia.Views
                         // _Comment0, _Comment1 and _Comment2. Renaming the view model type changes
                         // these ids.
                         string prefix = $"ID_{ViewModel.GetType().ToString().Replace("ViewModel", "")}_Comment";
-                        adder.AddUnboundLabel(Strings.Get("T_LoadRequestComments_LoadRequestDetails"));
+                        adder.AddUnboundLabel(Strings.Get("T_LoadRequestComments_LoadRequestDetails"), LayoutOptions.Center, LayoutOptions.Center);
 
                         // Comment text is copied once into unbound labels, so later changes to
                         // Comments do not appear on screen. Index order sets both the display

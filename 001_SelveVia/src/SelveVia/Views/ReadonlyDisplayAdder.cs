@@ -69,10 +69,10 @@ namespace SelveVia.Views
 		/// Columns split 0.4 / 0.6 as star widths, so on a 300 wide row the label gets 120 and the
 		/// value 180.
 		/// </summary>
-		public Grid AddBoundLeftRightField(string labelName, string binding, IValueConverter textConverter = null, 
-			string visibilityBinding = null, IValueConverter visibilityConverter = null)
+		public Grid AddBoundLeftRightField(string title, string property, IValueConverter textConverter = null, 
+			string showBindingField = null, IValueConverter visibilityConverter = null)
 		{
-			var hasVisibility = visibilityBinding != null;
+			var hasVisibility = showBindingField != null;
 			var grid = new Grid()
 			{
 				ColumnDefinitions = new ColumnDefinitionCollection()
@@ -82,19 +82,19 @@ namespace SelveVia.Views
 				}
 			};
 
-			var label = new StyledLabel() { Text = labelName, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Center, 
+			var label = new StyledLabel() { Text = title, HorizontalOptions = LayoutOptions.Fill, VerticalOptions = LayoutOptions.Center, 
 				HorizontalTextAlignment = TextAlignment.Center, VerticalTextAlignment = TextAlignment.Center };
 			grid.Children.Add(label);
 
-			var contentView = CreateBoundPaddedStyledLabel(binding, textConverter, labelName);
+			var contentView = CreateBoundPaddedStyledLabel(property, textConverter, title);
 			// Column 1, row 0: the value sits right of the label, which defaults to column 0.
 			grid.Children.Add(contentView, 1, 0);
-			contentView.AutomationId = labelName + "_ContentView";
+			contentView.AutomationId = title + "_ContentView";
 
 			if (hasVisibility)
 			{
 				// Visibility is bound on the grid alone, so label and value hide as one row.
-				grid.SetBinding(VisualElement.IsVisibleProperty, visibilityBinding, converter: visibilityConverter);
+				grid.SetBinding(VisualElement.IsVisibleProperty, showBindingField, converter: visibilityConverter);
 			}
 			StackLayout.Children.Add(grid);
 			return grid;
