@@ -51,5 +51,14 @@ namespace Xamarin.Forms
             grid.RowDefinitions.Add(new RowDefinition { Height = height });
             grid.Children.Add(view, 0, rowIndex);
         }
+
+        /// <summary>
+        /// Places the view at the given column and row, for callers that name the cell by column
+        /// and row rather than Grid's left and top.
+        /// </summary>
+        public static void Add(this Grid.IGridList<View> children, View view, int column, int row)
+        {
+            children.Add(view, column, row);
+        }
     }
 }
