@@ -44,7 +44,7 @@ namespace WaterTicket.Pages
                 HandleDisagreeClicked,
                 null,
                 acceptText: Strings.Get("T_Agree_AgreeDisagree"),
-                declineText: Strings.Get("T_Disagree_AgreeDisagree"));
+                rejectText: Strings.Get("T_Disagree_AgreeDisagree"));
 
         }
 

@@ -37,7 +37,7 @@ namespace SelveVia.Pages
         /// The X button is set to proceed rather than only close, and the separator is transparent;
         /// both are passed straight to the base flow page.
         /// </summary>
-        public AdditionalFreightChargesEditPage() : base(xButton: true, transparentSeparator: true, xButtonToProceed: true)
+        public AdditionalFreightChargesEditPage() : base(true, true, true)
         {
             CreateLayout();
         }
@@ -93,7 +93,7 @@ namespace SelveVia.Pages
 
         private void AddChargeCancelButtons()
         {
-            var grid = AddBackNextButtons(onNext: () => NextClicked(), nextText: Strings.Get("T_Next"), cancelText: Strings.Get("T_Cancel"));
+            var grid = AddBackNextButtons(afterSuccessfulNextValidation: () => NextClicked(), nextText: Strings.Get("T_Next"), backText: Strings.Get("T_Cancel"));
             // Next and Cancel are hidden while the location is being obtained, so the driver
             // cannot move on before the position is known; the inverter flips the same flag that
             // shows the review message below.

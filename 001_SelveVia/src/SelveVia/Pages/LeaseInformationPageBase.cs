@@ -17,7 +17,7 @@ namespace SelveVia.Pages
 		protected LeaseInformationView leaseInformationView;
 
 		public LeaseInformationPageBase()
-			: base(doListenForBackPress: true, displayStartResumeButton: true)
+			: base(true, true)
 		{
 			BindingContextChanged += HandleBindingContextChangedInternal;
 			Title = Strings.Get("T_LeaseInformationTitle_LeaseInfoPage");
@@ -64,7 +64,7 @@ namespace SelveVia.Pages
 
 			// The next text is read once, when the layout is built.
 			AddBackNextButtons(
-				nextClicked: async () => await NextClicked(), 
+				afterSuccessfulNextValidation: async () => await NextClicked(), 
 				nextText: ViewModel?.NextButtonText
 			);
 

@@ -47,7 +47,7 @@ namespace SelveVia.Pages
 
 		Dictionary<string, List<DocumentPrintCheckBox>> printCheckBoxes = new Dictionary<string, List<DocumentPrintCheckBox>>();
 
-		public PrintSettingsPageBase() : base(addBottomButtons: true, addActivityIndicator: true)
+		public PrintSettingsPageBase() : base(true, true)
 		{
 			CreateLayout();
 			BindingContextChanged += HandleBindingContextChanged;
@@ -102,7 +102,7 @@ namespace SelveVia.Pages
 
 		protected void AddPrintButton()
 		{
-			AddBackNextButtons(next: HandlePrintClicked, text: Managers.Strings.Get(nameof(Resource.T_PrintButtonText_Printing)));
+			AddBackNextButtons(HandlePrintClicked, nextText: Managers.Strings.Get(nameof(Resource.T_PrintButtonText_Printing)));
 		}
 
 		async Task HandlePrintClicked()

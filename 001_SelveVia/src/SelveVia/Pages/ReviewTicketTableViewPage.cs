@@ -89,7 +89,7 @@ namespace SelveVia.Pages
             StyledButton correctTicketButton = CreateCorrectTicketButton();
             MainStackLayout.Children.Add(correctTicketButton);
 
-            var backNextButtonsGrid = AddBackNextButtons(() => ReviewThisTicketClicked(), reviewButtonText: "Review This Ticket");
+            var backNextButtonsGrid = AddBackNextButtons(() => ReviewThisTicketClicked(), nextText: "Review This Ticket");
             // Index 1 assumes the back button comes first in the grid returned by
             // AddBackNextButtons.
             var nextButton = backNextButtonsGrid.Children[1];

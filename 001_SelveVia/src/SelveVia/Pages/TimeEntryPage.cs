@@ -120,7 +120,7 @@ namespace SelveVia.Pages
 
 			// NextClicked is called without a null check, so it must have a subscriber before the
 			// user presses Next.
-			AddBackNextButtons(nextClicked: () => NextClicked(this, EventArgs.Empty));
+			AddBackNextButtons(afterSuccessfulNextValidation: () => NextClicked(this, EventArgs.Empty));
 		}
 
 		/// <summary>

@@ -38,7 +38,7 @@ namespace SelveVia.Pages.MeteredTicket
 
             // NextClicked is called with no null check and needs a subscriber.
             AddBackNextButtons(
-                nextClicked: () => NextClicked());
+                afterSuccessfulNextValidation: () => NextClicked());
         }
     }
 }
