@@ -4,6 +4,7 @@ using System.Net.Http;
 using Rg.Plugins.Popup.Services;
 using SelveVia;
 using StandIn.Host;
+using WaterTicket.Tests.Helpers;
 using WaterTicket.UITests.Navigation;
 using Xamarin.Forms;
 using Xunit;
@@ -55,27 +56,12 @@ namespace WaterTicket.Tests
         public void ADriverRegistersTheDeviceWithTheCompanyCodeAndLogsInWithHisPin()
         {
             var app = started.Session.App;
-            app.WaitForElementContaining("Register for WaterTicket Mobile", crashIfNotFound: false);
-            if (app.GetCurrentPageType() == "RegisterChoicePageBase")
-            {
-                app.TapCustomUi("Multi-User Device");
-                app.WaitForElementExact("Use of Electronic Signature");
-                Assert.Contains("your electronic signature is the legal equivalent", app.GetGeneralTextPageMessage());
-                foreach (var text in new[] { "Use of Electronic Signature", "Use of Smart Phone", "License Agreement" })
-                {
-                    app.WaitForElementExact(text);
-                    app.TapButton("Accept");
-                }
-                app.EnterText("DeviceName_Entry", "cab 7");
-                app.EnterText("CompanyAuthCode_Entry", "120701");
-                app.TapButton("Submit");
-            }
-            app.WaitForElementExact("LoginOkButton");
-            app.WaitForNoElementContaining("Getting users");
-            app.TapButton("UserNamePicker");
-            app.SelectCellTextContains("Trucker1 Msit1");
-            app.EnterText("Pin_Entry", "1111");
-            app.TapButton("LoginOkButton");
+            app.TapCustomUi("Multi-User Device");
+            app.WaitForElementExact("Use of Electronic Signature");
+            Assert.Contains("your electronic signature is the legal equivalent", app.GetGeneralTextPageMessage());
+            started.Session.Phone.PressBack();
+            Driver.RegisterDevice(app);
+            Driver.LogIn(app);
             new HomePageFlowAutomation { App = app }.WaitForSync();
 
             Assert.True(app.WaitForElementExact("ViewTicketsButton", crashIfNotFound: false));
