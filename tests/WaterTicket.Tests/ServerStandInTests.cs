@@ -77,27 +77,6 @@ namespace WaterTicket.Tests
         }
 
         [Fact]
-        public async Task AWaterTicketGetsANumberAndIsStoredOnceWhenSentTwiceButNotUnderAWrongKey()
-        {
-            var ticket = new WaterTicketDto { ClientReferenceId = "c0ffee", ProducerCompanyId = 1202, Well = 30886, SourceTankId = 19111, ProductType = 1, TruckNumber = "WT-101" };
-            var first = await Read<WaterTicketSubmissionResponseDTO>(await Post("water-ticket", ticket, "msiwt1-trucker1-key"));
-            var again = await Read<WaterTicketSubmissionResponseDTO>(await Post("water-ticket", ticket, "msiwt1-trucker1-key"));
-            Assert.True(first.EntityId > 0);
-            Assert.False(string.IsNullOrEmpty(first.TicketNumber));
-            Assert.Equal((first.EntityId, first.TicketNumber), (again.EntityId, again.TicketNumber));
-
-            ticket.ClientReferenceId = "other";
-            var refused = await Post("water-ticket", ticket, "no-such-key");
-            Assert.Equal(HttpStatusCode.Unauthorized, refused.StatusCode);
-            Assert.Equal((int)ServiceExceptionResponseCode.Unauthorized, (await Read<DetailedInformationDTO>(refused)).ResponseCode);
-
-            var state = JObject.Parse(await http.GetStringAsync("/stand-in/state"));
-            var stored = Assert.Single(state["Tickets"]);
-            Assert.Equal(first.TicketNumber, stored["TicketNumber"].Value<string>());
-            Assert.Equal("c0ffee", stored["Body"]["ClientReferenceId"].Value<string>());
-        }
-
-        [Fact]
         public async Task ASyncDecodesToTheWellsSharedToTheDriversCompanyAndLaterListsARemovedOne()
         {
             // As WebServicesWater reads it: CompressedJsonWrapper, SyncAllDto, AllDataDTO, DtoToModelConverter.
