@@ -111,5 +111,121 @@ namespace WaterTicket.Tests
                 Assert.Equal("4321", (string)nina["Pin"]);
             }
         }
+        [Fact]
+        public void PinLoginRefusesAWrongPinAndLetsTheDriverInWithHisOwn()
+        {
+            using (var phone = new FreshPhone())
+            {
+                var app = phone.App;
+                Driver.RegisterDevice(app);
+                Driver.LogIn(app, "Trucker1 Msit1", "9999");
+                Assert.Equal("Incorrect PIN.", phone.Message("Incorrect PIN."));
+                Assert.Equal("MultiPinUserLoginPageTrucker", app.GetCurrentPageType());
+
+                app.EnterText("Pin_Entry", "1111");
+                app.TapButton("LoginOkButton");
+                app.WaitForElementExact("LogoutButton");
+                Assert.Equal("HomePageWater", app.GetCurrentPageType());
+                Assert.Equal("msiwt1-trucker1-key", Container.Get<IPinLoginManager>().UserApiKey);
+            }
+        }
+
+        [Fact]
+        public void ForgotPinDownloadsThePinTheOfficeSetAndReauthorizeRegistersTheDeviceAgain()
+        {
+            using (var phone = new FreshPhone())
+            {
+                var app = phone.App;
+                Driver.RegisterDevice(app);
+                app.WaitForElementExact("LoginOkButton");
+                app.WaitForNoElementContaining("Getting users");
+                // The office gives Trucker1 a new PIN; the phone still knows the old one.
+                phone.Store.Data.Users.Single(u => u.AccessKey == "msiwt1-trucker1-key").Pin = "2468";
+
+                app.TapButton("UserNamePicker");
+                app.SelectCellTextContains("Trucker1 Msit1");
+                app.TapButton("ForgotPin_Button");
+                Assert.Equal("Your PIN was downloaded.", phone.Message("Your PIN was downloaded."));
+                app.EnterText("Pin_Entry", "2468");
+                app.TapButton("LoginOkButton");
+                app.WaitForElementExact("LogoutButton");
+                new HomePageFlowAutomation { App = app }.WaitForSync();
+
+                app.TapButton("LogoutButton");
+                app.WaitForElementExact("Reauthorize_Button");
+                app.TapButton("Reauthorize_Button");
+                app.WaitForElementContaining("reauthorize this device?");
+                app.TapButton("OK");
+                foreach (var text in new[] { "Use of Electronic Signature", "Use of Smart Phone", "License Agreement" })
+                {
+                    app.WaitForElementExact(text);
+                    app.TapButton("Accept");
+                }
+                app.EnterText("DeviceName_Entry", "cab 8");
+                app.EnterText("CompanyAuthCode_Entry", "120701");
+                app.TapButton("Submit");
+                app.WaitForElementExact("LoginOkButton");
+                var devices = phone.State()["Devices"].AsArray();
+                var cab8 = devices.Single(d => (string)d["DeviceName"] == "cab 8");
+                Assert.Equal((string)cab8["AccessKey"], Container.Get<IPinLoginManager>().DeviceCompany.AccessKey);
+            }
+        }
+
+        [Fact]
+        public void ADriverWithoutSignatureSignsAfterLoginAndTheServerStoresThePng()
+        {
+            using (var phone = new FreshPhone())
+            {
+                var app = phone.App;
+                Driver.RegisterDevice(app);
+                Driver.LogIn(app, "Trucker2 Msit1", "2222");
+                app.WaitForElementExact("AcceptSignature_Button");
+                Assert.Equal("SignaturePadPage", app.GetCurrentPageType());
+
+                app.TapButton("AcceptSignature_Button");
+                Assert.Equal("Signature Required", phone.Message("Signature Required"));
+                for (int i = 0; i < 10; i++)
+                    app.EnterSignatureStroke(20 + i * 10, 40, 30 + i * 10, 120);
+                app.TapButton("AcceptSignature_Button");
+                Assert.Contains("not clear enough", phone.Message("not clear enough"));
+                for (int i = 0; i < 70; i++)
+                    app.EnterSignatureStroke(20 + i * 4, 40 + i % 7 * 10, 24 + i * 4, 120 - i % 5 * 10);
+                app.TapButton("AcceptSignature_Button");
+                app.WaitForElementExact("LogoutButton");
+
+                var state = phone.State();
+                int trucker2 = (int)state["Users"].AsArray().Single(u => (string)u["FirstName"] == "Trucker2")["UserId"];
+                var png = Convert.FromBase64String((string)state["Signatures"].AsArray().Single(s => (int)s["UserId"] == trucker2)["Png"]);
+                Assert.Equal(new byte[] { 0x89, (byte)'P', (byte)'N', (byte)'G' }, png.Take(4).ToArray());
+                Assert.True(Container.Get<IPinLoginManager>().User.HasSubmittedSignature);
+            }
+        }
+
+        [Fact]
+        public void LogoutReturnsToTheLoginAndResumingAsksForThePinAgain()
+        {
+            using (var phone = new FreshPhone())
+            {
+                var app = phone.App;
+                Driver.RegisterDevice(app);
+                phone.LogIn();
+                app.TapButton("LogoutButton");
+                app.WaitForElementExact("LoginOkButton");
+                Assert.Equal("MultiPinUserLoginPageTrucker", app.GetCurrentPageType());
+
+                phone.LogIn();
+                app.TapButton("SettingsButton");
+                app.WaitForElementExact("Contact Us");
+                phone.Session.Phone.Leave();
+                phone.Session.Phone.Return();
+                app.WaitForElementExact("LoginOkButton");
+                Assert.Equal("MultiPinUserLoginPageTrucker", app.GetCurrentPageType());
+                app.EnterText("Pin_Entry", "1111");
+                app.TapButton("LoginOkButton");
+                app.WaitForNoElementExact("LoginOkButton");
+                // The same driver comes back to the page he left.
+                Assert.Equal("SettingsPageWater", app.GetCurrentPageType());
+            }
+        }
     }
 }
