@@ -7,6 +7,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.Extensions.DependencyInjection;
 using Rg.Plugins.Popup.Services;
 using SelveVia;
+using SelveVia.Enums;
 using SelveVia.Interfaces;
 using SelveVia.UITests.Utilities;
 using StandIn.Host;
@@ -23,13 +24,14 @@ namespace WaterTicket.Tests
     {
         readonly WebApplication server;
 
-        public FreshPhone(string dataFolder = null)
+        public FreshPhone(string dataFolder = null, Action<Store> office = null)
         {
             if (PopupNavigation.Instance.PopupStack.Count > 0)
                 PopupNavigation.Instance.PopAllAsync(false).Wait();
             server = ServerApp.Create(new[] { "--urls", "http://127.0.0.1:0" });
             server.StartAsync().GetAwaiter().GetResult();
             Store = server.Services.GetRequiredService<Store>();
+            office?.Invoke(Store);
             Environment.SetEnvironmentVariable("WATERTICKET_SERVER", server.Urls.First() + "/");
             Session = Session.Start(dataFolder, clean: dataFolder == null);
         }
@@ -225,6 +227,103 @@ namespace WaterTicket.Tests
                 app.WaitForNoElementExact("LoginOkButton");
                 // The same driver comes back to the page he left.
                 Assert.Equal("SettingsPageWater", app.GetCurrentPageType());
+            }
+        }
+        [Fact]
+        public void SettingsSwitchLanguageAndThemeAndShowContactEulaPrivacyAndConnection()
+        {
+            string dataFolder;
+            using (var phone = new FreshPhone())
+            {
+                var app = phone.App;
+                dataFolder = StandIn.Device.HostDevice.DataFolder;
+                Driver.RegisterDevice(app);
+                phone.LogIn();
+                app.TapButton("Light");
+                app.WaitForElementExact("Dark");
+                Assert.Equal(AppTheme.Dark, Container.Get<IAppOptionsManager>().CurrentAppTheme);
+
+                app.TapButton("SettingsButton");
+                app.TapButton("Contact Us");
+                app.WaitForElementExact("(555) 010-0100");
+                app.NavigateBack();
+                app.TapButton("License Agreement");
+                app.WaitForElementContaining("END USER LICENSE AGREEMENT");
+                phone.Session.Phone.PressBack();
+                app.TapButton("View Privacy Policy");
+                app.WaitForElementContaining("leaves the app");
+                app.TapButton("Continue");
+                app.WaitForNoElementContaining("leaves the app");
+                Assert.Contains(new Uri("https://www.ticketvendor.example/privacy"), Xamarin.Forms.Forms.OpenedUris);
+                app.TapButton("Test Connection");
+                Assert.Contains("Connection Status: Connected to Wifi", phone.Message("Connection Status"));
+
+                app.TapButton("English");
+                app.WaitForElementExact("Contáctenos");
+                Assert.True(app.WaitForElementExact("Atrás", crashIfNotFound: false));
+                app.TapButton("Español");
+                app.WaitForElementExact("Contact Us");
+            }
+            // The theme is kept in the app options file: the app started again on that phone is dark.
+            using (var phone = new FreshPhone(dataFolder))
+            {
+                phone.App.WaitForElementExact("LoginOkButton");
+                Assert.Equal(AppTheme.Dark, Container.Get<IAppOptionsManager>().CurrentAppTheme);
+            }
+        }
+
+        [Fact]
+        public void TenTapsOnTheVersionOpenTheDebugPageWithTheDailyPassword()
+        {
+            using (var phone = new FreshPhone())
+            {
+                var app = phone.App;
+                Driver.RegisterDevice(app);
+                phone.LogIn();
+                for (int i = 0; i < 10; i++)
+                    app.TapButton("VersionLabelButton");
+                app.WaitForElementContaining("move to the debug screen?");
+                app.TapButton("Yes");
+                app.WaitForElementExact("DebugPasswordEntry");
+                app.EnterText("DebugPasswordEntry", "abcdef");
+                app.TapButton("SubmitButton");
+                Assert.Equal("Incorrect password.", phone.Message("Incorrect password."));
+
+                var today = DateTime.UtcNow;
+                var password = Container.Get<IEncrypter>().EncryptStringToSha1("" + today.Year + today.Month + today.Day).Substring(0, 6);
+                app.EnterText("DebugPasswordEntry", password);
+                app.TapButton("SubmitButton");
+                app.WaitForElementExact("ServicesPicker");
+                Assert.Equal("DebugPageWater", app.GetCurrentPageType());
+
+                app.SetPicker("ServicesPicker", "Beta");
+                Assert.Equal(DomainNames.Beta, Container.Get<IWebServiceLocations>().CurrentDomain);
+                app.SetPicker("ServicesPicker", "Production");
+                Assert.Equal(DomainNames.Production, Container.Get<IWebServiceLocations>().CurrentDomain);
+
+                app.TapButton("View Service Requests");
+                app.WaitForElementContaining("sync/all_7_0", lookInLists: true);
+            }
+        }
+
+        [Fact]
+        public void TheStartupActionRestrictsAnOldVersionAndRefreshPermissionsLiftsIt()
+        {
+            using (var phone = new FreshPhone(office: store => store.Data.MinimumAppVersion = "9.0"))
+            {
+                var app = phone.App;
+                Driver.RegisterDevice(app);
+                phone.LogIn();
+                app.WaitForElementExact("RefreshPermissionsButton");
+                app.WaitForElementContaining("does not have permission to create tickets (version 1.0.0)");
+                Assert.False(app.WaitForElementExact("WaterTicketButton", maxTimeToWait: TimeSpan.FromSeconds(1), crashIfNotFound: false));
+                var reports = phone.State()["VersionReports"].AsArray();
+                Assert.Contains(reports, r => (int)r["UserId"] == 24765 && r["Body"].ToJsonString().Contains("1.0.0"));
+
+                phone.Store.Data.MinimumAppVersion = "1.0";
+                app.TapButton("RefreshPermissionsButton");
+                app.WaitForElementExact("WaterTicketButton");
+                Assert.False(app.WaitForElementExact("RefreshPermissionsButton", maxTimeToWait: TimeSpan.FromSeconds(1), crashIfNotFound: false));
             }
         }
     }
