@@ -144,6 +144,12 @@ namespace WaterTicket.Tests
                 // The office gives Trucker1 a new PIN; the phone still knows the old one.
                 phone.Store.Data.Users.Single(u => u.AccessKey == "msiwt1-trucker1-key").Pin = "2468";
 
+                // The office has disabled this driver: the server's answer is shown.
+                app.TapButton("UserNamePicker");
+                app.SelectCellTextContains("Disabled Trucker");
+                app.TapButton("ForgotPin_Button");
+                Assert.Contains("Your account has been disabled.", phone.Message("disabled"));
+
                 app.TapButton("UserNamePicker");
                 app.SelectCellTextContains("Trucker1 Msit1");
                 app.TapButton("ForgotPin_Button");

@@ -86,7 +86,8 @@ namespace SelveVia.DataAccess {
             return response;
         }
         /// <summary>
-        /// Unlike Get, the request is built once before the loop and reused on every attempt.
+        /// Like Get, each attempt builds its own request: a request that has had its response
+        /// cannot be sent again.
         /// </summary>
         protected static async Task<GeneralNetworkResponse> GetAsync(string endpoint, string authenticationHeader,
             string authenticationValue,
@@ -95,11 +96,11 @@ namespace SelveVia.DataAccess {
             response.DidAttempt = true;
             response.Succeeded = true;
 
-            var request = await WriteStringToWebRequestAsync(false, endpoint, null, "application/json; charset=utf-8", "GET");
-            if (!string.IsNullOrEmpty(authenticationHeader))
-                request.Headers.Add(authenticationHeader, authenticationValue);
             for (int tries = 0; tries < maxTries; tries++) {
                 try {
+                    var request = await WriteStringToWebRequestAsync(false, endpoint, null, "application/json; charset=utf-8", "GET");
+                    if (!string.IsNullOrEmpty(authenticationHeader))
+                        request.Headers.Add(authenticationHeader, authenticationValue);
                     await HandleSuccessfulRequestAsync(request, response);
                     // A WebException leaves Succeeded false, so the loop retries it here; the last
                     // attempt's result is what is returned.
