@@ -1,6 +1,7 @@
 // Stand-in for the WaterTicket backend service (WaterTicket/Service/WaterTicketV1.svc/): every
 // call the app's WebServicesWater and WebServicesBase make, answered from the Store, on
-// 127.0.0.1. Plus /stand-in/ routes for tests and runs: read what was stored, change the wells.
+// 127.0.0.1. Plus /stand-in/ routes for tests and runs: read what was stored, change the wells,
+// set the server's clock off by some seconds.
 using System;
 using System.IO;
 using System.IO.Compression;
@@ -39,7 +40,7 @@ namespace StandIn.Server
             var app = builder.Build();
             app.Use(async (context, next) =>
             {
-                context.Response.Headers["current-service-time"] = DateTime.UtcNow.ToString("o");
+                context.Response.Headers["current-service-time"] = store.Now.ToString("o");
                 try
                 {
                     if (context.Request.Path.StartsWithSegments(ServicePath.TrimEnd('/'), StringComparison.OrdinalIgnoreCase)
@@ -61,32 +62,33 @@ namespace StandIn.Server
             svc.MapGet("Users", (HttpRequest r) => Locked(store, null, _ => store.UsersOf(store.DeviceByKey(r.Headers["Device"]))));
             svc.MapGet("current-user", (HttpRequest r) => Locked(store, null, _ => store.CurrentUser(store.UserByKey(r.Headers["User"]))));
             svc.MapGet("company-contact-details", (HttpRequest r) => Locked(store, null, _ => store.ContactDetails(store.UserByKey(r.Headers["User"]))));
-            svc.MapPost("startup-action", async (HttpRequest r) => Locked(store, await Body(r), b => store.StartupAction(b, DateTime.UtcNow)));
-            svc.MapPost("version", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveVersion(store.UserByKey(r.Headers["User"]), b, DateTime.UtcNow)));
+            svc.MapPost("startup-action", async (HttpRequest r) => Locked(store, await Body(r), b => store.StartupAction(b, store.Now)));
+            svc.MapPost("version", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveVersion(store.UserByKey(r.Headers["User"]), b, store.Now)));
             svc.MapPost("Signature", async (HttpRequest r) =>
             {
                 var png = new MemoryStream();
                 await r.Body.CopyToAsync(png);
-                return Locked(store, null, _ => store.SaveSignature(store.UserByKey(r.Headers["User"]), png.ToArray(), DateTime.UtcNow));
+                return Locked(store, null, _ => store.SaveSignature(store.UserByKey(r.Headers["User"]), png.ToArray(), store.Now));
             });
             svc.MapPost("sync/all_7_0", async (HttpRequest r) => Locked(store, await Body(r), b =>
-                new { GzippedJson = Gzip(store.SyncJson(store.UserByKey(r.Headers["User"]), b, DateTime.UtcNow)) }));
-            svc.MapPost("water-ticket", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveTicket(store.UserByKey(r.Headers["User"]), b, DateTime.UtcNow)));
-            svc.MapPost("water-delivery-ticket", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveDeliveryTicket(store.UserByKey(r.Headers["User"]), b, DateTime.UtcNow)));
-            svc.MapPost("SubmitTicketImage", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveImage(store.UserByKey(r.Headers["User"]), b, DateTime.UtcNow)));
+                new { GzippedJson = Gzip(store.SyncJson(store.UserByKey(r.Headers["User"]), b, store.Now)) }));
+            svc.MapPost("water-ticket", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveTicket(store.UserByKey(r.Headers["User"]), b, store.Now)));
+            svc.MapPost("water-delivery-ticket", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveDeliveryTicket(store.UserByKey(r.Headers["User"]), b, store.Now)));
+            svc.MapPost("SubmitTicketImage", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveImage(store.UserByKey(r.Headers["User"]), b, store.Now)));
             foreach (var kind in new[] { "additionalFreightCharges", "demurrage" })
                 svc.MapPost("ticket/{number}/" + kind, async (HttpRequest r, string number) =>
-                    Locked(store, await Body(r), b => store.SaveCharge(store.UserByKey(r.Headers["User"]), number, kind, b, DateTime.UtcNow)));
-            svc.MapPost("arrived-at-shop", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveShopArrival(store.UserByKey(r.Headers["User"]), b, DateTime.UtcNow)));
-            svc.MapPost("SubmitDeliveryComment", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveComment(store.UserByKey(r.Headers["User"]), b, DateTime.UtcNow)));
+                    Locked(store, await Body(r), b => store.SaveCharge(store.UserByKey(r.Headers["User"]), number, kind, b, store.Now)));
+            svc.MapPost("arrived-at-shop", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveShopArrival(store.UserByKey(r.Headers["User"]), b, store.Now)));
+            svc.MapPost("SubmitDeliveryComment", async (HttpRequest r) => Locked(store, await Body(r), b => store.SaveComment(store.UserByKey(r.Headers["User"]), b, store.Now)));
             svc.MapFallback(() => Task.FromException(new ServiceError(ServiceError.ResourceNotFound, "No such service call")));
 
             app.MapGet("/stand-in/state", () => Locked(store, null, _ => store.State()));
             app.MapPost("/stand-in/wells", async (HttpRequest r) => Locked(store, await Body(r), b => store.PutWell(b)));
+            app.MapPost("/stand-in/clock", async (HttpRequest r) => Locked(store, await Body(r), b => { store.ClockOffset = TimeSpan.FromSeconds(Store.Int(b, "OffsetSeconds") ?? 0); }));
             app.MapDelete("/stand-in/wells/{wellId:int}", (int wellId) =>
             {
                 lock (store.Gate)
-                    return store.DeleteWell(wellId, DateTime.UtcNow) ? Results.NoContent() : Results.NotFound();
+                    return store.DeleteWell(wellId, store.Now) ? Results.NoContent() : Results.NotFound();
             });
             return app;
         }

@@ -148,6 +148,11 @@ namespace StandIn.Server
 
         /// <summary>Every read and change of the state holds this lock.</summary>
         public readonly object Gate = new();
+
+        /// <summary>How far the server's clock is off (POST /stand-in/clock {"OffsetSeconds": n}).</summary>
+        public TimeSpan ClockOffset { get; set; }
+
+        public DateTime Now => DateTime.UtcNow + ClockOffset;
         public Seed Data { get; }
         public List<StoredTicket> Tickets { get; } = new();
         public List<StoredDeliveryTicket> DeliveryTickets { get; } = new();
