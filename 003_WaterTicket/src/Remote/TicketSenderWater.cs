@@ -222,6 +222,8 @@ namespace WaterTicket.Remote
 								sendTicketResponses.FirstOrDefault(item => !item.Succeeded);
 							if (firstUnsuccessfulResponse != null)
 								response.SetFrom(firstUnsuccessfulResponse);
+							// The server's clock, for the callers' check of the phone's time.
+							response.ServerDateTimeUtc = sendTicketResponses.Last(item => item.Succeeded).ServerDateTimeUtc;
 							// only play sound if any of the send attempts succeeded
 							PlaySuccessSound();
 						}
