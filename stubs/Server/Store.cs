@@ -161,6 +161,9 @@ namespace StandIn.Server
         public List<StoredComment> Comments { get; } = new();
         public List<StoredEvent> ShopArrivals { get; } = new();
         public List<Received> VersionReports { get; } = new();
+
+        /// <summary>The sync requests (sync/all_7_0) with the user who made them.</summary>
+        public List<Received> Syncs { get; } = new();
         public List<StoredSignature> Signatures { get; } = new();
         public List<Removal> Removals { get; } = new();
         int nextEntityId;
@@ -321,6 +324,7 @@ namespace StandIn.Server
         /// </summary>
         public string SyncJson(User user, JsonObject request, DateTime now)
         {
+            Syncs.Add(new Received { UserId = user.UserId, ReceivedUtc = now, Body = request });
             int c = user.CompanyId;
             var access = AccessOf(c).ToList();
             var wellIds = SharedWellIds(c);
@@ -587,7 +591,7 @@ namespace StandIn.Server
         public object State() => new
         {
             Data.Companies, Data.Devices, Data.Users, Data.Wells, Data.Tanks, Data.WellAccessData,
-            Tickets, DeliveryTickets, Images, FreightCharges, Comments, ShopArrivals, VersionReports, Signatures, Removals,
+            Tickets, DeliveryTickets, Images, FreightCharges, Comments, ShopArrivals, VersionReports, Syncs, Signatures, Removals,
         };
 
         // ---- JSON helpers ----

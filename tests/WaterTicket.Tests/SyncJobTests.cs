@@ -36,6 +36,68 @@ namespace WaterTicket.Tests
         public void Dispose() => Session.Dispose();
     }
 
+    /// <summary>The app started on a clean phone and the device registered; nobody logged in yet.</summary>
+    public sealed class RegisteredApp : IDisposable
+    {
+        public RegisteredApp()
+        {
+            if (PopupNavigation.Instance.PopupStack.Count > 0)
+                PopupNavigation.Instance.PopAllAsync(false).Wait();
+            HostDevice.NetworkAvailable = true;
+            Session = Session.Start(clean: true);
+            Driver.RegisterDevice(Session.App);
+        }
+
+        public Session Session { get; }
+
+        public void Dispose() => Session.Dispose();
+    }
+
+    /// <summary>The background full sync, on a phone whose first sync could not run.</summary>
+    public class BackgroundSyncJobTests : IClassFixture<RegisteredApp>
+    {
+        readonly Session session;
+
+        public BackgroundSyncJobTests(RegisteredApp app)
+        {
+            session = app.Session;
+        }
+
+        [Fact]
+        public void WithNothingToSendTheAlarmRunsTheFullSyncThatTheHomePageCouldNotRun()
+        {
+            var app = session.App;
+            HostDevice.NetworkAvailable = false;
+            try
+            {
+                Driver.LogIn(app);
+                app.WaitForElementContaining("A connection is needed to sync");
+                app.TapButton("OK");
+            }
+            finally
+            {
+                HostDevice.NetworkAvailable = true;
+            }
+            var syncs = SyncJobTests.State(session)["Syncs"].AsArray().Count;
+
+            session.Phone.Leave();
+            try
+            {
+                session.Phone.FireAlarms();
+                SyncJobTests.WaitFor(() => SyncJobTests.State(session)["Syncs"].AsArray().Count == syncs + 1);
+                SyncJobTests.WaitFor(() => !session.Phone.OnMain(() => Container.Get<IBackgroundLogic>().SyncInProgress));
+            }
+            finally
+            {
+                session.Phone.Return();
+            }
+            Driver.LogIn(app);
+            app.TapButton("WaterTicketButton");
+            app.TapButton("SelectByWellButton");
+            Assert.True(app.WaitForElementContaining("WellForWaterTickets", lookInLists: true));
+        }
+    }
+
     /// <summary>Syncing and sending, in the foreground and in the background (issue 12).</summary>
     public class SyncJobTests : IClassFixture<LoggedInApp>
     {
@@ -241,7 +303,9 @@ namespace WaterTicket.Tests
             session.Settle(2);
         }
 
-        JsonObject State() => JsonNode.Parse(http.GetStringAsync(session.ServerUrl + "stand-in/state").Result).AsObject();
+        JsonObject State() => State(session);
+
+        internal static JsonObject State(Session session) => JsonNode.Parse(http.GetStringAsync(session.ServerUrl + "stand-in/state").Result).AsObject();
 
         JsonArray Tickets() => State()["Tickets"].AsArray();
 
@@ -253,7 +317,7 @@ namespace WaterTicket.Tests
             http.Send(request).EnsureSuccessStatusCode();
         }
 
-        static void WaitFor(Func<bool> condition, int seconds = 20)
+        internal static void WaitFor(Func<bool> condition, int seconds = 20)
         {
             var until = DateTime.UtcNow.AddSeconds(seconds);
             while (!condition() && DateTime.UtcNow < until)
