@@ -135,7 +135,10 @@ namespace WaterTicket.Tests
             var before = Tickets().Count;
             SaveUnsentTicket(30886, 19111);
             Sync();
-            Assert.Equal(before + 1, Tickets().Count);
+            var state = State();
+            Assert.Equal(before + 1, state["Tickets"].AsArray().Count);
+            // The unsent ticket went first, then the data sync.
+            Assert.True((DateTime)state["Tickets"].AsArray().Last()["ReceivedUtc"] <= (DateTime)state["Syncs"].AsArray().Last()["ReceivedUtc"]);
             Assert.Equal("HomePageWater", app.GetCurrentPageType());
 
             HostDevice.NetworkAvailable = false;
