@@ -1,0 +1,276 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
+using SelveVia;
+using SelveVia.Interfaces;
+using SelveVia.Models;
+using StandIn.Host;
+using WaterTicket.DataAccess;
+using WaterTicket.Remote;
+using WaterTicket.Tests.Helpers;
+using Xunit;
+using System.IO;
+using System.Text.Json.Nodes;
+using SelveVia.Managers;
+using SelveVia.UITests.Utilities;
+using StandIn.Device;
+using WaterTicket.Pages;
+using Xamarin.Forms;
+
+namespace WaterTicket.Tests
+{
+    /// <summary>The app started, registered and Trucker1 logged in, for the ticket option jobs.</summary>
+    public sealed class LoggedInApp : IDisposable
+    {
+        public LoggedInApp()
+        {
+            Session = Driver.StartLoggedIn();
+        }
+
+        public Session Session { get; }
+
+        /// <summary>Saves a water ticket the way the new ticket flow does (LocalDataWater), and sends
+        /// it with the app's own sender when asked.</summary>
+        public WaterTicketModel SaveTicket(string truck, bool send, decimal openingInches, decimal closingInches)
+        {
+            var ticket = Session.Phone.OnMain(() =>
+            {
+                var user = Container.Get<IPinLoginManager>().User;
+                var now = DateTime.UtcNow;
+                var made = new WaterTicketModel
+                {
+                    CreatorUserId = user.UserServerId.ToString(),
+                    CreatorCompanyId = user.CompanyId,
+                    PrimaryTruckingCompanyId = user.CompanyId,
+                    TicketLookupTimeUtcTicks = now.AddMinutes(-30).Ticks,
+                    TicketSaveTimeUtcTicks = now.Ticks,
+                    SourceWellId = 30886,
+                    SourceTankId = 19111,
+                    ExpenseTicketConfigurationId = 101,
+                    ProductTypeId = 1,
+                    TruckNumber = truck,
+                    TrailerNumber = "TR-3",
+                    OpeningTankHeightInches = openingInches,
+                    ClosingTankHeightInches = closingInches,
+                    Comments = "hauled",
+                };
+                made.TimeZoneModel.SetFrom(Container.Get<IDateAndTime>().LocalTimeZone);
+                made.RecordedTimedEvents.Add(new RecordedTimedEvent { EventType = TimedEventType.TicketStart, EventTimeUtc = now.AddMinutes(-30), WhenRecordedUtc = now.AddMinutes(-30) });
+                made.RecordedTimedEvents.Add(new RecordedTimedEvent { EventType = TimedEventType.SaveTime, EventTimeUtc = now, WhenRecordedUtc = now });
+                Container.Get<LocalDataWater>().AddWaterTicket(made);
+                return made;
+            });
+            Session.Phone.OnMain(() => Container.Get<LocalDataWater>().SaveUserCreatedData()).GetAwaiter().GetResult();
+            if (send)
+            {
+                var response = Session.Phone.OnMain(() => Container.Get<TicketSenderWater>().SendTicketAsync(ticket, null, CancellationToken.None)).GetAwaiter().GetResult();
+                Assert.True(response.Succeeded, response.Message);
+                Session.Phone.OnMain(() => Container.Get<LocalDataWater>().SaveUserCreatedData()).GetAwaiter().GetResult();
+            }
+            return ticket;
+        }
+
+        public JsonNode ServerState()
+        {
+            using (var http = new HttpClient())
+                return JsonNode.Parse(http.GetStringAsync(Session.ServerUrl + "stand-in/state").Result);
+        }
+
+        /// <summary>Back to the home page with the phone's back key (popups first).</summary>
+        public void Home()
+        {
+            Session.Settle(1);
+            for (int i = 0; i < 10 && Session.App.GetCurrentPageType() != "HomePageWater"; i++)
+            {
+                Session.Settle(1);
+                Session.Phone.PressBack();
+            }
+            Session.Settle(2);
+            Assert.Equal("HomePageWater", Session.App.GetCurrentPageType());
+        }
+
+        /// <summary>A touch on the button under a label, for a button that shows no text and has no
+        /// AutomationId (the printer type picker before a type was chosen), which FastApp cannot name.</summary>
+        public void TapButtonBelow(string labelText)
+        {
+            Session.Phone.OnMain(() =>
+            {
+                var page = Application.Current.MainPage.Navigation.NavigationStack.Last();
+                var label = page.LogicalChildren.Count == 0 ? null : Descendants(page).OfType<Xamarin.Forms.Label>().First(l => l.Text == labelText);
+                var siblings = ((Xamarin.Forms.Layout<Xamarin.Forms.View>)label.Parent).Children;
+                var button = siblings.Skip(siblings.IndexOf(label) + 1).OfType<Xamarin.Forms.Button>().First();
+                ((Xamarin.Forms.IButtonController)button).SendClicked();
+            });
+        }
+
+        static IEnumerable<Xamarin.Forms.Element> Descendants(Xamarin.Forms.Element element) =>
+            ((Xamarin.Forms.IElementController)element).LogicalChildren.SelectMany(child => Descendants(child).Prepend(child));
+
+        public void Dispose() => Session.Dispose();
+    }
+
+    /// <summary>Jobs of issue 14 on tickets saved in the app: view, print, freight charges, arrived at
+    /// shop, delivery ticket, metrics. Each test starts and ends on the home page.</summary>
+    public class TicketOptionsJobTests : IClassFixture<LoggedInApp>
+    {
+        readonly LoggedInApp started;
+
+        public TicketOptionsJobTests(LoggedInApp started)
+        {
+            this.started = started;
+            started.Home();
+        }
+
+        FastApp App => started.Session.App;
+
+        [Fact]
+        public void ViewTicketsListsEachTicketWithNumberAndStateAndShowsItsDetails()
+        {
+            var sent = started.SaveTicket("VT-1", true, 120, 60);
+            started.SaveTicket("VT-2", false, 120, 96);
+            App.TapButton("ViewTicketsButton");
+            App.WaitForElementExact("SendUnsent");
+
+            var cells = started.Session.Phone.OnMain(() => ((TicketListPage)Application.Current.MainPage.Navigation.NavigationStack.Last()).ViewModel
+                .AllItems.Select(item => item.SelveViaTicketNumber + "|" + item.ImageName + "|" + item.BottomRightText).ToList());
+            Assert.Contains("|icon_unsent.png|50.00 gross bbl", cells);
+            Assert.Contains(sent.SelveViaTicketNumber + "|icon_sent.png|125.00 gross bbl", cells);
+
+            App.SelectCellTextContains(sent.SelveViaTicketNumber);
+            App.TapButton("View Ticket");
+            App.WaitForElementExact("IsSentLabel");
+            Assert.Equal("Sent", App.GetText("IsSentLabel"));
+            var values = App.GetSkiaViewAutomationInfo();
+            Assert.Contains("(SelveViaTicketNumber) () (" + sent.SelveViaTicketNumber + ")", values);
+            Assert.Contains("(Truck #) (Truck #) (VT-1)", values);
+            Assert.Contains("(Lease/Pad Name) (Lease/Pad Name) (WellForWaterTickets)", values);
+            Assert.Contains("(Volume Removed) (Volume Removed) (125.00)", values);
+            started.Home();
+        }
+
+        [Fact]
+        public void PrintingATicketSendsItsReceiptToThePairedBluetoothPrinter()
+        {
+            var ticket = started.SaveTicket("PR-1", true, 120, 60);
+            OpenOptions(ticket.SelveViaTicketNumber);
+            App.TapButton("Print Ticket");
+            App.WaitForElementExact("Print_Button");
+            // Harmless mistake: print before choosing the printer's device type.
+            App.TapButton("Print_Button");
+            App.WaitForElementExact("Select a printer type.");
+            App.TapButton("OK");
+            started.TapButtonBelow("Select Device Type");
+            App.SelectCellTextContains("Zebra");
+            App.TapButton("Print_Button");
+            App.WaitForElementExact("Printing succeeded.");
+            App.TapButton("OK");
+
+            var printed = File.ReadAllText(HostDevice.PrinterOutputPath).Replace("\r\n", "\n");
+            Assert.StartsWith("! 0 200 200", printed);
+            Assert.Contains("SelveVia Ticket #... " + ticket.SelveViaTicketNumber, printed);
+            Assert.Contains("Truck #... PR-1", printed);
+            Assert.Contains("Lease/Pad Name...\nWellForWaterTickets", printed);
+            Assert.EndsWith("PRINT\n", printed);
+            started.Home();
+
+            // No printer paired: only the phone's print service is offered, and nothing reaches the
+            // Bluetooth printer.
+            var paired = HostDevice.PairedPrinterName;
+            HostDevice.PairedPrinterName = null;
+            try
+            {
+                OpenOptions(ticket.SelveViaTicketNumber);
+                App.TapButton("Print Ticket");
+                App.WaitForElementExact("Android Print Service");
+                Assert.False(App.WaitForElementContaining("Printer (host)", maxTimeToWait: TimeSpan.FromSeconds(1), crashIfNotFound: false));
+                App.TapButton("Print_Button");
+                App.WaitForElementExact("Printing succeeded.");
+                App.TapButton("OK");
+                Assert.Equal(printed, File.ReadAllText(HostDevice.PrinterOutputPath).Replace("\r\n", "\n"));
+            }
+            finally
+            {
+                HostDevice.PairedPrinterName = paired;
+            }
+            started.Home();
+        }
+
+        [Fact]
+        public void AdditionalFreightChargesAreConfirmedWithThePinAndStoredByTheServer()
+        {
+            var ticket = started.SaveTicket("FC-1", true, 120, 60);
+            OpenOptions(ticket.SelveViaTicketNumber);
+            App.TapButton("Add Additional Freight Charges");
+            App.WaitForElementExact("Next_Button");
+            // Harmless mistake: Next with no charge chosen.
+            App.TapButton("Next_Button");
+            App.WaitForElementExact("Select at least one charge.");
+            App.TapButton("OK");
+            App.TapCustomUi("ChainUpSwitch");
+            App.TapCustomUi("H2SSwitch");
+            App.TapButton("Next_Button");
+            App.EnterText("EnteredPin_Entry", "1111");
+            App.TapButton("Accept_Button");
+            App.WaitForElementExact("The charges were saved and sent.");
+
+            var charge = started.ServerState()["FreightCharges"].AsArray().Single(c => (string)c["TicketNumber"] == ticket.SelveViaTicketNumber);
+            Assert.Equal("additionalFreightCharges", (string)charge["Kind"]);
+            Assert.True((bool)charge["Body"]["ChainUp"]);
+            Assert.True((bool)charge["Body"]["H2S"]);
+            Assert.False((bool)charge["Body"]["Split"]);
+            App.TapButton("Next_Button");
+            started.Home();
+        }
+
+        [Fact]
+        public void ADeliveryTicketIsAddedFromTheTicketOptionsAndFromTheReminder()
+        {
+            var ticket = started.SaveTicket("DT-1", true, 120, 60);
+            OpenOptions(ticket.SelveViaTicketNumber);
+            App.TapButton("Add Delivery Ticket");
+            AddDeliveryTicket("left at the pit");
+            var delivered = started.ServerState()["DeliveryTickets"].AsArray().Single(d => (string)d["OwningTicketNumber"] == ticket.SelveViaTicketNumber);
+            Assert.Equal("left at the pit", (string)delivered["Body"]["Comments"]);
+            started.Home();
+
+            // The reminder: the newest ticket (unsent) has no delivery ticket yet; both go out.
+            var unsent = started.SaveTicket("DT-2", false, 120, 72);
+            App.TapButton("WaterTicketButton");
+            App.WaitForElementContaining("Ticket #: ");
+            App.TapButton(Strings.Get("T_DeliveryTicketReminder_AddDelivery_ButtonText"));
+            AddDeliveryTicket("second pit");
+            var state = started.ServerState();
+            Assert.NotNull(unsent.SelveViaTicketNumber);
+            Assert.Contains(state["Tickets"].AsArray(), t => (string)t["TicketNumber"] == unsent.SelveViaTicketNumber);
+            Assert.Contains(state["DeliveryTickets"].AsArray(), d => (string)d["OwningTicketNumber"] == unsent.SelveViaTicketNumber
+                && (string)d["Body"]["Comments"] == "second pit");
+            started.Home();
+        }
+
+        void AddDeliveryTicket(string comment)
+        {
+            App.WaitForElementExact("IAgreeButton");
+            App.TapButton("IAgreeButton");
+            App.TapCustomUi("DeliveryTicket Comment");
+            App.EnterText("Comment_TextBox", comment);
+            App.TapButton("Next_Button");
+            App.WaitForElementExact("IDisagreeButton", crashIfNotFound: false);
+            App.TapButton("Next_Button");
+            App.EnterText("EnteredPin_Entry", "1111");
+            App.TapButton("Accept_Button");
+            App.WaitForElementExact("ViewTicketButton");
+            started.Session.Settle(5);
+            App.TapButton("OK_Button");
+        }
+
+        void OpenOptions(string ticketNumber)
+        {
+            App.TapButton("ViewTicketsButton");
+            App.SelectCellTextContains(ticketNumber);
+            App.WaitForElementExact("Ticket Options");
+        }
+    }
+}
