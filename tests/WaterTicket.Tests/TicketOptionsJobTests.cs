@@ -73,6 +73,16 @@ namespace WaterTicket.Tests
             return ticket;
         }
 
+        /// <summary>Takes a ticket out of the driver's saved data again.</summary>
+        public void Forget(WaterTicketModel ticket)
+        {
+            Session.Phone.OnMain(() =>
+            {
+                Container.Get<LocalDataWater>().UserCreatedData.WaterTickets.Remove(ticket);
+                return Container.Get<LocalDataWater>().SaveUserCreatedData();
+            }).GetAwaiter().GetResult();
+        }
+
         public JsonNode ServerState()
         {
             using (var http = new HttpClient())
@@ -248,6 +258,101 @@ namespace WaterTicket.Tests
             Assert.Contains(state["DeliveryTickets"].AsArray(), d => (string)d["OwningTicketNumber"] == unsent.SelveViaTicketNumber
                 && (string)d["Body"]["Comments"] == "second pit");
             started.Home();
+        }
+
+        [Fact]
+        public void ArrivedAtShopIsSentOnceForTheNewestTicket()
+        {
+            // A sent ticket: the event alone goes to arrived-at-shop.
+            var sent = started.SaveTicket("AS-1", true, 120, 60);
+            RefreshHome();
+            ArriveAtShop(wrongPinFirst: true);
+            App.WaitForElementExact("Arrived at shop time successfully submitted.");
+            var arrival = started.ServerState()["ShopArrivals"].AsArray().Single(e => (string)e["TicketNumber"] == sent.SelveViaTicketNumber);
+            Assert.Equal((int)TimedEventType.ArrivedAtShop, (int)arrival["Body"]["RecordedTimedEvent"]["EventType"]);
+            App.TapButton("Continue_Button");
+            started.Home();
+            // The newest ticket has its arrival now, so the button is gone.
+            RefreshHome();
+            Assert.False(App.WaitForElementExact("ArrivedAtShopButton", maxTimeToWait: TimeSpan.FromSeconds(1), crashIfNotFound: false));
+
+            // An unsent ticket: it goes out with the event inside.
+            var unsent = started.SaveTicket("AS-2", false, 120, 72);
+            RefreshHome();
+            ArriveAtShop(wrongPinFirst: false);
+            App.WaitForElementExact("Unsent Ticket and Arrived At Shop successfully sent.");
+            App.TapButton("OK");
+            App.TapButton("Continue_Button");
+            var ticket = started.ServerState()["Tickets"].AsArray().Single(t => (string)t["TicketNumber"] == unsent.SelveViaTicketNumber);
+            Assert.Contains(ticket["Body"]["RecordedTimedEvents"].AsArray(), e => (int)e["EventType"] == (int)TimedEventType.ArrivedAtShop);
+            started.Home();
+        }
+
+        [Fact]
+        public void WhatTheAppReportsReachesAppCenter()
+        {
+            Assert.Contains(typeof(Microsoft.AppCenter.Analytics.Analytics), Microsoft.AppCenter.AppCenter.StartedServices);
+            Assert.Contains(typeof(Microsoft.AppCenter.Crashes.Crashes), Microsoft.AppCenter.AppCenter.StartedServices);
+            var eventsBefore = Microsoft.AppCenter.Analytics.Analytics.TrackedEvents.Count;
+            App.TapButton("ViewTicketsButton");
+            App.WaitForElementExact("SendUnsent");
+            var events = Microsoft.AppCenter.Analytics.Analytics.TrackedEvents.Skip(eventsBefore).ToList();
+            Assert.Contains(events, e => e.Name == "ViewTicketsFlowWater" && e.Properties["method"] == "StartFlow"
+                && e.Properties["user"].Contains("Trucker1 Msit1"));
+            started.Home();
+
+            // An unsent ticket of a well the phone no longer knows makes sending throw; the ticket
+            // list reports the error.
+            var orphan = started.SaveTicket("MR-1", false, 120, 60);
+            started.Session.Phone.OnMain(() => orphan.SourceWellId = 99999);
+            var errorsBefore = Microsoft.AppCenter.Crashes.Crashes.TrackedErrors.Count;
+            try
+            {
+                App.TapButton("ViewTicketsButton");
+                App.TapButton("SendUnsent");
+                App.WaitForElementExact("Sending failed.");
+                App.TapButton("OK");
+                var error = Microsoft.AppCenter.Crashes.Crashes.TrackedErrors.Skip(errorsBefore).Single();
+                Assert.Equal("HandleSendButtonClicked", error.Properties["TicketListPage"]);
+                Assert.Equal("Warning", error.Properties["Severity"]);
+            }
+            finally
+            {
+                started.Forget(orphan);
+            }
+            started.Home();
+        }
+
+        void ArriveAtShop(bool wrongPinFirst)
+        {
+            App.TapButton("ArrivedAtShopButton");
+            App.WaitForElementExact("Next_Button");
+            App.TapButton("Next_Button");
+            App.WaitForElementContaining("Arrived At Shop");
+            App.TapButton("Next_Button");
+            App.WaitForElementContaining("Add Arrived At Shop time");
+            App.TapButton("OK");
+            if (wrongPinFirst)
+            {
+                // Harmless mistake: a wrong PIN.
+                App.EnterText("EnteredPin_Entry", "2222");
+                App.TapButton("Accept_Button");
+                App.WaitForElementExact("Incorrect PIN.");
+                App.TapButton("OK");
+            }
+            App.EnterText("EnteredPin_Entry", "1111");
+            App.TapButton("Accept_Button");
+        }
+
+        /// <summary>The home page shows what is saved when it appears again (it skips its refresh when
+        /// it appeared less than two seconds before).</summary>
+        void RefreshHome()
+        {
+            App.TapButton("ViewTicketsButton");
+            App.WaitForElementExact("SendUnsent");
+            Thread.Sleep(2500);
+            App.TapButton("Back_Button");
+            App.WaitForElementExact("ViewTicketsButton");
         }
 
         void AddDeliveryTicket(string comment)
