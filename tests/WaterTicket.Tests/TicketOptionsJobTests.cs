@@ -9,6 +9,7 @@ using SelveVia.Interfaces;
 using SelveVia.Models;
 using StandIn.Host;
 using WaterTicket.DataAccess;
+using WaterTicket.Flows;
 using WaterTicket.Remote;
 using WaterTicket.Tests.Helpers;
 using Xunit;
@@ -353,6 +354,30 @@ namespace WaterTicket.Tests
             Thread.Sleep(2500);
             App.TapButton("Back_Button");
             App.WaitForElementExact("ViewTicketsButton");
+        }
+
+        [Fact]
+        public void ADeliveryCommentIsConfirmedWithThePinAndSentToTheServer()
+        {
+            var ticket = started.SaveTicket("DC-1", true, 120, 60);
+            // The only way in is the "add delivery comment" button of the new ticket's submission
+            // page (NewWaterTicketFlow.HandleAddDeliveryComment); it starts the flow for the ticket
+            // just sent, as here.
+            started.Session.Phone.OnMain(() => { _ = new DeliveryCommentFlowWater(ticket).StartFlow(); });
+            App.WaitForElementExact("CommentEditor");
+            // Harmless mistake: Next with no comment.
+            App.TapButton("Next_Button");
+            App.WaitForElementExact("A comment is required.");
+            App.TapButton("OK");
+            App.EnterText("CommentEditor", "valve dripping at the pit");
+            App.TapButton("Next_Button");
+            App.EnterText("EnteredPin_Entry", "1111");
+            App.TapButton("Accept_Button");
+            App.WaitForElementExact("The delivery comment was sent.");
+            var comment = started.ServerState()["Comments"].AsArray().Single(c => (int)c["EntityId"] == ticket.ServerKey);
+            Assert.Equal("valve dripping at the pit", (string)comment["Body"]["Comment"]);
+            App.TapButton("Next_Button");
+            started.Home();
         }
 
         void AddDeliveryTicket(string comment)
