@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using SelveVia;
 using SelveVia.Interfaces;
 using SelveVia.Models;
+using SelveVia.Printing;
 using StandIn.Host;
 using WaterTicket.DataAccess;
 using WaterTicket.Flows;
@@ -103,17 +104,18 @@ namespace WaterTicket.Tests
             Assert.Equal("HomePageWater", Session.App.GetCurrentPageType());
         }
 
-        /// <summary>A touch on the button under a label, for a button that shows no text and has no
-        /// AutomationId (the printer type picker before a type was chosen), which FastApp cannot name.</summary>
-        public void TapButtonBelow(string labelText)
+        /// <summary>A touch on the first button after a label in its layout, for a control FastApp cannot
+        /// name: the printer type picker shows no text and has no AutomationId before a type was
+        /// chosen, and the three demurrage switches share the Chain Up switch's AutomationId.</summary>
+        public void TapButtonNextTo(string labelText)
         {
             Session.Phone.OnMain(() =>
             {
                 var page = Application.Current.MainPage.Navigation.NavigationStack.Last();
-                var label = page.LogicalChildren.Count == 0 ? null : Descendants(page).OfType<Xamarin.Forms.Label>().First(l => l.Text == labelText);
-                var siblings = ((Xamarin.Forms.Layout<Xamarin.Forms.View>)label.Parent).Children;
-                var button = siblings.Skip(siblings.IndexOf(label) + 1).OfType<Xamarin.Forms.Button>().First();
-                ((Xamarin.Forms.IButtonController)button).SendClicked();
+                var label = Descendants(page).OfType<Label>().First(l => l.Text == labelText);
+                var siblings = ((Layout<View>)label.Parent).Children;
+                var button = siblings.Skip(siblings.IndexOf(label) + 1).SelectMany(view => Descendants(view).Prepend(view)).OfType<Button>().First();
+                ((IButtonController)button).SendClicked();
             });
         }
 
@@ -173,7 +175,7 @@ namespace WaterTicket.Tests
             App.TapButton("Print_Button");
             App.WaitForElementExact("Select a printer type.");
             App.TapButton("OK");
-            started.TapButtonBelow("Select Device Type");
+            started.TapButtonNextTo("Select Device Type");
             App.SelectCellTextContains("Zebra");
             App.TapButton("Print_Button");
             App.WaitForElementExact("Printing succeeded.");
@@ -185,6 +187,11 @@ namespace WaterTicket.Tests
             Assert.Contains("Truck #... PR-1", printed);
             Assert.Contains("Lease/Pad Name...\nWellForWaterTickets", printed);
             Assert.EndsWith("PRINT\n", printed);
+            // Each short line of the receipt the app builds for the ticket is on the paper.
+            var items = started.Session.Phone.OnMain(() => WaterTicketReceiptPrintBuilder.GetWaterTicketPrintItems(ticket, new List<WaterTicketModel> { ticket }, new List<WaterDeliveryTicket>()));
+            var lines = items.Where(item => !string.IsNullOrEmpty(item.Label) && !string.IsNullOrEmpty(item.Detail) && (item.Label + item.Detail).Length < 25 && item.Formatting.ToString() != "NewLine").ToList();
+            Assert.True(lines.Count > 5);
+            Assert.All(lines, item => Assert.Contains(item.Label + "... " + item.Detail, printed));
             started.Home();
 
             // No printer paired: only the phone's print service is offered, and nothing reaches the
@@ -222,6 +229,9 @@ namespace WaterTicket.Tests
             App.TapButton("OK");
             App.TapCustomUi("ChainUpSwitch");
             App.TapCustomUi("H2SSwitch");
+            started.TapButtonNextTo("Loading");
+            App.EnterText("HoursEntry", "2");
+            App.EnterText("CommentEditor", "waited for the pumper");
             App.TapButton("Next_Button");
             App.EnterText("EnteredPin_Entry", "1111");
             App.TapButton("Accept_Button");
@@ -232,6 +242,10 @@ namespace WaterTicket.Tests
             Assert.True((bool)charge["Body"]["ChainUp"]);
             Assert.True((bool)charge["Body"]["H2S"]);
             Assert.False((bool)charge["Body"]["Split"]);
+            Assert.True((bool)charge["Body"]["HasLoadingDemurrage"]);
+            Assert.Equal(2m, (decimal)charge["Body"]["LoadingDemurrageHours"]);
+            Assert.Equal("waited for the pumper", (string)charge["Body"]["LoadingDemurrageComments"]);
+            Assert.False((bool)charge["Body"]["HasEnRouteDemurrage"]);
             App.TapButton("Next_Button");
             started.Home();
         }
