@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Net.Http;
 using System.Threading;
-using System.Threading.Tasks;
 using SelveVia;
 using SelveVia.Interfaces;
 using SelveVia.Models;
