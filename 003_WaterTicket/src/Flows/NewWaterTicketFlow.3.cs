@@ -630,11 +630,12 @@ namespace WaterTicket.Flows
 
         private async Task GoToStartAndEndTimesPage()
         {
+            // The page has no date button: the dates show as pickers from today, as on the seals pages.
             var viewModel = new EnterStartEndTimesViewModel
             {
-                StartDateLocal = currentTicket.StartDateLocal,
+                StartDateLocal = currentTicket.StartDateLocal ?? DateTime.Now.Date,
                 StartTimeLocal = currentTicket.StartTimeLocal,
-                EndDateLocal = currentTicket.EndDateLocal,
+                EndDateLocal = currentTicket.EndDateLocal ?? DateTime.Now.Date,
                 EndTimeLocal = currentTicket.EndTimeLocal,
             };
             var page = new EnterStartEndTimesPage

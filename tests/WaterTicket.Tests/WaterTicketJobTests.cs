@@ -1,0 +1,228 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Net.Http;
+using Newtonsoft.Json.Linq;
+using SelveVia.UITests.Utilities;
+using SelveVia.Interfaces;
+using SelveVia.Models;
+using SelveVia.ViewModels;
+using SelveVia.ViewModels.DocumentSubmission;
+using StandIn.Device;
+using StandIn.Host;
+using WaterTicket.Tests.Helpers;
+using WaterTicket.UITests.Navigation;
+using WaterTicket.UITests.TestObjects;
+using Xamarin.Forms;
+using Xunit;
+
+namespace WaterTicket.Tests
+{
+    /// <summary>Trucker1 logged in on a clean phone standing beside well 30886.</summary>
+    public sealed class WaterTicketJobApp : IDisposable
+    {
+        public WaterTicketJobApp()
+        {
+            HostDevice.Latitude = 35.8600;
+            HostDevice.Longitude = -97.9310;
+            Session = Driver.StartLoggedIn();
+        }
+
+        public Session Session { get; }
+
+        public void Dispose() => Session.Dispose();
+    }
+
+    public class WaterTicketJobTests : IClassFixture<WaterTicketJobApp>
+    {
+        readonly Session session;
+        readonly FastApp app;
+
+        public WaterTicketJobTests(WaterTicketJobApp started)
+        {
+            session = started.Session;
+            app = session.App;
+        }
+
+        string Screen() => session.Phone.OnMain(StandIn.Host.Screen.Read);
+
+        void Log(string what) => File.AppendAllText("/tmp/fl/test.log", "\n### " + what + "\n" + session.Settle(3) + "\n");
+
+        /// <summary>A small picture for the phone's camera.</summary>
+        static string Picture()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "waterticket-photo.png");
+            using (var bitmap = new SkiaSharp.SKBitmap(64, 48))
+            using (var canvas = new SkiaSharp.SKCanvas(bitmap))
+            {
+                canvas.Clear(SkiaSharp.SKColors.SteelBlue);
+                using (var data = bitmap.Encode(SkiaSharp.SKEncodedImageFormat.Png, 100))
+                    File.WriteAllBytes(path, data.ToArray());
+            }
+            return path;
+        }
+
+        JObject ServerState()
+        {
+            using (var http = new HttpClient())
+            {
+                return JObject.Parse(http.GetStringAsync(session.ServerUrl + "stand-in/state").Result);
+            }
+        }
+
+        /// <summary>The document statuses the submission page shows, top to bottom.</summary>
+        DocumentSubmissionStatus[] SubmissionStatuses() => session.Phone.OnMain(() =>
+            ((MultipleDocumentSubmissionViewModel)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext)
+            .Documents.Select(document => document.Status).ToArray());
+
+        WaterTicketModel[] AppTickets() => session.Phone.OnMain(() => SelveVia.Container.Get<IFinder>().GetAllWaterTickets().ToArray());
+
+        /// <summary>Waits until the submission page has sent everything it could and shows OK.</summary>
+        DocumentSubmissionStatus[] WaitForSending()
+        {
+            app.WaitForElementExact("OK_Button", maxTimeToWait: TimeSpan.FromSeconds(30));
+            return SubmissionStatuses();
+        }
+
+        void ChooseNearbyWell(string well, string tank)
+        {
+            new HomePageFlowAutomation { App = app }.StartWaterTicketFromHomePage();
+            app.TapCustomUi("FindNearbyWellsRadio", true);
+            app.SelectCellTextContains(well);
+            app.SelectCellTextContains(tank + " (" + well + ")");
+            app.WaitForElementExact("Lease/Pad Name");
+            app.TapButton("Next_Button");
+        }
+
+        /// <summary>Heights (opening 10 ft, closing 2 ft) and seals, the reopen seal scanned.</summary>
+        void GaugeAndSeal(bool withMistakes = false)
+        {
+            app.TapCustomUi("Open Volumes", true);
+            app.SetHeight("HeightSelector", 120);
+            app.TapButton("Next_Button");
+            app.SetHeight("HeightSelector", 6);
+            app.TapButton("Next_Button");
+            app.TapCustomUi("Close Volumes", true);
+            if (withMistakes)
+            {
+                // A closing height equal to the opening one is refused.
+                app.SetHeight("HeightSelector", 120);
+                app.TapButton("Next_Button");
+                Assert.True(app.WaitForElementExact("Closing height cannot equal opening height."));
+                app.TapButton("OK");
+            }
+            app.SetHeight("HeightSelector", 24);
+            app.TapButton("Next_Button");
+            app.SetHeight("HeightSelector", 3);
+            app.TapButton("Next_Button");
+            // 96 inches of a 16 ft, 400 bbl tank.
+            Assert.True(app.WaitForElementExact("200.00"));
+            app.TapCustomUi("ProductionDisplay", true);
+            if (withMistakes)
+            {
+                // So is a seal number with a dash.
+                app.EnterText(FieldNamesAndIds.SealOff, "S-100");
+                app.TapButton("Next_Button");
+                Assert.True(app.WaitForElementExact("Off Seal can contain only letters and numbers."));
+                app.TapButton("OK");
+            }
+            app.EnterText(FieldNamesAndIds.SealOff, "S100");
+            app.EnterText(FieldNamesAndIds.SealOffOn, "S101");
+            HostDevice.NextBarcode = "S102";
+            app.TapButton("Reopen Seal_ScanButton");
+            app.TapButton("Next_Button");
+            app.TapCustomUi("SalesDisplay", true);
+            app.EnterText(FieldNamesAndIds.SealOff, "S200");
+            app.EnterText(FieldNamesAndIds.SealOffOn, "S201");
+            app.TapButton("Next_Button");
+            app.TapButton("Next_Button");
+        }
+
+        void SetStartAndEndTimes()
+        {
+            var now = DateTime.Now.TimeOfDay;
+            app.TapButton("StartTimeButton");
+            app.SetTimePicker("StartTimePicker", new TimeSpan(now.Hours, now.Minutes, 0) - TimeSpan.FromMinutes(30));
+            app.TapButton("EndTimeButton");
+            app.SetTimePicker("EndTimePicker", new TimeSpan(now.Hours, now.Minutes, 0));
+            app.TapButton("Next_Button");
+        }
+
+        /// <summary>The review, a photo from the phone's camera, the PIN.</summary>
+        void ReviewPhotographAndSign()
+        {
+            app.WaitForElementExact("Ticket Images");
+            HostDevice.CameraPicturePath = Picture();
+            app.TapButton("");
+            app.WaitForElementExact("X");
+            app.TapButton("Next_Button");
+            app.EnterText("EnteredPin_Entry", "1111");
+            app.TapButton("Accept_Button");
+        }
+
+        [Fact]
+        public void NewWaterTicketFromTheNearbyWellGoesToTheServer()
+        {
+            ChooseNearbyWell("WellForWaterTickets", "TankForWaterTicket");
+            app.SelectCellTextContains("AllMandatMsip");
+            app.WaitForElementExact("AFE/LOE Number");
+            app.TapButton("Next_Button");
+            app.SelectCellTextContains("Production Water");
+            app.TapButton("TruckNumberPicker");
+            app.SelectCellTextContains("WT-101");
+            app.EnterText("Trailer # TextBox", "TR9");
+            app.TapButton("Next_Button");
+            app.TapButton("Yes");
+
+            GaugeAndSeal(true);
+
+            app.TapCustomUi("PreDefinedDestinationRadio", true);
+            app.TapButton("PreDefinedDestinationPicker");
+            app.SelectCellTextContains("MSIWT1 Disposal Well");
+            app.TapButton("Next_Button");
+            app.EnterText("Comment_TextBox", "Hauled after the rain");
+            app.TapButton("Next_Button");
+            app.TapButton("Yes");
+            app.EnterText("Comment_TextBox", "Pumper Joe");
+            app.EnterText("WitnessEmail", "joe@producer.example");
+            app.TapButton("Next_Button");
+            app.TapButton("Yes");
+            app.EnterText("Barcode_Entry", "P4711");
+            app.TapButton("Next_Button");
+            SetStartAndEndTimes();
+            ReviewPhotographAndSign();
+
+            Assert.Equal(new[] { DocumentSubmissionStatus.Succeeded, DocumentSubmissionStatus.Succeeded }, WaitForSending());
+            var stored = (JObject)ServerState()["Tickets"].Single();
+            var body = stored["Body"];
+            Assert.Equal(30886, (int)body["Well"]);
+            Assert.Equal(19111, (int)body["SourceTankId"]);
+            Assert.Equal(102, (int)body["ExpenseTicketConfigurationId"]);
+            Assert.Equal(1, (int)body["ProductType"]);
+            Assert.Equal("WT-101", (string)body["TruckNumber"]);
+            Assert.Equal("TR9", (string)body["TrailerNumber"]);
+            Assert.Equal("AfeLoe", (string)body["AfeLoe"]);
+            Assert.Equal(120m, (decimal)body["OpeningTankHeightInches"]);
+            Assert.Equal(24m, (decimal)body["ClosingTankHeightInches"]);
+            Assert.Equal(200m, ((decimal)body["OpeningTankHeightInches"] - (decimal)body["ClosingTankHeightInches"]) * 400 / (16 * 12));
+            Assert.Equal(6m, (decimal)body["OpeningColorCutHeightInches"]);
+            Assert.Equal(3m, (decimal)body["ClosingColorCutHeightInches"]);
+            Assert.Equal(new[] { "S100", "S101", "S102", "S200", "S201" }, body["Seals"].Select(seal => (string)seal["SealValue"]).OrderBy(v => v));
+            Assert.Equal("1000046", (string)body["DestinationPredefinedFacilityNumber"]);
+            Assert.Equal("Hauled after the rain", (string)body["Comments"]);
+            Assert.Equal("Pumper Joe", (string)body["WitnessComments"]);
+            Assert.Equal("joe@producer.example", (string)body["SendToWitnessEmail"]);
+            Assert.Equal("P4711", (string)body["PaperTicketNumber"]);
+            Assert.Equal(30, (int)body["TotalHaulMinutes"]);
+            var number = (string)stored["TicketNumber"];
+            Assert.Equal(number, (string)ServerState()["Images"].Single()["TicketNumber"]);
+
+            // The app keeps the ticket as sent, with the server's number, and its 200 barrels.
+            var kept = AppTickets().Single();
+            Assert.True(kept.IsSent);
+            Assert.Equal(number, kept.SelveViaTicketNumber);
+            app.TapButton("OK_Button");
+            app.WaitForElementExact("WaterTicketButton");
+        }
+    }
+}
