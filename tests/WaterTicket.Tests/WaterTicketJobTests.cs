@@ -33,12 +33,13 @@ namespace WaterTicket.Tests
         public void Dispose() => Session.Dispose();
     }
 
-    public class WaterTicketJobTests : IClassFixture<WaterTicketJobApp>
+    /// <summary>The steps of a new water ticket through the app's screens, and what the server and app hold.</summary>
+    public abstract class WaterTicketJob
     {
-        readonly Session session;
-        readonly FastApp app;
+        protected readonly Session session;
+        protected readonly FastApp app;
 
-        public WaterTicketJobTests(WaterTicketJobApp started)
+        protected WaterTicketJob(WaterTicketJobApp started)
         {
             session = started.Session;
             app = session.App;
@@ -46,7 +47,7 @@ namespace WaterTicket.Tests
 
         string Screen() => session.Phone.OnMain(StandIn.Host.Screen.Read);
 
-        void Log(string what) => File.AppendAllText("/tmp/fl/test.log", "\n### " + what + "\n" + session.Settle(3) + "\n");
+        protected void Log(string what) => File.AppendAllText("/tmp/fl/test.log", "\n### " + what + "\n" + session.Settle(3) + "\n");
 
         /// <summary>A small picture for the phone's camera.</summary>
         static string Picture()
@@ -62,7 +63,7 @@ namespace WaterTicket.Tests
             return path;
         }
 
-        JObject ServerState()
+        protected JObject ServerState()
         {
             using (var http = new HttpClient())
             {
@@ -71,20 +72,20 @@ namespace WaterTicket.Tests
         }
 
         /// <summary>The document statuses the submission page shows, top to bottom.</summary>
-        DocumentSubmissionStatus[] SubmissionStatuses() => session.Phone.OnMain(() =>
+        protected DocumentSubmissionStatus[] SubmissionStatuses() => session.Phone.OnMain(() =>
             ((MultipleDocumentSubmissionViewModel)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext)
             .Documents.Select(document => document.Status).ToArray());
 
-        WaterTicketModel[] AppTickets() => session.Phone.OnMain(() => SelveVia.Container.Get<IFinder>().GetAllWaterTickets().ToArray());
+        protected WaterTicketModel[] AppTickets() => session.Phone.OnMain(() => SelveVia.Container.Get<IFinder>().GetAllWaterTickets().ToArray());
 
         /// <summary>Waits until the submission page has sent everything it could and shows OK.</summary>
-        DocumentSubmissionStatus[] WaitForSending()
+        protected DocumentSubmissionStatus[] WaitForSending()
         {
             app.WaitForElementExact("OK_Button", maxTimeToWait: TimeSpan.FromSeconds(30));
             return SubmissionStatuses();
         }
 
-        void ChooseNearbyWell(string well, string tank)
+        protected void ChooseNearbyWell(string well, string tank)
         {
             new HomePageFlowAutomation { App = app }.StartWaterTicketFromHomePage();
             app.TapCustomUi("FindNearbyWellsRadio", true);
@@ -95,7 +96,7 @@ namespace WaterTicket.Tests
         }
 
         /// <summary>Heights (opening 10 ft, closing 2 ft) and seals, the reopen seal scanned.</summary>
-        void GaugeAndSeal(bool withMistakes = false)
+        protected void GaugeAndSeal(bool withMistakes = false)
         {
             app.TapCustomUi("Open Volumes", true);
             app.SetHeight("HeightSelector", 120);
@@ -138,7 +139,7 @@ namespace WaterTicket.Tests
             app.TapButton("Next_Button");
         }
 
-        void SetStartAndEndTimes()
+        protected void SetStartAndEndTimes()
         {
             var now = DateTime.Now.TimeOfDay;
             app.TapButton("StartTimeButton");
@@ -149,7 +150,7 @@ namespace WaterTicket.Tests
         }
 
         /// <summary>The review, a photo from the phone's camera, the PIN.</summary>
-        void ReviewPhotographAndSign()
+        protected void ReviewPhotographAndSign()
         {
             app.WaitForElementExact("Ticket Images");
             HostDevice.CameraPicturePath = Picture();
@@ -160,8 +161,8 @@ namespace WaterTicket.Tests
             app.TapButton("Accept_Button");
         }
 
-        [Fact]
-        public void NewWaterTicketFromTheNearbyWellGoesToTheServer()
+        /// <summary>A ticket at well 30886 on the all-mandatory configuration, every step entered, up to the submission page.</summary>
+        protected void TicketAtWellForWaterTickets(bool withMistakes = false)
         {
             ChooseNearbyWell("WellForWaterTickets", "TankForWaterTicket");
             app.SelectCellTextContains("AllMandatMsip");
@@ -174,7 +175,7 @@ namespace WaterTicket.Tests
             app.TapButton("Next_Button");
             app.TapButton("Yes");
 
-            GaugeAndSeal(true);
+            GaugeAndSeal(withMistakes);
 
             app.TapCustomUi("PreDefinedDestinationRadio", true);
             app.TapButton("PreDefinedDestinationPicker");
@@ -191,7 +192,19 @@ namespace WaterTicket.Tests
             app.TapButton("Next_Button");
             SetStartAndEndTimes();
             ReviewPhotographAndSign();
+        }
+    }
 
+    public class WaterTicketJobTests : WaterTicketJob, IClassFixture<WaterTicketJobApp>
+    {
+        public WaterTicketJobTests(WaterTicketJobApp started) : base(started)
+        {
+        }
+
+        [Fact]
+        public void NewWaterTicketFromTheNearbyWellGoesToTheServer()
+        {
+            TicketAtWellForWaterTickets(true);
             Assert.Equal(new[] { DocumentSubmissionStatus.Succeeded, DocumentSubmissionStatus.Succeeded }, WaitForSending());
             var stored = (JObject)ServerState()["Tickets"].Single();
             var body = stored["Body"];
@@ -223,6 +236,67 @@ namespace WaterTicket.Tests
             Assert.Equal(number, kept.SelveViaTicketNumber);
             app.TapButton("OK_Button");
             app.WaitForElementExact("WaterTicketButton");
+        }
+        }
+
+    public class TwoWaterTicketsInARowTests : WaterTicketJob, IClassFixture<WaterTicketJobApp>
+    {
+        public TwoWaterTicketsInARowTests(WaterTicketJobApp started) : base(started)
+        {
+        }
+
+        [Fact]
+        public void TheSecondTicketFromAnotherWellIsStoredBesideTheFirst()
+        {
+            TicketAtWellForWaterTickets();
+            WaitForSending();
+            app.TapButton("OK_Button");
+            app.WaitForElementExact("WaterTicketButton");
+            app.TapButton("WaterTicketButton");
+            Log("second");
+            app.TapButton("Add Delivery");
+            Log("delivery");
+            app.TapButton("IAgreeButton");
+            Log("agreed");
+            app.TapButton("Next_Button");
+            app.EnterText("EnteredPin_Entry", "1111");
+            app.TapButton("Accept_Button");
+            Log("delivery sent");
+            app.WaitForElementExact("OK_Button", maxTimeToWait: TimeSpan.FromSeconds(30));
+            app.TapButton("OK_Button");
+            app.WaitForElementExact("WaterTicketButton");
+            app.TapButton("WaterTicketButton");
+            Log("third");
+            app.TapButton("No");
+            Log("split no");
+            app.TapCustomUi("ScanBarcodeRadio", true);
+            HostDevice.Latitude = 35.8502;
+            HostDevice.Longitude = -97.9201;
+            HostDevice.NextBarcode = "2473200005";
+            app.TapButton("ScanBarcodeButton");
+            Log("scanned");
+            app.TapButton("Next_Button");
+            app.SelectCellTextContains("AllAvailNoMandaMsip");
+            Log("config2");
+            app.TapButton("Next_Button");
+            Log("afe2");
+            app.SelectCellTextContains("Oil Condensate");
+            Assert.True(app.SelectHazmatCellTextContains("UN1203 (Condensate) Gasoline", "3,PG III"));
+            Log("truck2");
+            app.TapButton("Next_Button");
+            Log("grindout");
+            app.EnterText("OBSGravity_Entry", "40.5");
+            app.EnterText("ObsTemp_Entry", "70");
+            app.TapButton("Next_Button");
+            Log("good to haul 2");
+            app.TapButton("No");
+            Log("reject?");
+            app.TapButton("Yes");
+            Log("broken seal?");
+            app.TapButton("Yes");
+            Log("gauge or volume");
+            app.TapButton(FieldNamesAndIds.EnterVolume);
+            Log("volume");
         }
     }
 }

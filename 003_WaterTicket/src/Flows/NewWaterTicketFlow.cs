@@ -341,7 +341,7 @@ namespace WaterTicket.Flows
                 flow.NextClicked += () => nextClicked.Invoke(flow);
             }
             
-            await flow.StartFlow(UserRole.Gauger, currentTicket, currentConfiguration);
+            await flow.StartFlow(UserRole.WaterTrucker, currentTicket, currentConfiguration);
         }
 
         private async Task HandleSealsHeightFlowFinished(HeightSealsCombinedFlowBase flow)
