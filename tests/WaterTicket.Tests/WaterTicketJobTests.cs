@@ -251,52 +251,87 @@ namespace WaterTicket.Tests
             TicketAtWellForWaterTickets();
             WaitForSending();
             app.TapButton("OK_Button");
-            app.WaitForElementExact("WaterTicketButton");
+
+            // Within 72 hours the home page asks for the first ticket's delivery ticket, then offers a split.
             app.TapButton("WaterTicketButton");
-            Log("second");
             app.TapButton("Add Delivery");
-            Log("delivery");
             app.TapButton("IAgreeButton");
-            Log("agreed");
             app.TapButton("Next_Button");
             app.EnterText("EnteredPin_Entry", "1111");
             app.TapButton("Accept_Button");
-            Log("delivery sent");
             app.WaitForElementExact("OK_Button", maxTimeToWait: TimeSpan.FromSeconds(30));
             app.TapButton("OK_Button");
-            app.WaitForElementExact("WaterTicketButton");
             app.TapButton("WaterTicketButton");
-            Log("third");
+            app.WaitForElementExact("Is this a split load?");
             app.TapButton("No");
-            Log("split no");
-            app.TapCustomUi("ScanBarcodeRadio", true);
+
+            // The second: the tank of well 30890 scanned beside it, condensate with its grind-out, rejected with a broken seal and a volume.
             HostDevice.Latitude = 35.8502;
             HostDevice.Longitude = -97.9201;
+            app.TapCustomUi("ScanBarcodeRadio", true);
             HostDevice.NextBarcode = "2473200005";
             app.TapButton("ScanBarcodeButton");
-            Log("scanned");
+            app.WaitForElementExact("WaterWell2Tank1");
             app.TapButton("Next_Button");
             app.SelectCellTextContains("AllAvailNoMandaMsip");
-            Log("config2");
             app.TapButton("Next_Button");
-            Log("afe2");
             app.SelectCellTextContains("Oil Condensate");
             Assert.True(app.SelectHazmatCellTextContains("UN1203 (Condensate) Gasoline", "3,PG III"));
-            Log("truck2");
             app.TapButton("Next_Button");
-            Log("grindout");
             app.EnterText("OBSGravity_Entry", "40.5");
             app.EnterText("ObsTemp_Entry", "70");
             app.TapButton("Next_Button");
-            Log("good to haul 2");
             app.TapButton("No");
-            Log("reject?");
             app.TapButton("Yes");
-            Log("broken seal?");
+            app.WaitForElementExact("Has the tank seal been broken?");
             app.TapButton("Yes");
-            Log("gauge or volume");
             app.TapButton(FieldNamesAndIds.EnterVolume);
-            Log("volume");
+            app.EnterText(FieldNamesAndIds.VolumeEntry, "150.5");
+            app.TapCustomUi("DrainDisplay", true);
+            app.EnterText(FieldNamesAndIds.SealOff, "D300");
+            app.EnterText(FieldNamesAndIds.SealOffOn, "D301");
+            app.TapButton("Next_Button");
+            app.TapButton("Next_Button");
+            // A rejected load needs a comment.
+            app.TapButton("Next_Button");
+            Assert.True(app.WaitForElementExact("A comment is required."));
+            app.TapButton("OK");
+            app.EnterText("Comment_TextBox", "Oil on top");
+            app.TapButton("Next_Button");
+            app.TapButton("No");
+            app.TapButton("No");
+            app.TapButton(FieldNamesAndIds.HoursandMinutes);
+            app.EnterText("HourEntry", "1");
+            app.EnterText("MinuteEntry", "15");
+            app.TapButton("Next_Button");
+            app.WaitForElementExact("Ticket Images");
+            app.TapButton("Next_Button");
+            app.EnterText("EnteredPin_Entry", "1111");
+            app.TapButton("Accept_Button");
+            Assert.Equal(new[] { DocumentSubmissionStatus.Succeeded }, WaitForSending());
+
+            var tickets = ServerState()["Tickets"];
+            Assert.Equal(2, tickets.Count());
+            Assert.Equal(2, tickets.Select(ticket => (string)ticket["Body"]["ClientReferenceId"]).Distinct().Count());
+            Assert.Single(ServerState()["DeliveryTickets"]);
+            var body = tickets.Single(ticket => (int)ticket["Body"]["Well"] == 30890)["Body"];
+            Assert.Equal(34171, (int)body["SourceTankId"]);
+            Assert.Equal(101, (int)body["ExpenseTicketConfigurationId"]);
+            Assert.Equal(3, (int)body["ProductType"]);
+            Assert.True((bool)body["IsRejected"]);
+            Assert.Equal(40.5m, (decimal)body["ValidTank"]["ObsGravity"]);
+            Assert.Equal(70m, (decimal)body["ValidTank"]["ObsTemp"]);
+            Assert.Equal(150.5m, (decimal)body["TruckMeterVolume"]);
+            Assert.Null((decimal?)body["OpeningTankHeightInches"]);
+            Assert.Equal(new[] { "D300", "D301" }, body["Seals"].Select(seal => (string)seal["SealValue"]).OrderBy(v => v));
+            Assert.Equal("Oil on top", (string)body["Comments"]);
+            Assert.Equal(75, (int)body["TotalHaulMinutes"]);
+            Assert.Null((string)body["DestinationPredefinedFacilityNumber"]);
+
+            var kept = AppTickets();
+            Assert.Equal(2, kept.Length);
+            Assert.All(kept, ticket => Assert.True(ticket.IsSent));
+            Assert.Equal(tickets.Select(ticket => (string)ticket["TicketNumber"]).OrderBy(n => n), kept.Select(ticket => ticket.SelveViaTicketNumber).OrderBy(n => n));
         }
     }
 }
