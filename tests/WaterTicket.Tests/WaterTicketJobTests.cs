@@ -76,6 +76,9 @@ namespace WaterTicket.Tests
             ((MultipleDocumentSubmissionViewModel)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext)
             .Documents.Select(document => document.Status).ToArray());
 
+        protected DocumentSubmissionViewModel FirstDocument() => session.Phone.OnMain(() =>
+            ((MultipleDocumentSubmissionViewModel)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext).Documents.First());
+
         protected WaterTicketModel[] AppTickets() => session.Phone.OnMain(() => SelveVia.Container.Get<IFinder>().GetAllWaterTickets().ToArray());
 
         /// <summary>Waits until the submission page has sent everything it could and shows OK.</summary>
@@ -332,6 +335,74 @@ namespace WaterTicket.Tests
             Assert.Equal(2, kept.Length);
             Assert.All(kept, ticket => Assert.True(ticket.IsSent));
             Assert.Equal(tickets.Select(ticket => (string)ticket["TicketNumber"]).OrderBy(n => n), kept.Select(ticket => ticket.SelveViaTicketNumber).OrderBy(n => n));
+        }
+    }
+
+    public class WaterTicketSendingFailsTests : WaterTicketJob, IClassFixture<WaterTicketJobApp>
+    {
+        public WaterTicketSendingFailsTests(WaterTicketJobApp started) : base(started)
+        {
+        }
+
+        [Fact]
+        public void ATicketThatCouldNotBeSentIsKeptUnsentAndSentLater()
+        {
+            ChooseNearbyWell("WellForWaterTickets", "TankForWaterTicket2");
+            app.SelectCellTextContains("AllAvailNoMandaMsip");
+            app.TapButton("Next_Button");
+            app.SelectCellTextContains("Fresh Water");
+            app.TapButton("Next_Button");
+            app.TapButton("Yes");
+            app.TapButton(FieldNamesAndIds.EnterVolume);
+            app.EnterText(FieldNamesAndIds.VolumeEntry, "80");
+            app.TapButton("Next_Button");
+            app.EnterText(FieldNamesAndIds.Destination, "Frac pond 7");
+            app.EnterText(FieldNamesAndIds.FacilityOperator, "Acme Water");
+            app.TapButton("Next_Button");
+            app.WaitForElementExact("Enter your comments");
+            app.TapButton("Next_Button");
+            app.TapButton("No");
+            app.TapButton("No");
+            app.TapButton(FieldNamesAndIds.HoursandMinutes);
+            app.EnterText("HourEntry", "0");
+            app.EnterText("MinuteEntry", "45");
+            app.TapButton("Next_Button");
+            app.WaitForElementExact("Ticket Images");
+            app.TapButton("Next_Button");
+
+            // Signed with the network off: the ticket is saved unsent and the page offers to try again.
+            HostDevice.NetworkAvailable = false;
+            try
+            {
+                app.EnterText("EnteredPin_Entry", "1111");
+                app.TapButton("Accept_Button");
+                Assert.Equal(new[] { DocumentSubmissionStatus.Failed }, WaitForSending());
+                Assert.True(FirstDocument().IsSendAgainButtonVisible);
+                Assert.Equal("No internet connection. A connection is needed to send the ticket.", FirstDocument().ErrorMessage);
+                Assert.False(AppTickets().Single().IsSent);
+                Assert.Empty(ServerState()["Tickets"]);
+                app.TapButton("OK_Button");
+                Assert.True(app.WaitForElementExact("1 unsent ticket"));
+            }
+            finally
+            {
+                HostDevice.NetworkAvailable = true;
+            }
+
+            // Back on the network, the home page's sync sends it.
+            app.TapButton("FullSyncButton");
+            Assert.True(app.WaitForElementExact("View Tickets", maxTimeToWait: TimeSpan.FromSeconds(30)));
+            var stored = ServerState()["Tickets"].Single();
+            var body = stored["Body"];
+            Assert.Equal(34170, (int)body["SourceTankId"]);
+            Assert.Equal(5, (int)body["ProductType"]);
+            Assert.Equal(80m, (decimal)body["TruckMeterVolume"]);
+            Assert.Equal("Frac pond 7", (string)body["Destination"]["ManualDestinationDescription"]);
+            Assert.Equal("Acme Water", (string)body["Destination"]["ManualFacilityOperator"]);
+            Assert.Equal(45, (int)body["TotalHaulMinutes"]);
+            var kept = AppTickets().Single();
+            Assert.True(kept.IsSent);
+            Assert.Equal((string)stored["TicketNumber"], kept.SelveViaTicketNumber);
         }
     }
 }
