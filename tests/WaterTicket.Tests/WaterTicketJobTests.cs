@@ -45,9 +45,6 @@ namespace WaterTicket.Tests
             app = session.App;
         }
 
-        string Screen() => session.Phone.OnMain(StandIn.Host.Screen.Read);
-
-        protected void Log(string what) => File.AppendAllText("/tmp/fl/test.log", "\n### " + what + "\n" + session.Settle(3) + "\n");
 
         /// <summary>A small picture for the phone's camera.</summary>
         static string Picture()
@@ -91,6 +88,11 @@ namespace WaterTicket.Tests
         protected void ChooseNearbyWell(string well, string tank)
         {
             new HomePageFlowAutomation { App = app }.StartWaterTicketFromHomePage();
+            ChooseNearbyWellAfterStart(well, tank);
+        }
+
+        protected void ChooseNearbyWellAfterStart(string well, string tank)
+        {
             app.TapCustomUi("FindNearbyWellsRadio", true);
             app.SelectCellTextContains(well);
             app.SelectCellTextContains(tank + " (" + well + ")");
@@ -162,6 +164,22 @@ namespace WaterTicket.Tests
             app.TapButton("Next_Button");
             app.EnterText("EnteredPin_Entry", "1111");
             app.TapButton("Accept_Button");
+        }
+
+        /// <summary>Within 72 hours of a ticket the home page asks for its delivery ticket; with it given, the
+        /// next Water Ticket asks whether the load is a split.</summary>
+        protected void AddDeliveryTicketThenAskForANewTicket()
+        {
+            app.TapButton("WaterTicketButton");
+            app.TapButton("Add Delivery");
+            app.TapButton("IAgreeButton");
+            app.TapButton("Next_Button");
+            app.EnterText("EnteredPin_Entry", "1111");
+            app.TapButton("Accept_Button");
+            app.WaitForElementExact("OK_Button", maxTimeToWait: TimeSpan.FromSeconds(30));
+            app.TapButton("OK_Button");
+            app.TapButton("WaterTicketButton");
+            app.WaitForElementExact("Is this a split load?");
         }
 
         /// <summary>A ticket at well 30886 on the all-mandatory configuration, every step entered, up to the submission page.</summary>
@@ -255,17 +273,7 @@ namespace WaterTicket.Tests
             WaitForSending();
             app.TapButton("OK_Button");
 
-            // Within 72 hours the home page asks for the first ticket's delivery ticket, then offers a split.
-            app.TapButton("WaterTicketButton");
-            app.TapButton("Add Delivery");
-            app.TapButton("IAgreeButton");
-            app.TapButton("Next_Button");
-            app.EnterText("EnteredPin_Entry", "1111");
-            app.TapButton("Accept_Button");
-            app.WaitForElementExact("OK_Button", maxTimeToWait: TimeSpan.FromSeconds(30));
-            app.TapButton("OK_Button");
-            app.TapButton("WaterTicketButton");
-            app.WaitForElementExact("Is this a split load?");
+            AddDeliveryTicketThenAskForANewTicket();
             app.TapButton("No");
 
             // The second: the tank of well 30890 scanned beside it, condensate with its grind-out, rejected with a broken seal and a volume.
@@ -403,6 +411,69 @@ namespace WaterTicket.Tests
             var kept = AppTickets().Single();
             Assert.True(kept.IsSent);
             Assert.Equal((string)stored["TicketNumber"], kept.SelveViaTicketNumber);
+        }
+    }
+
+    public class SplitWaterTicketTests : WaterTicketJob, IClassFixture<WaterTicketJobApp>
+    {
+        public SplitWaterTicketTests(WaterTicketJobApp started) : base(started)
+        {
+        }
+
+        [Fact]
+        public void TheSplitLoadGoesToTheServerWithItsParent()
+        {
+            TicketAtWellForWaterTickets();
+            WaitForSending();
+            app.TapButton("OK_Button");
+            AddDeliveryTicketThenAskForANewTicket();
+            app.TapButton("Yes");
+            app.WaitForElementExact("Is this the first load of the split?");
+            app.TapButton("No");
+            Assert.True(app.WaitForElementContaining("200.00 gross bbl", true));
+            app.TapButton("Accept_Button");
+            ChooseNearbyWellAfterStart("WellForWaterTickets", "TankForWaterTicket2");
+            app.TapButton("Accept_Button");
+            app.WaitForElementExact("AFE/LOE Number");
+            app.TapButton("Next_Button");
+            app.SelectCellTextContains("Production Water");
+            // The truck and trailer come from the parent.
+            Assert.True(app.WaitForElementExact("WT-101"));
+            app.TapButton("Next_Button");
+            app.TapButton("Yes");
+            GaugeAndSeal();
+            // The destination comes from the parent: the comments follow the seals.
+            app.WaitForElementExact("Enter your comments");
+            app.TapButton("Next_Button");
+            app.TapButton("No");
+            app.TapButton("No");
+            SetStartAndEndTimes();
+            app.WaitForElementExact("Ticket Images");
+            app.TapButton("Next_Button");
+            app.EnterText("EnteredPin_Entry", "1111");
+            app.TapButton("Accept_Button");
+            // The parent shows as sent before, the new ticket as sent now.
+            var statuses = WaitForSending();
+            Assert.Equal(DocumentSubmissionStatus.Completed, statuses.First());
+            Assert.Equal(DocumentSubmissionStatus.Succeeded, statuses.Last());
+
+            var tickets = ServerState()["Tickets"];
+            Assert.Equal(2, tickets.Count());
+            var parent = tickets.Single(ticket => ticket["Body"]["ParentTicketKey"].Type == JTokenType.Null);
+            var child = tickets.Single(ticket => ticket != parent);
+            Assert.Equal((int)parent["EntityId"], (int)child["Body"]["ParentTicketKey"]);
+            Assert.Equal(34170, (int)child["Body"]["SourceTankId"]);
+            Assert.Equal("TankForWaterAfeLoe", (string)child["Body"]["AfeLoe"]);
+            Assert.Equal("WT-101", (string)child["Body"]["TruckNumber"]);
+            Assert.Equal("1000046", (string)child["Body"]["DestinationPredefinedFacilityNumber"]);
+            Assert.Equal(120m, (decimal)child["Body"]["OpeningTankHeightInches"]);
+            Assert.Equal(24m, (decimal)child["Body"]["ClosingTankHeightInches"]);
+            Assert.Single(ServerState()["Images"]);
+
+            // The app keeps the new ticket under its parent, sent, with the server's number.
+            var kept = AppTickets().Single().Children.Single();
+            Assert.True(kept.IsSent);
+            Assert.Equal((string)child["TicketNumber"], kept.SelveViaTicketNumber);
         }
     }
 }
