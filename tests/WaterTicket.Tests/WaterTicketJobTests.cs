@@ -21,6 +21,8 @@ namespace WaterTicket.Tests
     /// <summary>Trucker1 logged in on a clean phone standing beside well 30886.</summary>
     public sealed class WaterTicketJobApp : IDisposable
     {
+        readonly double? latitude = HostDevice.Latitude, longitude = HostDevice.Longitude;
+
         public WaterTicketJobApp()
         {
             HostDevice.Latitude = 35.8600;
@@ -30,7 +32,15 @@ namespace WaterTicket.Tests
 
         public Session Session { get; }
 
-        public void Dispose() => Session.Dispose();
+        public void Dispose()
+        {
+            Session.Dispose();
+            HostDevice.Latitude = latitude;
+            HostDevice.Longitude = longitude;
+            HostDevice.NetworkAvailable = true;
+            HostDevice.NextBarcode = null;
+            HostDevice.CameraPicturePath = null;
+        }
     }
 
     /// <summary>The steps of a new water ticket through the app's screens, and what the server and app hold.</summary>
@@ -44,7 +54,6 @@ namespace WaterTicket.Tests
             session = started.Session;
             app = session.App;
         }
-
 
         /// <summary>A small picture for the phone's camera.</summary>
         static string Picture()
@@ -94,6 +103,8 @@ namespace WaterTicket.Tests
         protected void ChooseNearbyWellAfterStart(string well, string tank)
         {
             app.TapCustomUi("FindNearbyWellsRadio", true);
+            // The phone stands at well 30886.
+            Assert.True(app.WaitForElementContaining("0.0 mi", true));
             app.SelectCellTextContains(well);
             app.SelectCellTextContains(tank + " (" + well + ")");
             app.WaitForElementExact("Lease/Pad Name");
