@@ -108,6 +108,8 @@ namespace WaterTicket.Tests
             app.SelectCellTextContains(well);
             app.SelectCellTextContains(tank + " (" + well + ")");
             app.WaitForElementExact("Lease/Pad Name");
+            // The lease page with its map.
+            Assert.True(app.WaitForElementExact("Satellite"));
             app.TapButton("Next_Button");
         }
 
