@@ -24,9 +24,9 @@ using Xamarin.Forms;
 namespace WaterTicket.Tests
 {
     /// <summary>The app started, registered and Trucker1 logged in, for the ticket option jobs.</summary>
-    public sealed class LoggedInApp : IDisposable
+    public sealed class TicketOptionsApp : IDisposable
     {
-        public LoggedInApp()
+        public TicketOptionsApp()
         {
             Session = Driver.StartLoggedIn();
         }
@@ -126,11 +126,11 @@ namespace WaterTicket.Tests
 
     /// <summary>Jobs of issue 14 on tickets saved in the app: view, print, freight charges, arrived at
     /// shop, delivery ticket, metrics. Each test starts and ends on the home page.</summary>
-    public class TicketOptionsJobTests : IClassFixture<LoggedInApp>
+    public class TicketOptionsJobTests : IClassFixture<TicketOptionsApp>
     {
-        readonly LoggedInApp started;
+        readonly TicketOptionsApp started;
 
-        public TicketOptionsJobTests(LoggedInApp started)
+        public TicketOptionsJobTests(TicketOptionsApp started)
         {
             this.started = started;
             started.Home();
@@ -326,9 +326,10 @@ namespace WaterTicket.Tests
                 App.TapButton("SendUnsent");
                 App.WaitForElementExact("Sending failed.");
                 App.TapButton("OK");
-                var error = Microsoft.AppCenter.Crashes.Crashes.TrackedErrors.Skip(errorsBefore).Single();
-                Assert.Equal("HandleSendButtonClicked", error.Properties["TicketListPage"]);
-                Assert.Equal("Warning", error.Properties["Severity"]);
+                // Other errors of the app (an earlier phone's background work) may come in meanwhile.
+                Assert.Contains(Microsoft.AppCenter.Crashes.Crashes.TrackedErrors.Skip(errorsBefore), error => error.Properties != null
+                    && error.Properties.TryGetValue("TicketListPage", out var where) && where == "HandleSendButtonClicked"
+                    && error.Properties["Severity"] == "Warning");
             }
             finally
             {
@@ -367,30 +368,6 @@ namespace WaterTicket.Tests
             Thread.Sleep(2500);
             App.TapButton("Back_Button");
             App.WaitForElementExact("ViewTicketsButton");
-        }
-
-        [Fact]
-        public void ADeliveryCommentIsConfirmedWithThePinAndSentToTheServer()
-        {
-            var ticket = started.SaveTicket("DC-1", true, 120, 60);
-            // The only way in is the "add delivery comment" button of the new ticket's submission
-            // page (NewWaterTicketFlow.HandleAddDeliveryComment); it starts the flow for the ticket
-            // just sent, as here.
-            started.Session.Phone.OnMain(() => { _ = new DeliveryCommentFlowWater(ticket).StartFlow(); });
-            App.WaitForElementExact("CommentEditor");
-            // Harmless mistake: Next with no comment.
-            App.TapButton("Next_Button");
-            App.WaitForElementExact("A comment is required.");
-            App.TapButton("OK");
-            App.EnterText("CommentEditor", "valve dripping at the pit");
-            App.TapButton("Next_Button");
-            App.EnterText("EnteredPin_Entry", "1111");
-            App.TapButton("Accept_Button");
-            App.WaitForElementExact("The delivery comment was sent.");
-            var comment = started.ServerState()["Comments"].AsArray().Single(c => (int)c["EntityId"] == ticket.ServerKey);
-            Assert.Equal("valve dripping at the pit", (string)comment["Body"]["Comment"]);
-            App.TapButton("Next_Button");
-            started.Home();
         }
 
         void AddDeliveryTicket(string comment)

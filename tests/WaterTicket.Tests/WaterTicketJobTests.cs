@@ -268,6 +268,20 @@ namespace WaterTicket.Tests
             var kept = AppTickets().Single();
             Assert.True(kept.IsSent);
             Assert.Equal(number, kept.SelveViaTicketNumber);
+
+            // A delivery comment on the sent ticket, from the submission page; an empty one is refused.
+            app.TapButton("AddDeliveryCommentButton");
+            app.WaitForElementExact("CommentEditor");
+            app.TapButton("Next_Button");
+            app.WaitForElementExact("A comment is required.");
+            app.TapButton("OK");
+            app.EnterText("CommentEditor", "valve dripping at the pit");
+            app.TapButton("Next_Button");
+            app.EnterText("EnteredPin_Entry", "1111");
+            app.TapButton("Accept_Button");
+            app.WaitForElementExact("The delivery comment was sent.");
+            Assert.Equal("valve dripping at the pit", (string)ServerState()["Comments"].Single()["Body"]["Comment"]);
+            app.TapButton("Next_Button");
             app.TapButton("OK_Button");
             app.WaitForElementExact("WaterTicketButton");
         }

@@ -2,23 +2,19 @@ using System;
 using System.Threading.Tasks;
 using SelveVia.Forms.Views;
 using SelveVia.Managers;
-using SelveVia.Pages;
 using SelveVia.ViewModels;
 using SelveVia.ViewModels.DocumentSubmission;
 using Xamarin.Forms;
-using ImageButton = SelveVia.Forms.Views.ImageButton;
 
 namespace WaterTicket.Pages
 {
     /// <summary>
-    /// The sending screen after a water ticket is saved: the documents' send status, view and
-    /// print controls, and, once sending is over, adding a delivery ticket or a delivery comment.
-    /// Binds to a WaterTicketSubmissionPageViewModel.
+    /// The sending screen after a water ticket is saved: the delivery ticket's sending screen (the
+    /// documents' send status, view and print controls) and, once sending is over, adding a
+    /// delivery ticket or a delivery comment. Binds to a WaterTicketSubmissionPageViewModel.
     /// </summary>
-    public class WaterTicketSubmissionPage : MultipleDocumentSubmissionPage
+    public class WaterTicketSubmissionPage : WaterDeliveryTicketSubmissionPage
     {
-        public event Func<Task> ViewTicketClicked;
-        public event Func<Task> PrintTicketClicked;
         public event Func<Task> AddDeliveryTicketClicked;
         public event Func<Task> AddDeliveryCommentClicked;
 
@@ -26,10 +22,8 @@ namespace WaterTicket.Pages
         {
             Title = Strings.Get("T_WaterTicket_Submission");
 
-            AddToBottom(CreateViewAndPrintUi());
             AddToBottom(CreateAddButton(Ids.AddDeliveryTicketButton, nameof(WaterTicketSubmissionPageViewModel.AddDeliveryTicketButtonText), () => AddDeliveryTicketClicked()));
             AddToBottom(CreateAddButton(Ids.AddDeliveryCommentButton, nameof(WaterTicketSubmissionPageViewModel.AddDeliveryCommentButtonText), () => AddDeliveryCommentClicked()));
-            AddToBottom(new BoxView { HeightRequest = 4, Color = Color.Transparent });
         }
 
         /// <summary>
@@ -37,39 +31,7 @@ namespace WaterTicket.Pages
         /// </summary>
         void AddToBottom(View view)
         {
-            var index = Math.Max(0, BottomStackLayout.Children.Count - 1);
-            BottomStackLayout.Children.Insert(index, view);
-        }
-
-        View CreateViewAndPrintUi()
-        {
-            var grid = new Grid
-            {
-                ColumnDefinitions = new ColumnDefinitionCollection
-                {
-                    new ColumnDefinition { Width = GridLength.Star },
-                    new ColumnDefinition { Width = GridLength.Auto },
-                },
-                RowSpacing = 0,
-            };
-
-            var ticketButton = new StyledButton
-            {
-                Text = Strings.Get("T_ViewTicket_ViewTickets"),
-                AutomationId = Ids.ViewTicketButton,
-            };
-            ticketButton.ClickedAsync += () => ViewTicketClicked();
-            grid.Children.Add(ticketButton, 0, 0);
-
-            var printButton = new ImageButton
-            {
-                ImageSource = SelveVia.Container.Get<SelveVia.Content.ContentManager>().LoadGlobal("print.png"),
-                AutomationId = Ids.PrintButton,
-            };
-            printButton.ClickedAsync += () => PrintTicketClicked();
-            grid.Children.Add(printButton, 1, 0);
-
-            return grid;
+            BottomStackLayout.Children.Insert(Math.Max(0, BottomStackLayout.Children.Count - 1), view);
         }
 
         /// <summary>
@@ -84,10 +46,8 @@ namespace WaterTicket.Pages
             return button;
         }
 
-        new public class Ids
+        new public class Ids : WaterDeliveryTicketSubmissionPage.Ids
         {
-            public const string ViewTicketButton = nameof(ViewTicketButton);
-            public const string PrintButton = nameof(PrintButton);
             public const string AddDeliveryTicketButton = nameof(AddDeliveryTicketButton);
             public const string AddDeliveryCommentButton = nameof(AddDeliveryCommentButton);
         }
