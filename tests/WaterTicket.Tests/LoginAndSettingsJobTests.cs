@@ -260,7 +260,7 @@ namespace WaterTicket.Tests
                 app.WaitForElementContaining("leaves the app");
                 app.TapButton("Continue");
                 app.WaitForNoElementContaining("leaves the app");
-                Assert.Contains(new Uri("https://www.ticketvendor.example/privacy"), Xamarin.Forms.Forms.OpenedUris);
+                Assert.True(System.Threading.SpinWait.SpinUntil(() => Xamarin.Forms.Forms.OpenedUris.Contains(new Uri("https://www.ticketvendor.example/privacy")), 5000));
                 app.TapButton("Test Connection");
                 Assert.Contains("Connection Status: Connected to Wifi", phone.Message("Connection Status"));
 

@@ -34,6 +34,7 @@ namespace Xamarin.Forms
             if (IsInitialized)
             {
                 platformServices.Context = activity;
+                Device.PlatformServices = platformServices;
                 return;
             }
             platformServices = new AndroidPlatformServices(activity);
