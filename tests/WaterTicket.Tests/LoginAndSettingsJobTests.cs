@@ -294,11 +294,10 @@ namespace WaterTicket.Tests
                 app.EnterText("DebugPasswordEntry", "abcdef");
                 app.TapButton("SubmitButton");
                 Assert.Equal("Incorrect password.", phone.Message("Incorrect password."));
+                app.NavigateBack();
+                app.WaitForElementExact("LogoutButton");
 
-                var today = DateTime.UtcNow;
-                var password = Container.Get<IEncrypter>().EncryptStringToSha1("" + today.Year + today.Month + today.Day).Substring(0, 6);
-                app.EnterText("DebugPasswordEntry", password);
-                app.TapButton("SubmitButton");
+                new HomePageFlowAutomation { App = app }.HomePageToDebugPage();
                 app.WaitForElementExact("ServicesPicker");
                 Assert.Equal("DebugPageWater", app.GetCurrentPageType());
 

@@ -18,7 +18,7 @@ namespace WaterTicket.UITests.Navigation
 
         public void WaitForSync()
         {
-            App.WaitForNoElementContaining("/5)");
+            App.WaitForNoElementContaining("Please wait");
             if (App.WaitForElementContaining("DEBUG: Forced send failure due to debug setting.", false, TimeSpan.FromSeconds(0.5), false))
             {
                 App.TapButton("OK");
@@ -34,8 +34,12 @@ namespace WaterTicket.UITests.Navigation
 
         public void HomePageToDebugPage()
         {
-            App.TapButton("SettingsButton");
-            App.TapButton("DebugPageButton");
+            for (int i = 0; i < 10; i++)
+                App.TapButton("VersionLabelButton");
+            App.TapButton("Yes");
+            var today = DateTime.UtcNow;
+            App.EnterText("DebugPasswordEntry", SelveVia.Container.Get<SelveVia.Interfaces.IEncrypter>().EncryptStringToSha1("" + today.Year + today.Month + today.Day).Substring(0, 6));
+            App.TapButton("SubmitButton");
         }
 
         public void StartWaterTicketFromHomePage()
