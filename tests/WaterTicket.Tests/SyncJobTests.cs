@@ -97,6 +97,37 @@ namespace WaterTicket.Tests
         }
     }
 
+    /// <summary>The app started again by the phone on the data it saved (issue 19).</summary>
+    public class RestartJobTests
+    {
+        [Fact]
+        public void RestartedOffTheNetworkOnItsSavedDataTheAppShowsItsLastSyncAndStartsAWaterTicket()
+        {
+            using (var first = Driver.StartLoggedIn())
+            {
+                var lastSync = first.App.GetText("LastSyncLabel");
+                first.Phone.Leave();
+                HostDevice.NetworkAvailable = false;
+                try
+                {
+                    using (var restarted = Session.Start(HostDevice.DataFolder))
+                    {
+                        var app = restarted.App;
+                        Driver.LogIn(app);
+                        SyncJobTests.WaitFor(() => app.GetText("LastSyncLabel") == lastSync);
+                        app.TapButton("WaterTicketButton");
+                        app.TapButton("SelectByWellButton");
+                        Assert.True(app.WaitForElementContaining("WellForWaterTickets", lookInLists: true));
+                    }
+                }
+                finally
+                {
+                    HostDevice.NetworkAvailable = true;
+                }
+            }
+        }
+    }
+
     /// <summary>Syncing and sending, in the foreground and in the background (issue 12).</summary>
     public class SyncJobTests : IClassFixture<LoggedInApp>
     {

@@ -234,7 +234,7 @@ namespace WaterTicket.DataAccess
                 {
                     dataCache.RemoveSpecifiedAssetsFromServerCache(allData.ResourcesToRemove);
                 }
-                toReturn = await Container.Get<ILocalDataBase>().SaveServerDataAsync(ServerDataType.Assets);
+                toReturn = await Container.Get<ILocalDataBase>().SaveServerDataAsync(ServerDataType.All);
             }
             finally
             {

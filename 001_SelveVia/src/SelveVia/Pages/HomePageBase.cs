@@ -331,7 +331,7 @@ namespace SelveVia.Pages
 
 		public void CallOnAppearing()
 		{
-			base.OnAppearing();
+			OnAppearing();
 		}
 
 		/// <summary>
