@@ -719,7 +719,7 @@ namespace WaterTicket.Flows
             viewModel.CurrentTableIndex = 0;
             RefreshTicketImages(viewModel);
 
-            var page = new TicketEditDetailsPageBase
+            var page = new WaterTicketDetailsPage(new List<string>())
             {
                 Title = TicketTypeTitleText,
                 BindingContext = viewModel
@@ -924,7 +924,7 @@ namespace WaterTicket.Flows
             viewModel.CurrentTableIndex = 0;
             RefreshTicketImages(viewModel);
 
-            var page = new TicketEditDetailsPageBase
+            var page = new WaterTicketDetailsPage(new List<string>())
             {
                 Title = Strings.Get("T_TicketDetailsTitle_ViewTickets"),
                 BindingContext = viewModel

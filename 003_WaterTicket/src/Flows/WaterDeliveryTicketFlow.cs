@@ -491,7 +491,7 @@ namespace WaterTicket.Flows
                 viewModel.TicketImages.Add(image);
             }
 
-            var page = new TicketEditDetailsPageBase
+            var page = new WaterTicketDetailsPage(new List<string>())
             {
                 Title = Strings.Get("T_TicketDetailsTitle_ViewTickets"),
                 BindingContext = viewModel
