@@ -255,9 +255,24 @@ namespace WaterTicket.Tests
             var ticket = started.SaveTicket("DT-1", true, 120, 60);
             OpenOptions(ticket.SelveViaTicketNumber);
             App.TapButton("Add Delivery Ticket");
+            // The delivered volume and the Sales/Load seals go in on the heights and seals page; a
+            // seal comes back as a field that opens the page again.
+            App.TapCustomUi("DeliveryTruckVolume");
+            App.EnterText("Volume_Entry", "118");
+            App.TapCustomUi("SalesDisplay", true);
+            App.EnterText("SealOffEntry", "8101");
+            App.EnterText("SealOnEntry", "8102");
+            App.TapButton("Next_Button");
+            App.WaitForElementExact("On: 8102");
+            App.TapButton("Next_Button");
+            App.TapCustomUi("DestinationSales/LoadOpen");
+            App.WaitForElementExact("Volume_Entry");
+            App.TapButton("Next_Button");
             AddDeliveryTicket("left at the pit");
             var delivered = started.ServerState()["DeliveryTickets"].AsArray().Single(d => (string)d["OwningTicketNumber"] == ticket.SelveViaTicketNumber);
             Assert.Equal("left at the pit", (string)delivered["Body"]["Comments"]);
+            Assert.Equal(118m, (decimal)delivered["Body"]["TruckMeterVolume"]);
+            Assert.Equal(new[] { "8101", "8102" }, delivered["Body"]["Seals"].AsArray().Select(s => (string)s["SealValue"]).OrderBy(v => v));
             started.Home();
 
             // The reminder: the newest ticket (unsent) has no delivery ticket yet; both go out.

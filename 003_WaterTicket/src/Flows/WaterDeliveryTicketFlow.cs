@@ -229,11 +229,11 @@ namespace WaterTicket.Flows
             var configuration = Container.Get<IFinder>().GetExpenseTicketConfigurationByid(waterTicket.ExpenseTicketConfigurationId);
             if (configuration != null)
             {
-                await flow.StartFlow(UserRole.Gauger, deliveryTicket, configuration);
+                await flow.StartFlow(UserRole.WaterTrucker, deliveryTicket, configuration);
             }
             else
             {
-                await flow.StartFlow(UserRole.Gauger, deliveryTicket, (GaugerTicketModelBase)null);
+                await flow.StartFlow(UserRole.WaterTrucker, deliveryTicket, (GaugerTicketModelBase)null);
             }
         }
 
