@@ -70,15 +70,16 @@ namespace StandIn.Host
         /// <summary>The AutomationId that reaches the handle's control alone on the screen, else null.</summary>
         public static string IdOf(string handle)
         {
-            var id = Handle(handle) switch
-            {
-                Element element => element.AutomationId,
-                FieldHandle field => field.Cell.AutomationId,
-                _ => null,
-            };
-            var list = handles;
-            return !string.IsNullOrEmpty(id) && list.Count(h => (h as Element)?.AutomationId == id || (h as FieldHandle)?.Cell.AutomationId == id) == 1 ? id : null;
+            var id = AutomationIdOf(Handle(handle));
+            return !string.IsNullOrEmpty(id) && handles.Count(shown => AutomationIdOf(shown) == id) == 1 ? id : null;
         }
+
+        private static string AutomationIdOf(object control) => control switch
+        {
+            Element element => element.AutomationId,
+            FieldHandle field => field.Cell.AutomationId,
+            _ => null,
+        };
 
         /// <summary>A cell of a list or collection, at its index.</summary>
         public class CellHandle
