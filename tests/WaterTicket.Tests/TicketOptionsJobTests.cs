@@ -12,6 +12,7 @@ using WaterTicket.DataAccess;
 using WaterTicket.Flows;
 using WaterTicket.Remote;
 using WaterTicket.Tests.Helpers;
+using WaterTicket.UITests.TestObjects;
 using Xunit;
 using System.IO;
 using System.Text.Json.Nodes;
@@ -258,15 +259,15 @@ namespace WaterTicket.Tests
             // The delivered volume and the Sales/Load seals go in on the heights and seals page; a
             // seal comes back as a field that opens the page again.
             App.TapCustomUi("DeliveryTruckVolume");
-            App.EnterText("Volume_Entry", "118");
+            App.EnterText(FieldNamesAndIds.VolumeEntry, "118");
             App.TapCustomUi("SalesDisplay", true);
-            App.EnterText("SealOffEntry", "8101");
-            App.EnterText("SealOnEntry", "8102");
+            App.EnterText(FieldNamesAndIds.SealOff, "8101");
+            App.EnterText(FieldNamesAndIds.SealOffOn, "8102");
             App.TapButton("Next_Button");
             App.WaitForElementExact("On: 8102");
             App.TapButton("Next_Button");
             App.TapCustomUi("DestinationSales/LoadOpen");
-            App.WaitForElementExact("Volume_Entry");
+            App.WaitForElementExact(FieldNamesAndIds.VolumeEntry);
             App.TapButton("Next_Button");
             AddDeliveryTicket("left at the pit");
             var delivered = started.ServerState()["DeliveryTickets"].AsArray().Single(d => (string)d["OwningTicketNumber"] == ticket.SelveViaTicketNumber);
