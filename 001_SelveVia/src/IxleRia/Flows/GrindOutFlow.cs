@@ -55,6 +55,8 @@ namespace IxleRia.Flows
 		/// </summary>
 		public async Task StartFlow(StartLocation startLocation)
 		{
+			BswValues.BswPercentageViewModel.BswPercentageValidationStyle = BswPercentageValidationStyle;
+
 			switch (startLocation)
 			{
 				case StartLocation.GrindOutPage:
