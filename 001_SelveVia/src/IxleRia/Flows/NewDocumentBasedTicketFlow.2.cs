@@ -63,7 +63,7 @@ namespace IxleRia.Flows
 			var sharedWellIds = WellSharingLogic.GetWellIdsForIxleRias(null).ToHashSet();
 
 			// Second pass used to narrow down tanks on well main id
-			tanks = tanks?.Where(item => item.WellId == null || item.WellId == well.ServerKey || sharedWellIds.Any(everyWell => everyWell == item.WellId)).OrderBy(item => item?.ProducerId).ToArray();
+			tanks = tanks?.Where(item => item.WellId == null || item.WellId == well?.ServerKey || sharedWellIds.Any(everyWell => everyWell == item.WellId)).OrderBy(item => item?.ProducerId).ToArray();
 
 			// Falls back to an empty array so callers never get null, even when the finder returns
 			// no tanks.
