@@ -102,6 +102,8 @@ namespace IxleRia.Flows
 					{
 						await ApplyAfterTheFactLoadRequest(incompleteLoadRequest);
 					});
+
+					await HandleLeaseMeterSelectionAfterProperLoadRequestWasSelectedOrNotAvailable();
 				}
 				else
 				{
