@@ -3,6 +3,8 @@ using System.Threading.Tasks;
 
 using Xamarin.Forms;
 
+using SelveVia;
+using SelveVia.Interfaces;
 using SelveVia.Forms.Views;
 using SelveVia.Forms;
 using SelveVia.Pages;
@@ -57,8 +59,8 @@ namespace IxleRia.Pages
 
 		private void AddSplitTicketsToLayout()
 		{
-			// Validation runs before drawing, and a failure throws with the validation message
-			// instead of showing a popup.
+			// Validation runs before drawing, and a failure shows the validation message in a
+			// popup.
 			var validationResponse = ViewModel.Validate();
 			if (validationResponse.Succeeded)
 			{
@@ -70,7 +72,7 @@ namespace IxleRia.Pages
 			}
 			else
 			{
-				throw new Exception(validationResponse.Message);
+				Container.Get<IPopup>().ShowMessage(validationResponse.Message);
 			}
 		}
 
