@@ -548,10 +548,10 @@ namespace IxleRia.Printing
                 // for that ticket.
                 var sealKey = $"{sealEvent.TicketType} {sealEvent.SelveViaTicketNumber}";
                 var seekTicketNumberInCells = !sealEvent.SelveViaTicketNumber.IsNullOrWhiteSpace();
-                // If a cell already starts with the key, the partner event of that ticket was
+                // If a cell already holds exactly the key, the partner event of that ticket was
                 // already printed, so this event is skipped. Events without a ticket number are
                 // never looked up and are always printed as manual events.
-                if ((seekTicketNumberInCells ? currentTable.Cells.FirstOrDefault(item => item.ValueText?.StartsWith(sealKey) == true) : null) == null)
+                if ((seekTicketNumberInCells ? currentTable.Cells.FirstOrDefault(item => item.ValueText == sealKey) : null) == null)
                 {
                     var dateText = sealEvent.RecordedDateTimeUtc.UtcToLocalDisplayString(timeZoneId);
                     string eventTypeText = "";
