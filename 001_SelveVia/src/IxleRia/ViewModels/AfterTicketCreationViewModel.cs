@@ -370,6 +370,7 @@ namespace IxleRia.ViewModels
             }
             TicketSubmissionResponse = ticketResponse;
             AdditionalFreightChargesResponse = additionalFreightChargesResponse;
+            NotifyPropertyChanged(nameof(ShowImageResubmitButton));
         }
 
         public void HandleImageSubmissionComplete( GeneralResponse imageResponse )
