@@ -282,7 +282,7 @@ namespace IxleRia.ViewModels
         {
             //This will (currently) only work with quarter inches and eighth inches, it is not dynamically configurable
 
-            decimal? actuallySelectedInches = TotalSelectedInches * IncrementDenominator;
+            decimal? actuallySelectedInches = (TotalSelectedInches ?? 0) * IncrementDenominator;
             //"actuallySelectedInches" is the actual amount selected, where as "TotalSelectedInches" is the user experience version that only displays quarter inch increments.
 
             //formats selected inches into feet, inches and quarter inches
@@ -313,7 +313,7 @@ namespace IxleRia.ViewModels
 
             //This will (currently) only work with half inches
 
-            var actuallySelectedInches = TotalSelectedInches * 2;
+            var actuallySelectedInches = (TotalSelectedInches ?? 0) * 2;
             //"actuallySelectedInches" is the actual amount selected, where as "TotalSelectedInches" is the user experience version that only displays quarter inch increments.
 
             feet = (int)((availableInches) / 24);

@@ -252,7 +252,7 @@ namespace SelveVia.ViewModels
 			out int feet,
 			out decimal inches)
 		{
-			var TotalSelectedFractionalInches = TotalSelectedInches * 2;
+			var TotalSelectedFractionalInches = (TotalSelectedInches ?? 0) * 2;
 
 			// Converts quarter inches to half inches. Example: 100 gives 50, giving 2 feet, and
 			// with 2 feet chosen 1 inch.
