@@ -227,15 +227,15 @@ namespace IxleRia.ViewModels
                             {
                                 feetString += ", ";
                             }
-                            feetString += (int) (depth / quarterToInches) + "in ";
+                            feetString += (int) (depth % feetToInches) + "in ";
                         }
-                        if (depth % quarterToInches != 0)
+                        if (depth % 1 != 0)
                         {
                             if (feetString != "")
                             {
                                 feetString += ", ";
                             }
-                            feetString += (depth % quarterToInches) + "/4 qtr";
+                            feetString += (depth % 1 * quarterToInches) + "/4 qtr";
                         }
                         detail = "BS&W: " + tank.Bsw + " " + Strings.Get("T_Depth_ViewTickets") + ": " + feetString;
                     }
