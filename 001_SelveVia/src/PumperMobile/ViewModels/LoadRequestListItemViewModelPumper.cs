@@ -667,7 +667,7 @@ namespace PumperMobile.ViewModels
         /// </summary>
         public bool Matches(string text)
         {
-            text = text?.ToLowerInvariant();
+            text = text?.ToLowerInvariant() ?? string.Empty;
             return TopRowMainText?.ToLowerInvariant().Contains(text) == true
                 || CalledInText?.ToLowerInvariant().Contains(text) == true
                 || DispatchText?.ToLowerInvariant().Contains(text) == true

@@ -455,12 +455,11 @@ namespace PumperMobile.ViewModels
         }
 
         /// <summary>
-        /// Unlike the load request version, a null search text throws here instead of matching
-        /// nothing.
+        /// Like the load request version, a null search text is searched as an empty text.
         /// </summary>
         public bool Matches(string text)
         {
-            text = text.ToLowerInvariant();
+            text = text?.ToLowerInvariant() ?? string.Empty;
             return TicketTypeAndNumberText?.ToLowerInvariant().Contains(text) == true
                 || AssetAndVolumeText?.ToLowerInvariant().Contains(text) == true
                 || DocumentMarketerText?.ToLowerInvariant().Contains(text) == true
