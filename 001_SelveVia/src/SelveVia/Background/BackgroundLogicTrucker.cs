@@ -177,9 +177,12 @@ namespace SelveVia.Background
                     response.Succeeded = true;
                 }
 
-                // This assignment replaces the login result set above, so the full sync below is
-                // gated on TrySendAllAsync alone.
-                response = await Container.Get<TicketSenderTrucker>().TrySendAllAsync(ct, WhatToSend.All);
+                // Sending runs only when a user is logged in; its result then gates the full sync
+                // below.
+                if (response.Succeeded)
+                {
+                    response = await Container.Get<TicketSenderTrucker>().TrySendAllAsync(ct, WhatToSend.All);
+                }
 
                 ct.ThrowIfCancellationRequested();
                 if (response.Succeeded)
