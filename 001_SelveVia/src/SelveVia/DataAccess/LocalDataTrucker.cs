@@ -153,7 +153,7 @@ namespace SelveVia.DataAccess
         public bool SupportsExpenseTicketActivities
         {
             get => ServerData?.SupportsExpenseTicketActivities ?? false;
-            set { if (ServerData != null) { ServerData.SupportsExpenseTicketActivities = true; } }
+            set { if (ServerData != null) { ServerData.SupportsExpenseTicketActivities = value; } }
         }
 
         //  Shared data
@@ -673,7 +673,7 @@ namespace SelveVia.DataAccess
             metricReporting.Track("Serializing local server data");
 
             // If we're only wanting to save documents, but the assets don't already exist, just save ALL
-            bool saveEverything = whatToSave == ServerDataType.All;
+            bool saveEverything = whatToSave == ServerDataType.All || whatToSave == ServerDataType.Assets;
 
             if (whatToSave == ServerDataType.Documents)
             {
