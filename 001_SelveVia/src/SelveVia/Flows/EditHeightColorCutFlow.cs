@@ -248,8 +248,8 @@ namespace SelveVia.Flows
             }
 
             // The closing pages read the opening height and opening cut from the view models when
-            // those exist, and from the ticket otherwise. The ticket values must be set then,
-            // because .Value throws on null.
+            // those exist, and from the ticket otherwise. The ticket's opening height must be set
+            // then, because .Value throws on null.
             if (OpeningTankHeightViewModel != null)
             {
                 ClosingTankHeightViewModel.OpeningHeightTotalInches = OpeningTankHeightViewModel.TotalSelectedInches.Value;
@@ -265,7 +265,7 @@ namespace SelveVia.Flows
             }
             else
             {
-                ClosingTankHeightViewModel.ColorCutHeight = ticket.OpeningColorCutHeightInches.Value;
+                ClosingTankHeightViewModel.ColorCutHeight = ticket.OpeningColorCutHeightInches;
             }
 
             var title = LoadingOrDelivering == LoadingOrDelivering.Loading ?
