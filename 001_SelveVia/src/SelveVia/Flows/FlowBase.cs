@@ -168,9 +168,8 @@ namespace SelveVia.Flows
         }
 
         /// <summary>
-        /// Holds the type-and-caller keys of DoOnce calls still in progress. A key is removed only
-        /// after the call finishes normally, so an exception leaves it in place and blocks every
-        /// later call with that key.
+        /// Holds the type-and-caller keys of DoOnce calls still in progress. A key is removed when
+        /// the call finishes, whether it completes normally or throws.
         /// </summary>
         HashSet<string> doOnceSet = new HashSet<string>();
 
@@ -184,8 +183,14 @@ namespace SelveVia.Flows
                 return;
 
             doOnceSet.Add(caller);
-            await function();
-            doOnceSet.Remove(caller);
+            try
+            {
+                await function();
+            }
+            finally
+            {
+                doOnceSet.Remove(caller);
+            }
         }
         [Obsolete("Use ClickAsync and other async-supporting events instead of this")]
         protected async Task DoOnce<T>(Func<T, Task> function, T value, [CallerMemberName] string caller = null)
@@ -195,8 +200,14 @@ namespace SelveVia.Flows
                 return;
 
             doOnceSet.Add(caller);
-            await function(value);
-            doOnceSet.Remove(caller);
+            try
+            {
+                await function(value);
+            }
+            finally
+            {
+                doOnceSet.Remove(caller);
+            }
         }
 
         [Obsolete("Use ClickAsync and other async-supporting events instead of this")]
@@ -207,8 +218,14 @@ namespace SelveVia.Flows
                 return;
 
             doOnceSet.Add(caller);
-            await function(value1, value2);
-            doOnceSet.Remove(caller);
+            try
+            {
+                await function(value1, value2);
+            }
+            finally
+            {
+                doOnceSet.Remove(caller);
+            }
         }
 
         [Obsolete("Use ClickAsync and other async-supporting events instead of this")]
@@ -219,8 +236,14 @@ namespace SelveVia.Flows
                 return;
 
             doOnceSet.Add(caller);
-            await function(null);
-            doOnceSet.Remove(caller);
+            try
+            {
+                await function(null);
+            }
+            finally
+            {
+                doOnceSet.Remove(caller);
+            }
         }
 
 
