@@ -456,12 +456,15 @@ namespace SelveVia.Flows
             var canEnterValveTiming = viewModel.CanEnterManualStartEndTime;
 
             // The times are set through the setters so that the edit flags record real changes.
-            this.SalesValveOffTimeUtc = (viewModel.StartDateLocal + viewModel.StartTimeLocal)?.ToUniversalTime();
-            this.SalesValveOnTimeUtc = (viewModel.EndDateLocal + viewModel.EndTimeLocal)?.ToUniversalTime();
+            if (canEnterValveTiming)
+            {
+                this.SalesValveOffTimeUtc = (viewModel.StartDateLocal + viewModel.StartTimeLocal)?.ToUniversalTime();
+                this.SalesValveOnTimeUtc = (viewModel.EndDateLocal + viewModel.EndTimeLocal)?.ToUniversalTime();
+            }
 
             // Apply
-            this.ApplyValve(viewModel.EffectiveOnSeal, valveType, OnOffOpen.On, SalesValveOnTimeUtc);
-            this.ApplyValve(viewModel.EffectiveOffSeal, valveType, OnOffOpen.Off, SalesValveOffTimeUtc);
+            this.ApplyValve(viewModel.EffectiveOnSeal, valveType, OnOffOpen.On, canEnterValveTiming ? SalesValveOnTimeUtc : null);
+            this.ApplyValve(viewModel.EffectiveOffSeal, valveType, OnOffOpen.Off, canEnterValveTiming ? SalesValveOffTimeUtc : null);
             this.ApplyValve(viewModel.EffectiveReopenSeal, valveType, OnOffOpen.Reopen);
 
             this.ApplyDisagreementComments(viewModel);
