@@ -99,11 +99,20 @@ namespace SelveVia.Flows
                 viewModel.EnteredPin = pinValue;
 
                 // A PIN entered within the last day logs in without showing any page.
-                await HandlePinLoginClicked(viewModel);
+                var loginResponse = await Container.Get<IPasswordLoginManager>().PerformLocalPinLogin(viewModel.Username, viewModel.EnteredPin);
+                if (loginResponse.Succeeded)
+                {
+                    await this.HandlePinLoginSucceeded(viewModel.Username);
 
-                // No page was pushed in this path, so the home page gets its OnAppearing call
-                // here.
-                this.CallOnAppearingIfHomePageIsOnTop();
+                    // No page was pushed in this path, so the home page gets its OnAppearing call
+                    // here.
+                    this.CallOnAppearingIfHomePageIsOnTop();
+                }
+                else
+                {
+                    await Popup.ShowMessage(loginResponse.Message);
+                    await GoToPinLoginScreen(viewModel.Username, pinValue);
+                }
             }
             else if (pinRememberMeStatus == PinRememberMeStatus.PinNeeded)
             {
