@@ -89,8 +89,11 @@ namespace SelveVia.Flows
         {
             settings.DefaultBluetoothAddress = viewModel.SelectedPrinterDevice?.ToString();
             // Records which printer type goes with the selected device. If no device is selected,
-            // the key is null and the dictionary indexer throws.
-            settings.BluetoothDevicePrinterTypeAssociation[viewModel.SelectedPrinterDevice?.ToString()] = viewModel.SelectedPrinterType as string;
+            // no association is recorded.
+            if (viewModel.SelectedPrinterDevice != null)
+            {
+                settings.BluetoothDevicePrinterTypeAssociation[viewModel.SelectedPrinterDevice.ToString()] = viewModel.SelectedPrinterType as string;
+            }
             settings.PrintUsingTicketLayout = viewModel.EffectivePrintUsingTicketLayout;
             // The settings keep only a four-inch flag, so any width other than Four is saved as
             // three-inch.
