@@ -262,7 +262,7 @@ namespace SelveVia.Flows {
 
 		/// <summary>
 		/// failed starts true so an exception from the request falls through to the message branch.
-		/// friendlyMessage is then still null.
+		/// friendlyMessage then carries the exception's message.
 		/// </summary>
 		async Task RegisterForCompanyAsync(IProgress<SyncProgressUpdate> progress, RegisterCompanyViewModel viewModel) {
 			var popup = Container.Get<IPopup>();
@@ -278,7 +278,8 @@ namespace SelveVia.Flows {
 				} else {
 					failed = false;
 				}
-			} catch(Exception) {
+			} catch(Exception ex) {
+				friendlyMessage = ex.Message;
 			} finally {
 				// The spinner is hidden in finally so it never stays up on failure, and it is gone
 				// before any message or navigation that follows.
