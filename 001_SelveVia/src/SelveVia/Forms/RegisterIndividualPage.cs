@@ -272,13 +272,14 @@ namespace SelveVia.Forms
             try
             {
                 var results = await Container.Get<IConnectionTesting>().TestConnection();
-                // Spinners are hidden only on success; on an exception the spinner stays open.
+                // Spinners are hidden before the results are shown; on an exception the catch hides them.
                 await popup.HideSpinnersAndToast();
                 await popup.ShowMessage(results);
             }
             catch(Exception ex)
             {
                 Container.Get<IMetricReporting>().Track(nameof(HandleConnectionTestButton), ex.GetType().ToString(), ex.Message);
+                await popup.HideSpinnersAndToast();
             }
         }
 
