@@ -298,10 +298,9 @@ namespace SelveVia.Forms.Views
 			}
 			else
 			{
-				// Here the label function is never called: the text goes in the label column and
-				// the value column is empty, so a null value gives an empty row and a throwing one
-				// shows "Error getting value" where the label would be.
-				AddLabeledField(fieldText, "");
+				// Here the label is shown as usual and the text goes in the value column, so a null
+				// value gives an empty value and a throwing one shows "Error getting value" there.
+				AddLabeledFieldSafe(labelTextFunc, () => fieldText);
 			}
 		}
 
