@@ -266,10 +266,21 @@ namespace SelveVia.IO
 		{
 			var os = Container.Get<IDevice>().OperatingSystem;
 
-			string fullPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), relativePath);
+			GeneralResponse genResult = new GeneralResponse();
+			genResult.Succeeded = true;
+			try
+			{
+				string fullPath = System.IO.Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.MyDocuments), relativePath);
 
-			System.IO.File.WriteAllText(fullPath, contents);
-			return GeneralResponse.SuccessfulResponse;
+				System.IO.File.WriteAllText(fullPath, contents);
+			}
+			catch (Exception e)
+			{
+				genResult.Succeeded = false;
+				genResult.Message = e.Message;
+			}
+
+			return genResult;
 		}
 
 		public void TryMultipleTimes(Action action, int numberOfTimesToTry = 5)
