@@ -269,7 +269,7 @@ namespace SelveVia.Managers
 
                 response.Succeeded = true;
 
-                if (userIsNew || Container.Get<LocalDataTrucker>().CurrentUser == null)
+                if (userIsNew || Container.Get<LocalDataTrucker>().CurrentUser?.ApiKey != foundUserInfo.ApiKey)
                 {
                     // Try to load user created data from persistence
                     var loginResponse = Container.Get<LocalDataTrucker>().LoadUserCreatedData(foundUserInfo.ApiKey);
