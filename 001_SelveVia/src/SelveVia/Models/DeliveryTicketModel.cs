@@ -13,9 +13,8 @@ namespace SelveVia.Models
 
         public long CreateStartTimeUtcTicks
         {
-            // Reads WhenRecordedUtc, not EventTimeUtc, so this is when the start event was
-            // recorded; returns 0 when no start event exists.
-            get => GetStartEventTicksOrNullForClientId(TimedEventType.TicketStart) ?? 0;
+            // Reads EventTimeUtc, the stored start time; returns 0 when no start event exists.
+            get => GetTicksOrNullForEvent(TimedEventType.TicketStart) ?? 0;
             // Setting 0 removes the TicketStart event instead of storing a zero time.
             set => SetTimeForTimedEvent(TimedEventType.TicketStart, value);
         }
