@@ -13,7 +13,7 @@ namespace SelveVia.Dto
         /// Looks up the attribute on the enum value for Code on every read. A code whose enum
         /// member lacks that attribute fails here.
         /// </summary>
-        public string Details => ((ServiceExceptionResponseCode)Code).GetAttributeOfType<DetailedDescriptionAttribute>().DetailedDescription;
+        public string Details => ((ServiceExceptionResponseCode)Code).GetAttributeOfType<DetailedDescriptionAttribute>()?.DetailedDescription;
         public int Code { get; set; }
     }
 }

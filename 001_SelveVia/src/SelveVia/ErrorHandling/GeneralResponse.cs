@@ -133,7 +133,7 @@ namespace SelveVia.ErrorHandling
             // When the server sent a detail code, its description replaces the transport message.
             if (serverException != null && serverException.ResponseCode != ServiceExceptionResponseCode.UnknownException)
             {
-                Message = serverException.ResponseCode.GetAttributeOfType<Dto.DetailedDescriptionAttribute>().DetailedDescription;
+                Message = serverException.ResponseCode.GetAttributeOfType<Dto.DetailedDescriptionAttribute>()?.DetailedDescription ?? Message;
             }
         }
 

@@ -10,6 +10,10 @@ namespace SelveVia.Models.ExtensionMethods
 		{
 			var type = enumVal.GetType();
 			var memInfo = type.GetTypeInfo().DeclaredMembers.FirstOrDefault(item => item.Name == enumVal.ToString());
+			if (memInfo == null)
+			{
+				return default(T);
+			}
 			var attributes = memInfo.GetCustomAttributes(typeof(T), false).ToArray();
 
 			if (attributes.Length == 0)
