@@ -326,6 +326,9 @@ namespace SelveVia.Models
                 NumberOfLoadsToCreate = System.Math.Max(1, model.NumberOfLoadsToCreate);
                 TicketConfigurationId = model.TicketConfigurationId;
                 AfeLoe = model.AfeLoe;
+#pragma warning disable CS0618
+                Comments = model.Comments;
+#pragma warning restore CS0618
 
                 // Explicitly clone the load request comments instead of just using AddRange so that we get a new copy of the LoadRequestComment instead of retaining the old reference
                 LoadRequestComments = new List<LoadRequestCommentModel>();
