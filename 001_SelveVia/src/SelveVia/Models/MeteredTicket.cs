@@ -23,9 +23,9 @@ namespace SelveVia.Models
         //does a shallow copy of another MeteredTicket
         public MeteredTicket(MeteredTicket meteredTicket)
         {
-            // Uses the runtime type of the source, so a derived instance copies its extra public
-            // members too.
-            var type = meteredTicket.GetType();
+            // Uses the runtime type of the source when this object is also of that type, so a derived
+            // instance copies its extra public members too.
+            var type = meteredTicket.GetType().IsInstanceOfType(this) ? meteredTicket.GetType() : typeof(MeteredTicket);
 
             foreach (var field in type.GetFields())
             {
