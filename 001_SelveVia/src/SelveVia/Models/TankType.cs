@@ -35,7 +35,7 @@ namespace SelveVia.Models
             // Volume falls back to 0 when the description is empty or the fourth word is not a
             // number.
             decimal volume = 0;
-            if (!String.IsNullOrEmpty(TankDescription))
+            if (!String.IsNullOrEmpty(TankDescription) && this.TankDescription.Split(' ').Length > 3)
             {
                 decimal.TryParse(this.TankDescription.Split(' ')[3], out volume);
             }
