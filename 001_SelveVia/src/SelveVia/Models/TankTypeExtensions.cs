@@ -24,6 +24,8 @@ namespace SelveVia.Models
             // Converts the height to inches so it matches the input. For example, 20 ft becomes
             // 240 in, and 400 bbl / 240 × 60 in = 100 bbl.
             decimal heightInInchesTotal = (tankType.HeightInFeet * 12);
+            if (heightInInchesTotal == 0)
+                return 0m;
             return tankType.VolumeInBarrels / heightInInchesTotal * (decimal)heightInInches;
         }
 

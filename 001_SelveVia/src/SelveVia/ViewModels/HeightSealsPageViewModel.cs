@@ -936,11 +936,11 @@ namespace SelveVia.ViewModels
         /// </summary>
         public void RefreshRatios()
         {
-            // If there is no tank type, nothing is recomputed and the ratios keep their previous
-            // values.
+            // If there is no tank type, or its height is 0, nothing is recomputed and the ratios
+            // keep their previous values.
             Tank tank = Container.Get<IFinder>().GetTankByKey(this.HeightInformationStackViewModel.TankId);
             TankType tankType = Container.Get<IFinder>().GetAssociatedTankType(tank);
-            if (tankType != null)
+            if (tankType != null && tankType.HeightInFeet > 0)
             {
                 // This value is the tank height in inches (feet × 12), despite the name. It
                 // matches the inch gauge readings it divides.
