@@ -27,9 +27,9 @@ namespace SelveVia.Pages
 			var msgAboutParent = new StyledLabel();
 			msgAboutParent.Text = Strings.Get("T_BillOfLadingDetailedInfo_BillOfLading");
 			msgAboutParent.FontSize = 10;
-			// The current binding context is copied now, so a later change to the page's context
-			// does not reach this label.
-			msgAboutParent.BindingContext = this.BindingContext;
+			// The label's binding context follows the page's context, so a later change to the page's context
+			// reaches this label.
+			msgAboutParent.SetBinding(BindingContextProperty, new Binding(nameof(BindingContext), source: this));
 			msgAboutParent.SetBinding(IsVisibleProperty, new Binding(nameof(BillOfLadingNumberViewModel.ShouldShowMessageAboutParent)));
 			MainStackLayout.Children.Add(msgAboutParent);
 		}
