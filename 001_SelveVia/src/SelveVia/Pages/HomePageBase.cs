@@ -24,7 +24,7 @@ namespace SelveVia.Pages
 	{
 		Grid MainGrid;
 		StackLayout MiddleStackLayout;
-		static bool HasAddedEnteringBackground;
+		bool HasAddedEnteringBackground;
 
 		public class Ids : FlowPageBase.Ids
 		{
@@ -344,9 +344,7 @@ namespace SelveVia.Pages
 
 			CreatePageObjectsIfNecessary();
 
-			// The flag is static, so only the first home page instance attaches this handler.
-			// Later instances never subscribe, and the handler keeps using that first instance's
-			// SyncLogic.
+			// Each home page instance attaches this handler once, for its own SyncLogic.
 			if (!HasAddedEnteringBackground)
 			{
 				HasAddedEnteringBackground = true;
