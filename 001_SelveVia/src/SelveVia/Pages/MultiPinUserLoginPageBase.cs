@@ -300,7 +300,7 @@ namespace SelveVia.Pages
                 // instead when the list is not empty.
                 int indexOfLast = this.ViewModel.GetIndexOfLastLoggedInUser();
 
-                if (indexOfLast >= 0 && indexOfLast <= userDisplayList.Count)
+                if (indexOfLast >= 0 && indexOfLast < userDisplayList.Count)
                 {
                     // Show the last one as the default
                     this.ViewModel.SelectedUser = items[indexOfLast];
