@@ -605,7 +605,7 @@ namespace SelveVia.Pages
 				checkBoxes.Add(checkbox);
 			}
 
-			return adjustments;
+			return checkBoxes;
 		}
 
 		StackLayout CreateDocumentStack()
