@@ -107,8 +107,9 @@ namespace SelveVia.Pages
             catch (Exception ex)
             {
                 // The exception is reported with the handler name, its type and its message. The
-                // spinner is not hidden on this path.
+                // spinner is then hidden on this path as well.
                 Container.Get<IMetricReporting>().Track(nameof(HandleConnectionTestButton), ex.GetType().ToString(), ex.Message);
+                await popup.HideSpinnersAndToast();
             }
         }
 
