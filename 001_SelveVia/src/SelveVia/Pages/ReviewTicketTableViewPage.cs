@@ -287,6 +287,14 @@ namespace SelveVia.Pages
 
                 var sealRecordCell = table.Cells.FirstOrDefault(item => item.ValueText?.StartsWith("Sales Valve Seal Record") == true);
                 var sealRecordDropdownCell = table.Cells.FirstOrDefault(item => item.AutomationId?.StartsWith("SealsRecordDropdownCell") == true);
+                var previousTicketCell = table.Cells.FirstOrDefault(item => item.ValueText?.StartsWith("Previous Ticket ") == true);
+                var previousTicketSwitch = (skiaStackLayout.Children[i] as Grid).Children.FirstOrDefault(item => item.AutomationId == Ids.PreviousSwitch);
+
+                if (previousTicketCell != null && previousTicketSwitch != null)
+                {
+                    previousTicketCell.XamarinFormsViews.Remove(previousTicketSwitch);
+                    previousTicketCell.XamarinFormsViews.Add(previousTicketSwitch);
+                }
 
                 // Removing before adding keeps a cell from holding the same control twice when the
                 // same Table instance comes back.
