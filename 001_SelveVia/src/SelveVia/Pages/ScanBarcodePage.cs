@@ -119,6 +119,7 @@ namespace SelveVia.Pages
 				catch (OperationCanceledException)
 				{
 					response.Succeeded = false;
+					return;
 				}
 				catch (Exception e)
 				{
