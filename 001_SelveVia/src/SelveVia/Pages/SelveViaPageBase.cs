@@ -47,7 +47,10 @@ namespace SelveVia.Pages
             backText ??= Strings.Get("T_Back");
 
             if (overrideBackClicked != null)
+            {
                 BackButtonClicked = overrideBackClicked;
+                BackButtonClickedAsync = () => { overrideBackClicked(); return Task.CompletedTask; };
+            }
 
             // The command captures the handler as it stands now; a later override does not change
             // buttons already made.
