@@ -266,7 +266,7 @@ namespace SelveVia.Popups
             backText = backText ?? Strings.Get("T_Back");
 
             // The override is stored in a field, so a later call without one subscribes the
-            // previously stored handler.
+            // previously stored handler; with none stored, the default back behaviour applies.
             if (overrideBackClicked != null)
             {
                 BackButtonClickedAsync = overrideBackClicked;
@@ -279,9 +279,25 @@ namespace SelveVia.Popups
                                  HeightRequest     = BackNextButtonHeight
                              };
             backButton.AutomationId = backText + "_Button";
-            backButton.ClickedAsync += BackButtonClickedAsync;
+            backButton.ClickedAsync += BackButtonClickedAsync ?? (Func<Task>)DefaultBackClickedAsync;
 
             return backButton;
+        }
+
+        private async Task DefaultBackClickedAsync()
+        {
+            if (!actsAsNonPopupPage)
+            {
+                PopThis();
+            }
+            else if (IsModal)
+            {
+                await Container.Get<INavigation>().PopModalAsync();
+            }
+            else
+            {
+                await Container.Get<INavigation>().PopAsync();
+            }
         }
 
         protected StyledButton CreateNextButton(
