@@ -292,6 +292,9 @@ namespace SelveVia.Printing
             int currentRowHeight = 0;
             int currentRowStartingY = 0;
 
+            // Each label starts left-justified on the printer.
+            lastCentered = false;
+
             // Go through each cell and build the document.
             foreach (var cell in cells)
             {
@@ -354,18 +357,17 @@ namespace SelveVia.Printing
                 textPositionSpot = 0;
                 if (!(cell.TitleText.IsNullOrEmpty()))
                 {
-                    // Each title line moves down by the title line height before printing, so the
-                    // first line starts 45 dots below the cell top rather than at
-                    // TitleTextYOffset.
+                    // The first title line starts at TitleTextYOffset and each later line moves
+                    // down by the Medium line height, matching the row height.
                     if (cell.TitleText?.Contains(Environment.NewLine) == true)
                     {
                         // Splitting on '\n' alone can leave a '\r' at the end of each piece when
                         // NewLine is CRLF.
                         foreach (var titleRow in cell.TitleText.Split('\n'))
                         {
-                            textPositionSpot += NewLineHeightFor(FontSize.Title);
+                            documentCommands.Append(GetTextLinePrefix((int)titleFontType, titleFontSize, xText, yStart + TitleTextYOffset + textPositionSpot) + titleRow + endOfLine);
 
-                            documentCommands.Append(GetTextLinePrefix((int)titleFontType, titleFontSize, xText, yStart + textPositionSpot) + titleRow + endOfLine);
+                            textPositionSpot += NewLineHeightFor(FontSize.Medium);
                         }
                     }
                     else
@@ -379,7 +381,7 @@ namespace SelveVia.Printing
                 var valueTextPositionSpot = yStart;
                 if (cell.IncludeSpaceForTitle == true)
                 {
-                    valueTextPositionSpot += valueTextYOffset;
+                    valueTextPositionSpot += valueTextYOffset + (cell.TitleText?.Count(item => item == '\n') ?? 0) * NewLineHeightFor(FontSize.Medium);
                 }
 
                 // Draw value in this cell.
