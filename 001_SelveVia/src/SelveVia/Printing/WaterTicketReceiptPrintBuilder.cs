@@ -102,9 +102,8 @@ namespace SelveVia.Printing
 				// On loading the source tank drains, so removed volume is opening minus closing.
 				// For example, 120 in to 96 in gives 24 in.
 				var amountRemoved = waterTicket.OpeningTankHeightInches - waterTicket.ClosingTankHeightInches;
-				// This lookup passes the source tank id itself as the tank type key, unlike
-				// GetTankSize, which goes through the tank's TankTypeId.
-				var tankType = finder.GetTankTypeByKey(waterTicket.SourceTankId);
+				// Like GetTankSize, this lookup goes through the source tank's TankTypeId.
+				var tankType = finder.GetTankTypeByKey(finder.GetTankByKey(waterTicket.SourceTankId)?.TankTypeId);
 				if (amountRemoved is not null && tankType is not null)
 				{
 					toReturn.Add("Volume Removed", () =>
