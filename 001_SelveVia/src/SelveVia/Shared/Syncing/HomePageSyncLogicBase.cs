@@ -564,8 +564,8 @@ namespace SelveVia.Shared.Syncing
 
         /// <summary>
         /// This is a re-entrancy guard keyed by runtime type and calling member. A second call made
-        /// while the first is still awaiting is dropped, not queued. If the function throws, the
-        /// key is never removed, and later calls from that caller are then skipped for good.
+        /// while the first is still awaiting is dropped, not queued. The key is removed even if
+        /// the function throws.
         /// </summary>
         protected async Task DoOnce(Func<Task> function, [System.Runtime.CompilerServices.CallerMemberName] string caller = null)
         {
@@ -573,8 +573,14 @@ namespace SelveVia.Shared.Syncing
             if (doOnceSet.Contains(caller) == false)
             {
                 doOnceSet.Add(caller);
-                await function.Invoke();
-                doOnceSet.Remove(caller);
+                try
+                {
+                    await function.Invoke();
+                }
+                finally
+                {
+                    doOnceSet.Remove(caller);
+                }
             }
         }
 
@@ -584,8 +590,14 @@ namespace SelveVia.Shared.Syncing
             if (doOnceSet.Contains(caller) == false)
             {
                 doOnceSet.Add(caller);
-                await function.Invoke(value);
-                doOnceSet.Remove(caller);
+                try
+                {
+                    await function.Invoke(value);
+                }
+                finally
+                {
+                    doOnceSet.Remove(caller);
+                }
             }
         }
 
@@ -595,8 +607,14 @@ namespace SelveVia.Shared.Syncing
             if (doOnceSet.Contains(caller) == false)
             {
                 doOnceSet.Add(caller);
-                await function.Invoke(value1, value2);
-                doOnceSet.Remove(caller);
+                try
+                {
+                    await function.Invoke(value1, value2);
+                }
+                finally
+                {
+                    doOnceSet.Remove(caller);
+                }
             }
         }
 
@@ -609,8 +627,14 @@ namespace SelveVia.Shared.Syncing
             if (doOnceSet.Contains(caller) == false)
             {
                 doOnceSet.Add(caller);
-                await function.Invoke(null);
-                doOnceSet.Remove(caller);
+                try
+                {
+                    await function.Invoke(null);
+                }
+                finally
+                {
+                    doOnceSet.Remove(caller);
+                }
             }
         }
     }
