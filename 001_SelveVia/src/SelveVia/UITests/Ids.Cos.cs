@@ -126,7 +126,7 @@ namespace SelveVia.UITests
         public static string watertrucker1Atmsitsc1DotComName = watertrucker1Atmsitsc1DotComFirstName + " " + watertrucker1Atmsitsc1DotComLastName;
 
         public static int MobileServiceIntegrationTruckerSubContracted2 = 1245;
-        public static string MobileServiceIntegrationTruckerSubContracted2Name = "MobileServiceIntegrationTruckerSubContracted1";
+        public static string MobileServiceIntegrationTruckerSubContracted2Name = "MobileServiceIntegrationTruckerSubContracted2";
 
         public static int gaugerAtmsitsc2DotCom = 27053;
         public static string gaugerAtmsitsc2DotComName = "Gauger AtMsitSc2DotCom";
