@@ -571,17 +571,17 @@ namespace SelveVia.ViewModels
             {
                 HasLoadingDemurrage = model.HasLoadingDemurrage;
                 LoadingNumberOfHours = (int)model.LoadingDemurrageHours;
-                LoadingNumberOfMinutes = (int)((model.LoadingDemurrageHours - LoadingNumberOfHours) * minutesPerHour).Value;
+                LoadingNumberOfMinutes = (int)System.Math.Round(((model.LoadingDemurrageHours - LoadingNumberOfHours) * minutesPerHour).Value);
                 LoadingDemurrageComments = model.LoadingDemurrageComments;
 
                 HasEnRouteDemurrage = model.HasEnRouteDemurrage;
                 EnRouteNumberOfHours = (int)model.EnRouteDemurrageHours;
-                EnRouteNumberOfMinutes = (int)((model.EnRouteDemurrageHours - EnRouteNumberOfHours) * minutesPerHour).Value;
+                EnRouteNumberOfMinutes = (int)System.Math.Round(((model.EnRouteDemurrageHours - EnRouteNumberOfHours) * minutesPerHour).Value);
                 EnRouteDemurrageComments = model.EnRouteDemurrageComments;
 
                 HasUnloadingDemurrage = model.HasUnloadingDemurrage;
                 UnloadingNumberOfHours = (int)model.UnloadingDemurrageHours;
-                UnloadingNumberOfMinutes = (int)((model.UnloadingDemurrageHours - UnloadingNumberOfHours) * minutesPerHour).Value;
+                UnloadingNumberOfMinutes = (int)System.Math.Round(((model.UnloadingDemurrageHours - UnloadingNumberOfHours) * minutesPerHour).Value);
                 UnloadingDemurrageComments = model.UnloadingDemurrageComments;
             }
 
