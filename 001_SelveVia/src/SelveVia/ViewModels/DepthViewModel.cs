@@ -62,7 +62,7 @@ namespace SelveVia.ViewModels
 
 		[DependsOn(nameof(SelectedFeetIndex))]
 		[DependsOn(nameof(SelectedInchesIndex))]
-		[DependsOn(nameof(selectedFractionalInch))]
+		[DependsOn(nameof(SelectedFractionInchesIndex))]
 		[DependsOn(nameof(MeasurementResolution))]
 		[DependsOn(nameof(IncrementDenominator))]
 		public Decimal? TotalSelectedInches
