@@ -49,15 +49,11 @@ namespace SelveVia.ViewModels
 				// Fetched items are matched to the shown items by ID, not by reference.
 				var refreshList = ListItemsFetchFunc?.Invoke();
 
-				//Apply filtration
-				if (IsShown != null)
-					refreshList = refreshList.Where(item => IsShown(item)).ToList();
-
 				var fetchedListIds = refreshList.Select(x => x.ID).ToList();
-				var currentListIds = ListItems.Select(x => x.ID).ToList();
+				var currentListIds = UnfilteredItems.Select(x => x.ID).ToList();
 
 				newListItems = refreshList.Where(x => currentListIds.Contains(x.ID) == false).ToList();
-				removedListItems = ListItems.Where(x => fetchedListIds.Contains(x.ID) == false).ToList();
+				removedListItems = UnfilteredItems.Where(x => fetchedListIds.Contains(x.ID) == false).ToList();
 			});
 
 			// The lists are changed after the worker task ends, not inside it.
@@ -77,7 +73,9 @@ namespace SelveVia.ViewModels
 
 				// New items go to the top of both lists and get the change handler so selection
 				// changes are seen.
-				ListItems.Insert(0, item);
+				//Apply filtration
+				if (IsShown == null || IsShown(item))
+					ListItems.Insert(0, item);
 
 				//Add to both lists.
 				UnfilteredItems.Insert(0, item);
