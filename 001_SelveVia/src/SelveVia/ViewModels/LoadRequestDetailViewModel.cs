@@ -812,6 +812,7 @@ namespace SelveVia.ViewModels
         private void UpdateCriticalOrHighPriorityLabel(LoadRequestModel model)
         {
             bool showInfoIcon = false;
+            IconLabelText = null;
 
             if (model.PullDate != null)
             {
