@@ -266,7 +266,7 @@ namespace SelveVia.ViewModels
 
             if (toReturn.Succeeded)
             {
-                GeneralNetworkResponse<List<TruckingUserDTO>> usersResponse = webservices.GetUsers();
+                GeneralNetworkResponse<List<TruckingUserDTO>> usersResponse = await Task.Run(() => webservices.GetUsers());
 
                 toReturn.Succeeded = usersResponse.Succeeded;
 
