@@ -343,6 +343,7 @@ namespace SelveVia.ViewModels
             }
             catch (Exception e)
             {
+                failed = true;
                 IExceptionHandler exceptionHandler = Container.Get<IExceptionHandler>();
                 friendlyMessage = exceptionHandler.FormatMessage(e, true);
             }

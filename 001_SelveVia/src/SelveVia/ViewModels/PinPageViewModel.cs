@@ -76,6 +76,7 @@ namespace SelveVia.ViewModels
                 {
                     failed = false;
                     selectedUser.UserPin = response.NewPinForUser;
+                    this.UserPin = response.NewPinForUser;
                     // Saving only after the new PIN is set on the user makes the saved data
                     // include it; if the save fails, the in-memory PIN stays changed while the
                     // user sees the not-saved message.
@@ -101,8 +102,9 @@ namespace SelveVia.ViewModels
             }
             catch (Exception e)
             {
-                // Any exception leaves failed at its initial true, so this message is the one
+                // Any exception sets failed to true, so this message is the one
                 // shown.
+                failed = true;
                 friendlyMessage = Container.Get<IExceptionHandler>().FormatMessage(e, true);
             }
 
