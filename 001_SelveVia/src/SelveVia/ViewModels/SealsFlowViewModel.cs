@@ -148,7 +148,7 @@ namespace SelveVia.ViewModels
             var response = ValidateForDuplicateSealObjects(OnlyStartingSeals);
 
             var startingSalesSealValue = GetSealValueSafe(Starting_SalesOpen);
-            if (response.Succeeded && startingSalesSealValue == null)
+            if (response.Succeeded && !IsSealSet(startingSalesSealValue))
             {
                 response.Message = Strings.Get("T_SalesValveMustBeSet_SealValidation");
                 response.Succeeded = false;
