@@ -137,8 +137,8 @@ namespace SelveVia.ViewModels
                 }
                 else
                 {
-                    // Clearing sets the field directly, so no change notice is raised for null.
-                    temperature = null;
+                    // Clearing stores null and raises a change notice like any other value.
+                    SetProperty(ref temperature, value);
                 }
             }
         }
