@@ -140,7 +140,22 @@ namespace SelveVia.ViewModels
 
             timer = new Timer();
             timer.Interval = 480;
-            timer.Elapsed += HandleTimer;
+            // The timer holds only a weak reference to this view model, so a screen that is left
+            // behind can be collected; the timer then disposes itself on its next tick.
+            var weakSelf = new WeakReference<TimerViewModel>(this);
+            var ownTimer = timer;
+            timer.Elapsed += (sender, e) =>
+            {
+                TimerViewModel self;
+                if (weakSelf.TryGetTarget(out self))
+                {
+                    self.HandleTimer(sender, e);
+                }
+                else
+                {
+                    ownTimer.Dispose();
+                }
+            };
             timer.Start();
 
             AddValidationRules();
