@@ -136,6 +136,7 @@ namespace SelveVia.ViewModels
             }
         }
 
+        [DependsOn(nameof(ShowTruckUi))]
         public bool ShowTruckPickerUi
         {
             get

@@ -95,6 +95,7 @@ namespace SelveVia.ViewModels
                 return (ShowTruckUi && (!HasPreselectedTruckNumbers || SelectedItem is ManualTruck));
             }
         }
+        [DependsOn(nameof(ShowTruckUi))]
         public bool ShowTruckPickerUi
         {
             get
