@@ -186,21 +186,21 @@ namespace SelveVia.ViewModels
                     FacilityOperatorDisplay = ticket.Destination?.FacilityOperator;
                     break;
                 case ExpenseTicketLocationType.PredefinedFacility:
-                    // The delivery location is dereferenced without a null check whenever a
-                    // snapshot name or operator is blank.
+                    // The delivery location is consulted, when found, whenever a snapshot name or
+                    // operator is blank.
                     var waterTicketDeliveryLocation = finder.GetWaterTicketDeliveryLocation(ticket.DeliveryLocationNumber);
                     var destinationFacilityName = ticket.AssetSnapShot?.DestinationFacilityName ?? "";
                     // Snapshot values recorded with the ticket take precedence over the current
                     // delivery location data.
                     if (destinationFacilityName.IsNullOrWhiteSpace())
                     {
-                        destinationFacilityName = waterTicketDeliveryLocation.FacilityName;
+                        destinationFacilityName = waterTicketDeliveryLocation?.FacilityName;
                     }
                     DestinationDisplay = destinationFacilityName;
                     var destinationFacilityOperator = ticket.AssetSnapShot?.DestinationFacilityOperator ?? "";
                     if (destinationFacilityOperator.IsNullOrWhiteSpace())
                     {
-                        destinationFacilityOperator = waterTicketDeliveryLocation.FacilityOperator;
+                        destinationFacilityOperator = waterTicketDeliveryLocation?.FacilityOperator;
                     }
                     FacilityOperatorDisplay = destinationFacilityOperator;
                     break;
