@@ -30,8 +30,8 @@ namespace SelveVia.Views
 
             linePieces = new List<BoxView>();
             // There is one piece per segment, so one fewer than the number of points, which gives
-            // 2 or 3 pieces. The count is fixed here, so later position updates must keep
-            // producing the same number of points.
+            // 2 or 3 pieces. Later position updates add or remove pieces when the number of
+            // points changes.
             for (int i = 0, count = points.Count - 1; i < count; i++)
             {
                 var boxView = new BoxView();
@@ -118,6 +118,20 @@ namespace SelveVia.Views
         {
             var linePoints = GetLinePoints();
 
+            while (linePieces.Count < linePoints.Count - 1)
+            {
+                var boxView = new BoxView();
+                boxView.Color = Color.Black;
+                linePieces.Add(boxView);
+                AbsoluteLayout.Children.Add(boxView);
+            }
+            while (linePieces.Count > linePoints.Count - 1)
+            {
+                var extraPiece = linePieces[linePieces.Count - 1];
+                linePieces.RemoveAt(linePieces.Count - 1);
+                AbsoluteLayout.Children.Remove(extraPiece);
+            }
+
             for (int i = 0; i < linePieces.Count; i++)
             {
                 var linePiece = linePieces[i];
@@ -147,6 +161,11 @@ namespace SelveVia.Views
                 }
 
                 AbsoluteLayout.SetLayoutBounds(linePiece, bounds);
+            }
+
+            if (circleImage != null)
+            {
+                HandleCircleSizeChanged(circleImage, System.EventArgs.Empty);
             }
         }
 
