@@ -124,7 +124,7 @@ namespace SelveVia.Views
             
             // Decimal values, e.g. "31.5, -102.25"; the comma and space are escaped below before
             // going into the query string.
-            var locationString = $"{ViewModel.PinLat}, {ViewModel.PinLon}";
+            var locationString = FormattableString.Invariant($"{ViewModel.PinLat}, {ViewModel.PinLon}");
 
             // Each platform has its own maps URI scheme; on any other platform the click does
             // nothing.
