@@ -124,11 +124,10 @@ namespace SelveVia.Views
                     }
                     args.Handled = isWithinThreshold;
                     break;
-                // Released still hit-tests even after a long drag. Only the Handled flag on Moved
-                // reflects the threshold.
+                // Released only hit-tests when the gesture stayed within the threshold.
                 case SkiaSharp.Views.Forms.SKTouchAction.Released:
                     ProcessedCell processedCell = GetProcessedCellAt(args.Location.X / scale, args.Location.Y / scale);
-                    if (processedCell != null)
+                    if (processedCell != null && isWithinThreshold)
                     {
                         CellPushed?.Invoke(processedCell);
                     }
