@@ -454,7 +454,7 @@ namespace SelveVia.Views
             // Destination rows are added only for valid tickets that are flagged to show them.
             if (viewModel.IsValid && viewModel.ShowDestinationInformation)
             {
-                AddDestination(adder, automationIdPrefix);
+                AddDestination(viewModel, adder, automationIdPrefix);
             }
 
             AddBillOfLadingInfo(viewModel.BackingData, viewModel.ParentTicket, viewModel, adder, TicketIsSubmitted);
@@ -840,10 +840,15 @@ namespace SelveVia.Views
 
         protected void AddDestination(ReadonlyDisplayAdder adder, string automationId)
         {
+            AddDestination(ViewModel, adder, automationId);
+        }
+
+        private void AddDestination(TicketDetailViewModel viewModel, ReadonlyDisplayAdder adder, string automationId)
+        {
             // Destination fields are editable only on an editable ticket that has no parent. On
             // child tickets they are read-only and show the values as they stood when the view was
             // built.
-            if (ViewModel.CanEdit && ViewModel.ParentTicket == null)
+            if (viewModel.CanEdit && viewModel.ParentTicket == null)
             {
                 AddEditableLeftRight(Strings.Get("T_Destination_SharedTicketDetails"), "DestinationDescription", () => ClickEditDestination.Invoke(this, null), true);
                 AddEditableLeftRight(Strings.Get("T_FacilityOperator_SharedTicketDetails"), "FacilityOperator", () => ClickEditDestination.Invoke(this, null), true);
@@ -851,9 +856,9 @@ namespace SelveVia.Views
             }
             else
             {
-                adder.AddUnboundLeftRightField(Strings.Get("T_Destination_SharedTicketDetails"), ViewModel.DestinationDescription, automationId);
-                adder.AddUnboundLeftRightField(Strings.Get("T_FacilityOperator_SharedTicketDetails"), ViewModel.FacilityOperator, automationId);
-                adder.AddUnboundLeftRightField(Strings.Get("T_ForTheAccountOf_SharedTicketDetails"), ViewModel.ForTheAccountOf, automationId);
+                adder.AddUnboundLeftRightField(Strings.Get("T_Destination_SharedTicketDetails"), viewModel.DestinationDescription, automationId);
+                adder.AddUnboundLeftRightField(Strings.Get("T_FacilityOperator_SharedTicketDetails"), viewModel.FacilityOperator, automationId);
+                adder.AddUnboundLeftRightField(Strings.Get("T_ForTheAccountOf_SharedTicketDetails"), viewModel.ForTheAccountOf, automationId);
             }
         }
 
