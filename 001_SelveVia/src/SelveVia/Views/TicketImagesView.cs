@@ -101,6 +101,9 @@ namespace SelveVia.Views
                                 activityIndicator.IsRunning = ViewModel?.IsActivityIndicatorVisible ?? false;
                             }
                             break;
+                        case nameof(ViewModel.ShowMainTicketImageUi):
+                            mainTicketStack.IsVisible = ViewModel?.ShowMainTicketImageUi ?? false;
+                            break;
                     }
                 };
 

@@ -51,6 +51,9 @@ namespace SelveVia.Views
                             if(activityIndicator != null)
                                 activityIndicator.IsRunning = ViewModel?.IsActivityIndicatorVisible ?? false;
                             break;
+                        case nameof(ViewModel.ShowMainReviewTicketImageUi):
+                            mainTicketReviewStack.IsVisible = ViewModel?.ShowMainReviewTicketImageUi ?? false;
+                            break;
                     }
                 };
                 RefreshTicketReviewImagesView();
