@@ -165,8 +165,8 @@ namespace System
             {
                 i--;
             }
-            // return length of text before whitespace
-            return i + 1;
+            // return length of text before whitespace, or break at maximum length if none
+            return i < 0 ? max : i + 1;
         }
     }
 }
