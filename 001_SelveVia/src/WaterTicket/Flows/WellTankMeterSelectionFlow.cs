@@ -233,9 +233,9 @@ namespace WaterTicket.Flows
             {
                 this.SelectedTank = selectedTank;
 
-                // A well that was already chosen is kept even if the scanned tank belongs to
-                // another well.
-                if (this.WellsViewModel.SelectedWell == null)
+                // A well that was already chosen is kept only if the scanned tank belongs to it;
+                // otherwise the well is taken from the scanned tank.
+                if (this.WellsViewModel.SelectedWell == null || this.WellsViewModel.SelectedWell.WellId != selectedTank.WellId)
                 {
                     this.WellsViewModel.SelectedWell = Container.Get<IFinder>().GetWellByKey(selectedTank.WellId);
                 }
