@@ -137,13 +137,16 @@ namespace SelveVia.Forms.Droid.BackgroundService
                     // A partial wake lock keeps the CPU on while the sync starts after the alarm
                     // has woken the device.
                     wl.Acquire();
-
-                    // do the work!
-                    PerformBackgroundAction(context);
-
-                    // When PerformBackgroundAction throws, this line is skipped and the wake lock
-                    // stays held.
-                    wl.Release();
+                    try
+                    {
+                        // do the work!
+                        PerformBackgroundAction(context);
+                    }
+                    finally
+                    {
+                        // The wake lock is released even when PerformBackgroundAction throws.
+                        wl.Release();
+                    }
                 }
 
             }
