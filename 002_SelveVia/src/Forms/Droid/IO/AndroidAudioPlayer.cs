@@ -25,10 +25,10 @@ namespace SelveVia.Forms.Droid.IO
                 #region
                 using (AssetFileDescriptor fd = Application.Context.Assets.OpenFd(fileName))
                 {
-                    // The player is created on demand and released and cleared when a sound
-                    // completes.
-                    if (player == null)
-                        player = new MediaPlayer();
+                    // A new player is created for each sound, replacing any earlier one, and is
+                    // released and cleared when a sound completes.
+                    player?.Release();
+                    player = new MediaPlayer();
 
                     player.Prepared += (s, e) => { player.Start(); };
                     player.Completion += (s, e) => {
