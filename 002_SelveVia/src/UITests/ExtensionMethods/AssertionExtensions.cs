@@ -15,11 +15,11 @@ namespace SelveVia.UITests.ExtensionMethods
             string dateString = stringAssertions.Subject;
             if (dateString.Last<char>() == 'T')
             {
-                // Cuts two characters per pass, so the loop stops only if a space is reached in
-                // step; the Length check comes second and does not guard Last().
-                while (dateString.Last<char>() != ' ' && dateString.Length > 0)
+                // Cuts one character per pass until a space is reached; the Length check comes
+                // first and guards Last().
+                while (dateString.Length > 0 && dateString.Last<char>() != ' ')
                 {
-                    dateString = dateString.Substring(0, dateString.Length - 2);
+                    dateString = dateString.Substring(0, dateString.Length - 1);
                 }
             }
 
@@ -88,14 +88,14 @@ namespace SelveVia.UITests.ExtensionMethods
                 
 
             // "\n\r" is checked separately from "\r\n"; expected text with "\r\n" falls into the
-            // first branch and keeps its '\r'.
+            // first branch and is normalized the same way as the actual value.
             var containsReturnAndWhiteSpace = expectedValue?.Contains("\n");
             var containsReturnAndNoWhiteSpace = expectedValue?.Contains("\n\r");
             string passedInExceptedStringValue;
 
             if (containsReturnAndWhiteSpace == true && containsReturnAndNoWhiteSpace == false)
             {
-                passedInExceptedStringValue = expectedValue?.Replace("\n", " ");
+                passedInExceptedStringValue = expectedValue?.Replace(expectedValue.Contains("\r\n") ? "\r\n" : "\n", containsWhiteSpaceExpectedValue == true ? " " : "");
             }
             else if (containsReturnAndNoWhiteSpace == true)
             {
