@@ -76,7 +76,7 @@ namespace SelveVia.UITests.TestObjects
 				// are compared as times.
 				if ((assert.Title.ToString().Contains ("Date") && assert.Title.ToString() != "Strap on Call Date"  && assert.Title.ToString() != "AvailableDateSpecifiesTime") || assert.Title.ToString() == "Cancellation Time") {
 					var serverTime = Convert.ToDateTime (assert.EnteredOrDisplayed.ToString ());
-					((Convert.ToDateTime (assert.DBValue.ToString ()) - serverTime).Seconds < 60).Should ().BeTrue ($"Incorect : {assert.Title?.ToString ()}. Entered Value: {assert.EnteredOrDisplayed?.ToString ()} -- DB: {assert.DBValue?.ToString ()}");
+					(System.Math.Abs ((Convert.ToDateTime (assert.DBValue.ToString ()) - serverTime).TotalSeconds) < 60).Should ().BeTrue ($"Incorect : {assert.Title?.ToString ()}. Entered Value: {assert.EnteredOrDisplayed?.ToString ()} -- DB: {assert.DBValue?.ToString ()}");
 				} else if (assert.DBValue is decimal || assert.EnteredOrDisplayed is decimal) {
 					// A decimal comparison needs both sides. A missing side throws instead of
 					// comparing.
