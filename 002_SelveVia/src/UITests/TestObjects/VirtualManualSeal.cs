@@ -40,8 +40,8 @@ namespace SelveVia.UITests.TestObjects
 			SealId = seal.SealId;
 			SealValue = seal.SealValue;
 			SealTypeId = seal.SealTypeId;
-			SealTypeDesc = seal.SealTypeId.GetValveTypeDesc();
 			ValveTypeId = seal.ValveTypeId;
+			SealTypeDesc = GetSealTypeDesc();
 			IsHandWritten = seal.IsHandWritten;
 			TankId = seal.TankId;
 			ConnectedTankId = seal.ConnectedTankId;
