@@ -98,9 +98,9 @@ namespace WaterTicket.Background
                 }
             }
 
-            // Returns the response from the shared logic, not the send and save result built
-            // above.
-            return ticketSentResponse;
+            // Returns the response from the shared logic, unless the send or save result built
+            // above failed.
+            return response.Succeeded ? ticketSentResponse : response;
         }
 
         #endregion
