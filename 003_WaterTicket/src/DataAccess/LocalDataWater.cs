@@ -199,6 +199,7 @@ namespace WaterTicket.DataAccess
         {
             localData = null;
             var newLocalData = new LocalDataWater();
+            FinderWater.SetServerData(ServerData as WaterTicket.Models.WaterTicketServerDataCache);
             var response = TryLoadTempUserCreatedData<WaterTicket.Models.WaterTicketUserCreatedData>(username);
             var newUserCreatedData = response.Data;
             if (response.Succeeded && newUserCreatedData != null)
