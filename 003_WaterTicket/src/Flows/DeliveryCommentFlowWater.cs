@@ -95,7 +95,7 @@ namespace WaterTicket.Flows
 			});
 
 			// Check to see if the parent ticket has been sent.
-			if (WaterTicket.ServerKey <= 0)
+			if (WaterTicket.ServerKey.GetValueOrDefault() <= 0)
 			{
 				metricReporter.Track("Delivery Comment unsent, parent unsent");
 
