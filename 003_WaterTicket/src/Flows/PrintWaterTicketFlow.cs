@@ -136,7 +136,7 @@ namespace WaterTicket.Flows
             // is visible.
             GetDocumentsToPrint(viewModel, out var waterTicketsToPrint, out var deliveryTicketsToPrint);
 
-            await Print(viewModel, waterTicket, waterTicketsToPrint, deliveryTicketsToPrint);
+            await Print(viewModel, waterTicketParent ?? waterTicket, waterTicketsToPrint, deliveryTicketsToPrint);
 
             await popup.HideSpinner(spinner);
 		}
@@ -197,7 +197,7 @@ namespace WaterTicket.Flows
 
                 foreach (var deliveryTicket in deliveryTickets)
                 {
-                    // Delivery tickets are given the ticket the flow started from, not the family
+                    // Delivery tickets are given the main ticket passed in, which is the family
                     // parent.
                     WaterTicketTablePrintBuilder.AddDeliveryTicket(parameters, deliveryTicket, mainWaterTicket, table);
                     table.AddGap(false);
