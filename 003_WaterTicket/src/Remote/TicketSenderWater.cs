@@ -121,7 +121,7 @@ namespace WaterTicket.Remote
 									// number, we have a "stray parent" ticket that we may need to send.
 									// By this, I mean - is this a ticket we've retrieved from the server
 									// because it's a parent ticket for in-flight local data?
-									var strayParent = Container.Get<LocalDataWater>().UserCreatedData.WaterTickets
+									var strayParent = userData.GetAllWaterTicketsRecursively()
 										.FirstOrDefault(item => item.Children.Contains(waterTicket));
 									var sendTicketResponse = await SendSingleTicketInternalAsync(waterTicket,
 										strayParent,
@@ -143,7 +143,7 @@ namespace WaterTicket.Remote
 						    && !didSendSucceed)
 						{
 							var addFrtChargesResponses =
-								await SendUnsentAddFrtChargesAsync(unsentData.AddFrtCharges, ct, userKey);
+								await SendUnsentAddFrtChargesAsync(unsentData.AddFrtCharges, userData, ct, userKey);
 							sendTicketResponses.AddRange(addFrtChargesResponses);
 						}
 						
@@ -260,13 +260,13 @@ namespace WaterTicket.Remote
 		}
 
 private async Task<List<GeneralNetworkResponse>> SendUnsentAddFrtChargesAsync(
-    IEnumerable<AdditionalFreightChargesModel> addFrtChargesToSend, CancellationToken ct, string userKey = null)
+    IEnumerable<AdditionalFreightChargesModel> addFrtChargesToSend, TruckerUserCreatedDataBase userData, CancellationToken ct, string userKey = null)
 {
     
     var errorOnSend = false;
     var sendAddFrtChargesResponses = new List<GeneralNetworkResponse>();
 
-    var allWaterTickets = Container.Get<LocalDataWater>().UserCreatedData.GetAllWaterTicketsRecursively();
+    var allWaterTickets = userData.GetAllWaterTicketsRecursively();
     
     foreach (var addFrtCharges in addFrtChargesToSend)
     {
