@@ -312,7 +312,11 @@ namespace SelveVia.Flows
 				{
 				    // On failure the user is sent back to the valve selection page, and the flow
 				    // does not finish.
-				    Container.Get<IPopup>().ShowMessage(message, () => PopBackToFirst<TankValveSelectionPage>());
+				    Container.Get<IPopup>().ShowMessage(message, () =>
+				    {
+					    sealReviewPage = null;
+					    PopBackToFirst<TankValveSelectionPage>();
+				    });
 					return;
 				}
 
