@@ -347,9 +347,8 @@ namespace WaterTicket.Shared
 				}
 				else
 				{
-					// The POST sends PostDto with the current logged-in user's headers. UserApiKey
-					// is only used on the GET path.
-					var tempResponse = await PostAsync(true, Name, PostDto, "application/json; charset=utf-8");
+					// The POST sends PostDto with the headers for UserApiKey, as the GET path does.
+					var tempResponse = await PostAsync(true, Name, PostDto, "application/json; charset=utf-8", UserApiKey);
 					response = tempResponse;
 				}
 
@@ -708,8 +707,8 @@ namespace WaterTicket.Shared
 			GeneralNetworkResponse toReturn = GeneralNetworkResponse.SuccessfulWithoutAttempt;
 			if (toReturn.Succeeded)
 			{
-				// Sent with the logged-in user's headers. The userKey parameter is not passed on.
-				toReturn = await PostAsync(true, "SubmitDeliveryComment", comment, "application/json; charset=utf-8");
+				// Sent with the headers for the given userKey.
+				toReturn = await PostAsync(true, "SubmitDeliveryComment", comment, "application/json; charset=utf-8", userKey);
 			}
 
 			return toReturn;
