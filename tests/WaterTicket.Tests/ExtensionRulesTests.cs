@@ -1,4 +1,5 @@
 using System;
+using System.Threading.Tasks;
 using Xunit;
 
 namespace WaterTicket.Tests
@@ -24,6 +25,10 @@ namespace WaterTicket.Tests
 
             Assert.Equal("Tank one" + nl + "is full" + nl + nl + "ok", wrapped);
             Assert.Equal("abc", "abc".ToWordWrapped(0));
+            // A part that starts at a slash and has no break within the width is cut at the width.
+            var slashed = Task.Run(() => "ab/cdefghijk".ToWordWrapped(7));
+            Assert.True(slashed.Wait(TimeSpan.FromSeconds(10)));
+            Assert.Equal("ab" + nl + "/cdefgh" + nl + "ijk", slashed.Result);
         }
 
         [Fact]

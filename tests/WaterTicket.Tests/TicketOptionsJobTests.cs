@@ -186,6 +186,8 @@ namespace WaterTicket.Tests
             Assert.Contains("SelveVia Ticket #... " + ticket.SelveViaTicketNumber, printed);
             Assert.Contains("Truck #... PR-1", printed);
             Assert.Contains("Lease/Pad Name...\nWellForWaterTickets", printed);
+            // The volume removed goes through the source tank's tank type, as on the ticket's view.
+            Assert.Contains("Volume Removed... 125.00", printed);
             Assert.EndsWith("PRINT\n", printed);
             // Each short line of the receipt the app builds for the ticket is on the paper.
             var items = started.Session.Phone.OnMain(() => WaterTicketReceiptPrintBuilder.GetWaterTicketPrintItems(ticket, new List<WaterTicketModel> { ticket }, new List<WaterDeliveryTicket>()));
