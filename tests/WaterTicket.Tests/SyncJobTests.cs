@@ -97,7 +97,7 @@ namespace WaterTicket.Tests
         }
     }
 
-    /// <summary>The app started again by the phone on the data it saved (issue 19).</summary>
+    /// <summary>The app started again by the phone on the data it saved.</summary>
     public class RestartJobTests
     {
         [Fact]
@@ -128,7 +128,7 @@ namespace WaterTicket.Tests
         }
     }
 
-    /// <summary>Syncing and sending, in the foreground and in the background (issue 12).</summary>
+    /// <summary>Syncing and sending, in the foreground and in the background.</summary>
     public class SyncJobTests : IClassFixture<LoggedInApp>
     {
         static readonly HttpClient http = new HttpClient();

@@ -125,7 +125,7 @@ namespace WaterTicket.Tests
         public void Dispose() => Session.Dispose();
     }
 
-    /// <summary>Jobs of issue 14 on tickets saved in the app: view, print, freight charges, arrived at
+    /// <summary>Jobs on tickets saved in the app: view, print, freight charges, arrived at
     /// shop, delivery ticket, metrics. Each test starts and ends on the home page.</summary>
     public class TicketOptionsJobTests : IClassFixture<TicketOptionsApp>
     {
