@@ -300,8 +300,8 @@ namespace SelveVia.Flows
             vm.SetFrom(this.userRole, valveType);
             vm.TimeZoneId = this.mainTicket.TimeZoneId;
             var onSealType = Seal.GetSealType(OnOffOpen.On, valveType, this.userRole);
-            var seal = existingSeals.FirstOrDefault(item => item.ValveType == valveType && item.SealType == onSealType);
-            vm.EffectiveOnSeal = seal?.SealValue;
+            var onSeal = existingSeals.FirstOrDefault(item => item.ValveType == valveType && item.SealType == onSealType);
+            vm.EffectiveOnSeal = onSeal?.SealValue;
 
             if (this.userRole == UserRole.RtmTrucker && valveType == ValveTypes.Sales)
             {
@@ -328,10 +328,10 @@ namespace SelveVia.Flows
             // gauger's value, even if the user had already entered a seal.
             if (onSealType != null && DisagreementLocationsShared.HasDisagreementLocation(valveType, onSealType.Value))
             {
-                var comment = DisagreementComments.FirstOrDefault(x => x.DisagreementType == DisagreementLocationsShared.GetDisagreementLocation(valveType, onSealType.Value));
-                if (comment != null)
+                var onSealComment = DisagreementComments.FirstOrDefault(x => x.DisagreementType == DisagreementLocationsShared.GetDisagreementLocation(valveType, onSealType.Value));
+                if (onSealComment != null)
                 {
-                    vm.OnSealDisagreementComment = comment.Comments;
+                    vm.OnSealDisagreementComment = onSealComment.Comments;
                 }
                 else
                 {
@@ -344,8 +344,8 @@ namespace SelveVia.Flows
             }
 
             var offSealType = Seal.GetSealType(OnOffOpen.Off, valveType, this.userRole);
-            var seal1 = existingSeals.FirstOrDefault(item => item.ValveType == valveType && item.SealType == offSealType);
-            vm.EffectiveOffSeal = seal1?.SealValue;
+            var offSeal = existingSeals.FirstOrDefault(item => item.ValveType == valveType && item.SealType == offSealType);
+            vm.EffectiveOffSeal = offSeal?.SealValue;
             vm.OffSealGaugerData = this.GaugerBackingData?.Seals
                 .FirstOrDefault(item => item.ValveType == valveType && item.SealType == offSealType)
                 ?.SealValue;
@@ -354,10 +354,10 @@ namespace SelveVia.Flows
 
             if (offSealType != null && DisagreementLocationsShared.HasDisagreementLocation(valveType, offSealType.Value))
             {
-                var comment1 = DisagreementComments.FirstOrDefault(x => x.DisagreementType == DisagreementLocationsShared.GetDisagreementLocation(valveType, offSealType.Value));
-                if (comment1 != null)
+                var offSealComment = DisagreementComments.FirstOrDefault(x => x.DisagreementType == DisagreementLocationsShared.GetDisagreementLocation(valveType, offSealType.Value));
+                if (offSealComment != null)
                 {
-                    vm.OffSealDisagreementComment = comment1.Comments;
+                    vm.OffSealDisagreementComment = offSealComment.Comments;
                 }
                 else
                 {
@@ -379,10 +379,10 @@ namespace SelveVia.Flows
 
             if (reopenSealType != null && DisagreementLocationsShared.HasDisagreementLocation(valveType, reopenSealType.Value))
             {
-                var comment2 = this.DisagreementComments.FirstOrDefault(x => x.DisagreementType == DisagreementLocationsShared.GetDisagreementLocation(valveType, reopenSealType.Value));
-                if (comment2 != null)
+                var reopenSealComment = this.DisagreementComments.FirstOrDefault(x => x.DisagreementType == DisagreementLocationsShared.GetDisagreementLocation(valveType, reopenSealType.Value));
+                if (reopenSealComment != null)
                 {
-                    vm.ReopenSealDisagreementComment = comment2.Comments;
+                    vm.ReopenSealDisagreementComment = reopenSealComment.Comments;
                 }
                 else
                 {
@@ -395,7 +395,7 @@ namespace SelveVia.Flows
             }
 
             // Manual start and end times exist only for a trucker's sales valve. Start is tied to
-            // the Off seal (seal1) and end to the On seal (seal).
+            // the Off seal (offSeal) and end to the On seal (onSeal).
             vm.CanEnterManualStartEndTime = this.userRole == UserRole.RtmTrucker && valveType == ValveTypes.Sales;
 
             if (vm.CanEnterManualStartEndTime)
@@ -404,9 +404,9 @@ namespace SelveVia.Flows
                 DateTime? endDateTimeLocal = null;
 
                 // If seal times are set, update local date&time strings
-                if (seal1?.RecordedDateTimeUtc != null)
+                if (offSeal?.RecordedDateTimeUtc != null)
                 {
-                    startDateTimeLocal = seal1.RecordedDateTimeUtc.Value.ToLocalTime();
+                    startDateTimeLocal = offSeal.RecordedDateTimeUtc.Value.ToLocalTime();
 
                     vm.StartDateLocal = startDateTimeLocal?.Date;
                     vm.StartTimeLocal = startDateTimeLocal?.TimeOfDay;
@@ -425,9 +425,9 @@ namespace SelveVia.Flows
                 }
 
 
-                if (seal?.RecordedDateTimeUtc != null)
+                if (onSeal?.RecordedDateTimeUtc != null)
                 {
-                    endDateTimeLocal = seal.RecordedDateTimeUtc.Value.ToLocalTime();
+                    endDateTimeLocal = onSeal.RecordedDateTimeUtc.Value.ToLocalTime();
 
                     vm.EndDateLocal = endDateTimeLocal?.Date;
                     vm.EndTimeLocal = endDateTimeLocal?.TimeOfDay;

@@ -60,21 +60,21 @@ namespace SelveVia.Pages
 
             // GetFriendlyString supplies the heading for each block from the charge type, so the
             // three blocks differ only in that heading and their binding names.
-            var chainUp = CreateDemurrageUi(AdditionalFreightChargesType.Loading.GetFriendlyString(), nameof(ViewModel.HasLoadingDemurrage), nameof(ViewModel.LoadingNumberOfHours), nameof(ViewModel.LoadingNumberOfMinutes), nameof(ViewModel.LoadingDemurrageComments));
+            var loadingDemurrageUi = CreateDemurrageUi(AdditionalFreightChargesType.Loading.GetFriendlyString(), nameof(ViewModel.HasLoadingDemurrage), nameof(ViewModel.LoadingNumberOfHours), nameof(ViewModel.LoadingNumberOfMinutes), nameof(ViewModel.LoadingDemurrageComments));
 
-            MainStackLayout.Children.Add(chainUp);
-
-            AddGap();
-
-            var grindOut = CreateDemurrageUi(AdditionalFreightChargesType.EnRoute.GetFriendlyString(), nameof(ViewModel.HasEnRouteDemurrage), nameof(ViewModel.EnRouteNumberOfHours), nameof(ViewModel.EnRouteNumberOfMinutes), nameof(ViewModel.EnRouteDemurrageComments));
-
-            MainStackLayout.Children.Add(grindOut);
+            MainStackLayout.Children.Add(loadingDemurrageUi);
 
             AddGap();
 
-            var split = CreateDemurrageUi(AdditionalFreightChargesType.Unloading.GetFriendlyString(), nameof(ViewModel.HasUnloadingDemurrage), nameof(ViewModel.UnloadingNumberOfHours), nameof(ViewModel.UnloadingNumberOfMinutes), nameof(ViewModel.UnloadingDemurrageComments));
+            var enRouteDemurrageUi = CreateDemurrageUi(AdditionalFreightChargesType.EnRoute.GetFriendlyString(), nameof(ViewModel.HasEnRouteDemurrage), nameof(ViewModel.EnRouteNumberOfHours), nameof(ViewModel.EnRouteNumberOfMinutes), nameof(ViewModel.EnRouteDemurrageComments));
 
-            MainStackLayout.Children.Add(split);
+            MainStackLayout.Children.Add(enRouteDemurrageUi);
+
+            AddGap();
+
+            var unloadingDemurrageUi = CreateDemurrageUi(AdditionalFreightChargesType.Unloading.GetFriendlyString(), nameof(ViewModel.HasUnloadingDemurrage), nameof(ViewModel.UnloadingNumberOfHours), nameof(ViewModel.UnloadingNumberOfMinutes), nameof(ViewModel.UnloadingDemurrageComments));
+
+            MainStackLayout.Children.Add(unloadingDemurrageUi);
 
             AddGap();
 

@@ -59,10 +59,10 @@ namespace SelveVia.Pages
 		private async Task HandleRunClicked()
 		{
 			// Only the first toggled test runs, even if several are toggled.
-			var viewModelBs = testSwitches.FirstOrDefault(item => item.IsToggled);
-			var viewModel = viewModelBs?.BindingContext as IndividualTestViewModel;
+			var toggledSwitch = testSwitches.FirstOrDefault(item => item.IsToggled);
+			var viewModel = toggledSwitch?.BindingContext as IndividualTestViewModel;
 
-			if (viewModelBs == null)
+			if (toggledSwitch == null)
 			{
 				await Container.Get<IPopup>().ShowMessage("Check a test to run");
 			}

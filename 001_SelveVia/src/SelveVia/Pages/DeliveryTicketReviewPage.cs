@@ -116,7 +116,7 @@ namespace SelveVia.Pages
 
             AddGap(5);
 
-            var grid2 = new Grid
+            var mapTypeButtonsGrid = new Grid
             {
                 ColumnDefinitions = new ColumnDefinitionCollection
                 {
@@ -130,21 +130,21 @@ namespace SelveVia.Pages
                     }
                 },
             };
-            grid2.SetBinding(VisualElement.IsVisibleProperty, "ShowMap");
+            mapTypeButtonsGrid.SetBinding(VisualElement.IsVisibleProperty, "ShowMap");
 
             var satelliteButton = new StyledButton();
             satelliteButton.Text = Strings.Get("T_Sattelite_DeliveryTicket");
             satelliteButton.Clicked += (object @not, EventArgs used) => ViewModel.CurrentMapType = MapType.Satellite;
             satelliteButton.SetBinding(VisualElement.IsEnabledProperty, "IsSatelliteButtonEnabled");
-            grid2.Children.Add(satelliteButton, 0, 0);
+            mapTypeButtonsGrid.Children.Add(satelliteButton, 0, 0);
 
             var streetButton = new StyledButton();
             streetButton.Text = Strings.Get("T_Street_DeliveryTicket");
             streetButton.Clicked += (object @not, EventArgs used) => ViewModel.CurrentMapType = MapType.Street;
             streetButton.SetBinding(VisualElement.IsEnabledProperty, "IsStreetButtonEnabled");
-            grid2.Children.Add(streetButton, 1, 0);
+            mapTypeButtonsGrid.Children.Add(streetButton, 1, 0);
 
-            MainStackLayout.Children.Add(grid2);
+            MainStackLayout.Children.Add(mapTypeButtonsGrid);
         }
     }
 }

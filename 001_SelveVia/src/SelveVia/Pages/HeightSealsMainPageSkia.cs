@@ -81,10 +81,10 @@ namespace SelveVia.Pages
             var bottomSealsGrid = CreateBottomSealsGrid();
             MainStackLayout.Children.Add(bottomSealsGrid);
 
-            var javaScriptGrid = AddBackNextButtons(HandleNextClicked, HandleBackClicked);
+            var backNextButtonsGrid = AddBackNextButtons(HandleNextClicked, HandleBackClicked);
             // The back/next row and the additional seals grid below are bound to IsManualSealEvent
             // in opposite senses, so only one set of navigation buttons is visible at a time.
-            javaScriptGrid.SetBinding(IsVisibleProperty, nameof(ViewModel.IsManualSealEvent), converter: new Forms.ValueConverters.InverterConverter());
+            backNextButtonsGrid.SetBinding(IsVisibleProperty, nameof(ViewModel.IsManualSealEvent), converter: new Forms.ValueConverters.InverterConverter());
 
             var additionalSealsGrid = new Grid
             {
@@ -639,7 +639,7 @@ namespace SelveVia.Pages
                 {
                     var sealOffForThis = sealEventSeals.FirstOrDefault(seal => seal.ValveType == matchingType
                         && seal.SealRecordStatus == SealRecordStatuses.ExistingTrucker);
-                    var sealOffForThis2 = sealEventSeals.FirstOrDefault(seal => seal.ValveType == matchingType
+                    var observedSealOffForThis = sealEventSeals.FirstOrDefault(seal => seal.ValveType == matchingType
                         && seal.SealRecordStatus == SealRecordStatuses.ObservedTrucker);
 
                     var sealOnForThis = sealEventSeals.FirstOrDefault(seal => seal.ValveType == matchingType
@@ -651,15 +651,15 @@ namespace SelveVia.Pages
                     // When both an existing and an observed trucker seal are present, both appear
                     // joined by a comma, for example "A1, B2". When only the observed seal is
                     // present, it appears alone.
-                    if (sealOffForThis2 != null)
+                    if (observedSealOffForThis != null)
                     {
                         if (string.IsNullOrEmpty(display.OffValue))
                         {
-                            display.OffValue = sealOffForThis2.SealValue;
+                            display.OffValue = observedSealOffForThis.SealValue;
                         }
                         else
                         {
-                            display.OffValue = display.OffValue + ", " + sealOffForThis2.SealValue;
+                            display.OffValue = display.OffValue + ", " + observedSealOffForThis.SealValue;
                         }
                     }
 

@@ -241,8 +241,8 @@ namespace SelveVia.Pages
 
         protected void AddGap(int gapSize, StackLayout stackLayout)
         {
-            var gap = stackLayout.Children;
-            gap.Add(new BoxView { Color = Color.Transparent, HeightRequest = gapSize });
+            var children = stackLayout.Children;
+            children.Add(new BoxView { Color = Color.Transparent, HeightRequest = gapSize });
         }
 
         public void Add(View view)

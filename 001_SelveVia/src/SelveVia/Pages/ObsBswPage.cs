@@ -86,8 +86,8 @@ namespace SelveVia.Pages
 
       AddGap();
 
-      var gaugerBackGrid = AddBackButton();
-      gaugerBackGrid.SetBinding(IsVisibleProperty, nameof(ViewModel.ShowGaugerReviewUi));
+      var gaugerBackButton = AddBackButton();
+      gaugerBackButton.SetBinding(IsVisibleProperty, nameof(ViewModel.ShowGaugerReviewUi));
     }
 
     SelveVia.Views.ObsBswView CreateObsBswView()

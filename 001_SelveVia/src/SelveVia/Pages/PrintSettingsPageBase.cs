@@ -473,7 +473,7 @@ namespace SelveVia.Pages
 
 			printerSelectionStack.SetBinding(IsVisibleProperty, nameof(ViewModels.PrintSettingsViewModel.ShowPrinterSelectionUi));
 
-			var grid1 = new Grid
+			var noPrinterWarningGrid = new Grid
 			{
 				ColumnDefinitions = new ColumnDefinitionCollection
 				{
@@ -485,23 +485,23 @@ namespace SelveVia.Pages
 			// When no Bluetooth devices are found, this warning row and refresh button are shown.
 			// The picker stack below uses the inverse of the same flag, so exactly one of the two
 			// is visible.
-			grid1.SetBinding(IsVisibleProperty, nameof(ViewModels.PrintSettingsViewModel.ShowNoBluetoothDevicesMessage));
+			noPrinterWarningGrid.SetBinding(IsVisibleProperty, nameof(ViewModels.PrintSettingsViewModel.ShowNoBluetoothDevicesMessage));
 
-			printerSelectionStack.Children.Add(grid1);
+			printerSelectionStack.Children.Add(noPrinterWarningGrid);
 
 			var textMessage = new StyledWarning
 			{
 				Text = Managers.Strings.Get(nameof(SelveVia.Resource.T_NoPrinterDetected_Printing)),
 				HorizontalOptions = LayoutOptions.FillAndExpand
 			};
-			grid1.Children.Add(textMessage, column: 0, row: 0);
+			noPrinterWarningGrid.Children.Add(textMessage, column: 0, row: 0);
 
-			var button1 = new ImageButton
+			var refreshBluetoothButton = new ImageButton
 			{
 				ImageSource = Container.Get<ContentManager>().LoadGlobal("Refresh.png")
 			};
-			button1.Clicked += (not, used) => RefreshBluetoothButtonClicked.Invoke(this, null);
-			grid1.Children.Add(button1, column: 1, row: 0);
+			refreshBluetoothButton.Clicked += (not, used) => RefreshBluetoothButtonClicked.Invoke(this, null);
+			noPrinterWarningGrid.Children.Add(refreshBluetoothButton, column: 1, row: 0);
 
 			var printerPickerStack = new StackLayout();
 			printerSelectionStack.Children.Add(printerPickerStack);

@@ -125,17 +125,17 @@ namespace SelveVia.Pages
         /// </summary>
         private ExtendedToggleSwitch CreateSwitchForShowPreviousTicket()
         {
-            var ticketOriginal = new ExtendedToggleSwitch();
+            var previousTicketSwitch = new ExtendedToggleSwitch();
 
-            ticketOriginal.SetBinding(ExtendedToggleSwitch.IsToggledProperty, "IsPreviousTicketExpanded");
-            ticketOriginal.SetBinding(IsVisibleProperty, "ShowPreviousTicketSwitch");
-            ticketOriginal.OffText = Strings.Get("T_HideTicket_PumperReview");
-            ticketOriginal.OnText = Strings.Get("T_ViewTicket_PumperReview");
-            ticketOriginal.HorizontalOptions = LayoutOptions.End;
-            ticketOriginal.VerticalOptions = LayoutOptions.Start;
-            ticketOriginal.AutomationId = Ids.PreviousSwitch;
+            previousTicketSwitch.SetBinding(ExtendedToggleSwitch.IsToggledProperty, "IsPreviousTicketExpanded");
+            previousTicketSwitch.SetBinding(IsVisibleProperty, "ShowPreviousTicketSwitch");
+            previousTicketSwitch.OffText = Strings.Get("T_HideTicket_PumperReview");
+            previousTicketSwitch.OnText = Strings.Get("T_ViewTicket_PumperReview");
+            previousTicketSwitch.HorizontalOptions = LayoutOptions.End;
+            previousTicketSwitch.VerticalOptions = LayoutOptions.Start;
+            previousTicketSwitch.AutomationId = Ids.PreviousSwitch;
 
-            return ticketOriginal;
+            return previousTicketSwitch;
         }
 
         private static SwitchWithLabel CreateComparisonSwitch()

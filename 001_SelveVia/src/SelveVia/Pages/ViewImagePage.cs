@@ -67,11 +67,11 @@ namespace SelveVia.Pages {
 
 			// Both detail grids share one cell; their IsSent bindings are inverse, so only one is
 			// visible at a time.
-			var detailsStackLayout = CreateUnsentDataGrid();
-			detailsGrid.Children.Add( detailsStackLayout );
+			var unsentDataGrid = CreateUnsentDataGrid();
+			detailsGrid.Children.Add( unsentDataGrid );
 			
-			var sentStackLayout = CreateSentDataGrid();
-			detailsGrid.Children.Add(sentStackLayout);
+			var sentDataGrid = CreateSentDataGrid();
+			detailsGrid.Children.Add(sentDataGrid);
 
 			outterGrid.Children.Add( detailsGrid, 0, 1);
 

@@ -942,19 +942,18 @@ namespace SelveVia.ViewModels
             TankType tankType = Container.Get<IFinder>().GetAssociatedTankType(tank);
             if (tankType != null && tankType.HeightInFeet > 0)
             {
-                // This value is the tank height in inches (feet × 12), despite the name. It
-                // matches the inch gauge readings it divides.
-                decimal heightFeet = tankType.HeightInFeet * 12;
+                // The tank height in inches (feet × 12), matching the inch gauge readings it divides.
+                decimal heightInches = tankType.HeightInFeet * 12;
 
                 // When the reading is null, the division yields null and the ratio falls back to
                 // 0.
-                this.OpeningWaterHeightRatio = this.HeightInformationStackViewModel.OpeningColorCutHeightInches / heightFeet ?? 0;
-                decimal openingOilTotalRatio = this.HeightInformationStackViewModel.OpeningTankHeightInches / heightFeet ?? 0;
+                this.OpeningWaterHeightRatio = this.HeightInformationStackViewModel.OpeningColorCutHeightInches / heightInches ?? 0;
+                decimal openingOilTotalRatio = this.HeightInformationStackViewModel.OpeningTankHeightInches / heightInches ?? 0;
                 this.OpeningOilHeightRatio = openingOilTotalRatio - this.OpeningWaterHeightRatio;
 
                 if (this.HeightInformationStackViewModel.ClosingTankHeightInches != null)
                 {
-                    decimal closingHeightRatio = (this.HeightInformationStackViewModel.ClosingTankHeightInches / heightFeet) ?? 0;
+                    decimal closingHeightRatio = (this.HeightInformationStackViewModel.ClosingTankHeightInches / heightInches) ?? 0;
                     // The fraction of height removed between opening and closing. Example: 0.75
                     // open and 0.5 close gives 0.25 removed. It is negative when the level rose.
                     decimal closingVolumeRatio = openingOilTotalRatio - closingHeightRatio;
@@ -978,7 +977,7 @@ namespace SelveVia.ViewModels
                         }
                         else
                         {
-                            this.ClosingWaterHeightRatio = this.HeightInformationStackViewModel.ClosingColorCutHeightInches / heightFeet ?? 0;
+                            this.ClosingWaterHeightRatio = this.HeightInformationStackViewModel.ClosingColorCutHeightInches / heightInches ?? 0;
                         }
 
                         // Oil at closing is whatever of the closing total is not water.

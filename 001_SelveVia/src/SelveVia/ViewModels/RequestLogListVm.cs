@@ -35,8 +35,8 @@ namespace SelveVia.ViewModels
             {
                 // Caps the summary at 50 characters, so 120 characters of JSON give the first 50
                 // and 30 characters give all 30.
-                int remainder = System.Math.Min(50, requestLog.Json.Length);
-                JsonSummary = requestLog.Json.Substring(0, remainder);
+                int summaryLength = System.Math.Min(50, requestLog.Json.Length);
+                JsonSummary = requestLog.Json.Substring(0, summaryLength);
             }
 
         }

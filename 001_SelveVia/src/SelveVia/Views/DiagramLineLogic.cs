@@ -136,27 +136,27 @@ namespace SelveVia.Views
             {
                 var linePiece = linePieces[i];
 
-                var min1 = System.Math.Min(linePoints[i].X, linePoints[i + 1].X);
-                var max1 = System.Math.Max(linePoints[i].X, linePoints[i + 1].X);
-                var min2 = System.Math.Min(linePoints[i].Y, linePoints[i + 1].Y);
-                var max2 = System.Math.Max(linePoints[i].Y, linePoints[i + 1].Y);
+                var minX = System.Math.Min(linePoints[i].X, linePoints[i + 1].X);
+                var maxX = System.Math.Max(linePoints[i].X, linePoints[i + 1].X);
+                var minY = System.Math.Min(linePoints[i].Y, linePoints[i + 1].Y);
+                var maxY = System.Math.Max(linePoints[i].Y, linePoints[i + 1].Y);
 
                 // Every segment is either horizontal or vertical, so it is drawn as a rectangle
                 // LineWidth thick, centred on the segment.
-                var isHorizontal = min2 == max2;
+                var isHorizontal = minY == maxY;
 
                 Rectangle bounds = default(Rectangle);
                 if (isHorizontal)
                 {
-                    bounds.Left = min1;
-                    bounds.Width = max1 - min1;
-                    bounds.Top = min2 - LineWidth / 2;
+                    bounds.Left = minX;
+                    bounds.Width = maxX - minX;
+                    bounds.Top = minY - LineWidth / 2;
                     bounds.Height = LineWidth;
                 } else
                 {
-                    bounds.Top = min2;
-                    bounds.Height = max2 - min2;
-                    bounds.Left = min1 - LineWidth / 2;
+                    bounds.Top = minY;
+                    bounds.Height = maxY - minY;
+                    bounds.Left = minX - LineWidth / 2;
                     bounds.Width = LineWidth;
                 }
 

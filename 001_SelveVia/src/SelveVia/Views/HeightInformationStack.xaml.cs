@@ -49,7 +49,7 @@ namespace SelveVia.Views {
             openTapGestureRecognizer.Tapped += (not, used) => OpenVolumesClicked?.Invoke(this, null);
             openBoxView.GestureRecognizers.Add(openTapGestureRecognizer);
 
-            var containerStackLayout = new Label {
+            var volumeHeaderLabel = new Label {
                 TextColor = Color.Black,
                 FontSize = 15,
                 Text = Strings.Get("T_Volume_HeightInformation"),
@@ -58,7 +58,7 @@ namespace SelveVia.Views {
             };
             // The header is added after the box so it draws on top of it. Children added later sit
             // above earlier ones in the same cell.
-            Children.Add(containerStackLayout, 0, 0);
+            Children.Add(volumeHeaderLabel, 0, 0);
 
             AddOpeningHeightUi();
             AddOpeningColorCutUi();
@@ -74,17 +74,17 @@ namespace SelveVia.Views {
 
             //Add Closing Header
 
-            var colorCutStack = new BoxView {
+            var closeBoxView = new BoxView {
                 Color = Color.FromRgb(180, 180, 180),
             };
-            Children.Add(colorCutStack, 0, 4);
-            colorCutStack.AutomationId = Ids.CloseVolumes;
+            Children.Add(closeBoxView, 0, 4);
+            closeBoxView.AutomationId = Ids.CloseVolumes;
             // This box spans rows 4–5 (closing gauge and closing colour cut). The closing section
             // has no header row of its own.
-            SetRowSpan(colorCutStack, 2);
+            SetRowSpan(closeBoxView, 2);
             var closeTapGestureRecognizer = new TapGestureRecognizer();
             closeTapGestureRecognizer.Tapped += (not, used) => CloseVolumesClicked?.Invoke(this, null);
-            colorCutStack.GestureRecognizers.Add(closeTapGestureRecognizer);
+            closeBoxView.GestureRecognizers.Add(closeTapGestureRecognizer);
 
             AddClosingHeightUi();
             AddClosingColorCutUi();
@@ -106,7 +106,7 @@ namespace SelveVia.Views {
             openGaugeLabel.SetBinding(Label.TextProperty, nameof(ViewModel.OpenGaugeLabelText));
             tempStackLayout.Children.Add(openGaugeLabel);
 
-            var openingHeightDisplayLabel = AddValueLabel();
+            var openingHeightDisplayLabel = CreateValueLabel();
             openingHeightDisplayLabel.SetBinding(Label.TextProperty, nameof(ViewModel.OpeningHeightDisplay));
             openingHeightDisplayLabel.FontSize = 14;
             openingHeightDisplayLabel.AutomationId = Ids.OpenGaugeValue;
@@ -130,7 +130,7 @@ namespace SelveVia.Views {
             };
             tempStackLayout.Children.Add(openColorCutKeyLabel);
 
-            var openColorCutValueLabel = AddValueLabel();
+            var openColorCutValueLabel = CreateValueLabel();
             openColorCutValueLabel.SetBinding(Label.TextProperty, nameof(ViewModel.OpeningColorCutHeightDisplay));
             openColorCutValueLabel.FontSize = 14;
             openColorCutValueLabel.AutomationId = Ids.OpenColorCutValue;
@@ -150,11 +150,11 @@ namespace SelveVia.Views {
             closeGaugeLabel.SetBinding(Label.TextProperty, nameof(ViewModel.CloseGaugeLabel));
             tempStackLayout.Children.Add(closeGaugeLabel);
 
-            var openingHeightDisplayLabel = AddValueLabel();
-            openingHeightDisplayLabel.SetBinding(Label.TextProperty, nameof(ViewModel.ClosingHeightDisplay));
-            openingHeightDisplayLabel.FontSize = 14;
-            openingHeightDisplayLabel.AutomationId = Ids.CloseGaugeValue;
-            tempStackLayout.Children.Add(openingHeightDisplayLabel);
+            var closingHeightDisplayLabel = CreateValueLabel();
+            closingHeightDisplayLabel.SetBinding(Label.TextProperty, nameof(ViewModel.ClosingHeightDisplay));
+            closingHeightDisplayLabel.FontSize = 14;
+            closingHeightDisplayLabel.AutomationId = Ids.CloseGaugeValue;
+            tempStackLayout.Children.Add(closingHeightDisplayLabel);
             Children.Add(tempStackLayout, 0, 4);
         }
 
@@ -172,7 +172,7 @@ namespace SelveVia.Views {
             closeColorCutKeyLabel.SetBinding(Label.TextProperty, nameof(ViewModel.CloseColorCutLabel));
             tempStackLayout.Children.Add(closeColorCutKeyLabel);
 
-            var closeColorCutValueLabel = AddValueLabel();
+            var closeColorCutValueLabel = CreateValueLabel();
             closeColorCutValueLabel.SetBinding(Label.TextProperty, nameof(ViewModel.ClosingColorCutHeightDisplay));
             closeColorCutValueLabel.AutomationId = Ids.CloseColorCutValue;
             tempStackLayout.Children.Add(closeColorCutValueLabel);
@@ -189,9 +189,9 @@ namespace SelveVia.Views {
         }
 
         /// <summary>
-        /// Only creates and styles the label. The caller must bind it and add it to a stack itself.
+        /// Creates and styles the label; the caller binds it and adds it to a stack.
         /// </summary>
-        private Label AddValueLabel () {
+        private Label CreateValueLabel () {
 
             var valueLabel = new Label { 
                 TextColor = Color.Black,

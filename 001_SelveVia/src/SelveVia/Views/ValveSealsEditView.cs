@@ -200,22 +200,20 @@ namespace SelveVia.Views
             // Appended to end of sealForm
             MainStackLayout.Children.Add(sealGrid);
 
-            var firstSortableSealAreaRow = sealGrid;
-
-            var disagreeButtonToggled = FlowPageBase.CreateCommentView(
+            var disagreeCommentView = FlowPageBase.CreateCommentView(
                 sealSectionUiValues.IsDisagreeCommentVisibleBinding,
                 sealSectionUiValues.DisagreeCommentBinding,
                 sealSectionUiValues.DisagreeCommentAutomationId
             );
 
-            disagreeButtonToggled.Margin = new Thickness(3, 0, 3, 0);
+            disagreeCommentView.Margin = new Thickness(3, 0, 3, 0);
 
             // Row 4 of the six Auto rows is kept for the comment; the entry uses row 1 and the N/A
             // switch row 2. Rows left empty take no height.
-            firstSortableSealAreaRow.Children.Add(disagreeButtonToggled, 0, 4);
+            sealGrid.Children.Add(disagreeCommentView, 0, 4);
             // Spans both columns so the comment uses the full width under the entry and the scan
             // button.
-            Grid.SetColumnSpan(disagreeButtonToggled, 2);
+            Grid.SetColumnSpan(disagreeCommentView, 2);
         }
 
         /// <summary>
