@@ -68,7 +68,7 @@ namespace SelveVia.Flows
             var ixleRiaTankHeightPage = new IxleRiaTankHeightPage();
             // DoOnce keys on the calling member, so a second Next tap while the handler is still
             // running is dropped instead of pushing a second page.
-            ixleRiaTankHeightPage.NextClicked += async (not, ued) => await DoOnce(HandleOpenTankHeightNext);
+            ixleRiaTankHeightPage.NextClicked += async (not, used) => await DoOnce(HandleOpenTankHeightNext);
             ixleRiaTankHeightPage.Title = TicketTypeTitleText;
 
             ixleRiaTankHeightPage.BindingContext = openTankHeightViewModel;

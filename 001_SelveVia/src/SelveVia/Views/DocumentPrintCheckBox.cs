@@ -61,7 +61,7 @@ namespace SelveVia.Views
 
             var touchGesture = new TapGestureRecognizer();
 
-            touchGesture.Tapped += (note, used) =>
+            touchGesture.Tapped += (not, used) =>
             {
                 IsChecked = !IsChecked;
             };
