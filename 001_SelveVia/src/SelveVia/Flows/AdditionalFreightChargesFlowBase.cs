@@ -115,7 +115,7 @@ namespace SelveVia.Flows
 			// A new model is built on every Next click, so values from an earlier click are not
 			// carried over.
 			AdditionalFreightCharges = new AdditionalFreightChargesModel();
-			AdditionalFreightCharges.Version = 1;
+			AdditionalFreightCharges.Version = AdditionalFreightChargesModel.AdditionalFreightChargesVersion.DemurrageAsIndividualCharges;
 			viewModel.ApplyTo(AdditionalFreightCharges);
 			await ProceedAfterAdditionalFreightChargesPage();
 		}

@@ -84,9 +84,7 @@ namespace SelveVia.Pages
 
 		private void SetUpTitle()
 		{
-			Page pageForThisScope = this;
-
-			pageForThisScope.SetBinding(
+			this.SetBinding(
 				TitleProperty, 
 				GetPropertyNameFromContext(screenViewModel => screenViewModel.HomePageTitleText));
 		}
@@ -101,9 +99,7 @@ namespace SelveVia.Pages
 				VisualElement.BackgroundColorProperty, 
 				screenViewModel => screenViewModel.PageBackgroundColor);
 
-			HomePageBase pageForThisScope = this;
-
-			pageForThisScope.MainGrid = new Grid
+			MainGrid = new Grid
 			{
 				RowDefinitions = new RowDefinitionCollection
 				{
@@ -219,9 +215,7 @@ namespace SelveVia.Pages
 
 		private void CreateMiddleStackLayout()
 		{
-			HomePageBase pageForThisScope = this;
-
-			pageForThisScope.MiddleStackLayout = new StackLayout
+			MiddleStackLayout = new StackLayout
 			{
 				Orientation = StackOrientation.Vertical,
 				VerticalOptions = LayoutOptions.StartAndExpand,
@@ -474,9 +468,7 @@ namespace SelveVia.Pages
 		/// </summary>
 		protected void CreateSyncLogic<T>() where T : HomePageSyncLogicBase, new()
 		{
-			HomePageBase pageForThisScope = this;
-
-			pageForThisScope.SyncLogic = new T
+			SyncLogic = new T
 			{
 				RefreshViewModel = RefreshViewModel,
 				AfterShowStartupAction = () => { }

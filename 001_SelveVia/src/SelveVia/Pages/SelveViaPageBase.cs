@@ -17,7 +17,7 @@ namespace SelveVia.Pages
     public class SelveViaPageBase : ContentPage
     {
         /// <summary>
-        /// Not used by the shown buttons, which set their height to 70 directly.
+        /// Height of the back and next buttons.
         /// </summary>
         public const int BackNextButtonHeight = 70;
         /// <summary>
@@ -61,7 +61,7 @@ namespace SelveVia.Pages
                 Command = command,
                 AutomationId = backText + "_Button",
                 VerticalOptions = LayoutOptions.EndAndExpand,
-                HeightRequest = 70,
+                HeightRequest = BackNextButtonHeight,
                 Margin = new Thickness(0, 0, 0, 10),
             };
         }
@@ -78,7 +78,7 @@ namespace SelveVia.Pages
                 Text = backText,
                 AutomationId = backText + "_Button",
                 VerticalOptions = LayoutOptions.EndAndExpand,
-                HeightRequest = 70,
+                HeightRequest = BackNextButtonHeight,
                 Margin = new Thickness(0, 0, 0, 10),
             };
 
@@ -159,7 +159,7 @@ namespace SelveVia.Pages
                 Command = command,
                 AutomationId = nextText + "_Button",
                 VerticalOptions = LayoutOptions.End,
-                HeightRequest = 70,
+                HeightRequest = BackNextButtonHeight,
                 Margin = new Thickness(0, 0, 0, 10),
             };
         }
@@ -173,7 +173,7 @@ namespace SelveVia.Pages
                 Text = nextText,
                 AutomationId = nextText + "_Button",
                 VerticalOptions = LayoutOptions.End,
-                HeightRequest = 70,
+                HeightRequest = BackNextButtonHeight,
                 Margin = new Thickness(0, 0, 0, 10),
             };
 

@@ -96,11 +96,11 @@ namespace SelveVia.Popups
             if (canScroll)
             {
                 var scrollView = new ScrollView();
-                scrollView.Content = (View)MainStackLayout;
+                scrollView.Content = MainStackLayout;
                 frame.Content      = scrollView;
             }
             else
-            { frame.Content = (View)MainStackLayout; }
+            { frame.Content = MainStackLayout; }
 
             return MainStackLayout;
         }

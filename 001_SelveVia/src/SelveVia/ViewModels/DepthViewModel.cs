@@ -30,7 +30,7 @@ namespace SelveVia.ViewModels
 			{
 				// Zero is replaced by 4, so the denominator never divides by zero; FractionalType
 				// throws for anything other than 4 or 8.
-				var newValue = 4;
+				var newValue = defaultIncrement;
 				if (value != 0)
 					newValue = value;
 				Set(newValue);
@@ -197,8 +197,7 @@ namespace SelveVia.ViewModels
 			{
 				var MAX_HEIGHT = 24M;
 				// Compares against a fixed 24 inches; a null total gives false.
-				var result = TotalSelectedInches > MAX_HEIGHT;
-				return result;
+				return TotalSelectedInches > MAX_HEIGHT;
 			}
 		}
 
@@ -306,7 +305,7 @@ namespace SelveVia.ViewModels
 
 		public DepthViewModel()
 		{
-			IncrementDenominator = 4;
+			IncrementDenominator = defaultIncrement;
 			AddValidationRules();
 		}
 

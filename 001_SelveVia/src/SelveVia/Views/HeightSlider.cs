@@ -599,9 +599,7 @@ namespace SelveVia.Views
             // Snaps to the nearest 1/TankIncrementDenominator inch. For example, with a 0.5
             // fraction of the range, a 120 inch maximum and a denominator of 4, 0.5*120*4 = 240,
             // which rounds to 240 and gives 240/4 = 60 inches.
-            var tovalue = (decimal)SelveVia.Math.MathHelper.RoundToInt(percOfRange * MaxHeightInInches * TankIncrementDenominator) / TankIncrementDenominator;
-
-            return tovalue;
+            return (decimal)SelveVia.Math.MathHelper.RoundToInt(percOfRange * MaxHeightInInches * TankIncrementDenominator) / TankIncrementDenominator;
         }
 
         private float HeightInInchesToCanvasY(decimal heightToConvert, bool zoomedIn)
