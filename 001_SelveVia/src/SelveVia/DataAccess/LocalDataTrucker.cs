@@ -274,9 +274,9 @@ namespace SelveVia.DataAccess
                     // still reports success.
                     if (rawText.Length > 2)
                         if (rawText[0] == '<' || rawText[1] == '<')
-                            UserAgnosticData = (TruckerUserAgnosticData)Container.Get<IXmlManager>().XmlDeserializeFromString<T>(rawText);
+                            UserAgnosticData = Container.Get<IXmlManager>().XmlDeserializeFromString<T>(rawText);
                         else
-                            UserAgnosticData = (TruckerUserAgnosticData)JsonConvert.DeserializeObject<T>(rawText);
+                            UserAgnosticData = JsonConvert.DeserializeObject<T>(rawText);
                 }
                 else
                 {
@@ -565,8 +565,7 @@ namespace SelveVia.DataAccess
                 if (toReturn.Succeeded)
                 {
                     toReturn.Succeeded = false;
-                    string errDupe = "Synced data has failed to load. This data will be downloaded again once logged in.";
-                    toReturn.Message = errDupe;
+                    toReturn.Message = "Synced data has failed to load. This data will be downloaded again once logged in.";
                 }
 
                 Container.Get<IMetricReporting>().Report(ex, SelveViaSeverity.Warning);
@@ -609,8 +608,7 @@ namespace SelveVia.DataAccess
                 if (toReturn.Succeeded)
                 {
                     toReturn.Succeeded = false;
-                    string errDupe = "Synced data has failed to load. This data will be downloaded again once logged in.";
-                    toReturn.Message = errDupe;
+                    toReturn.Message = "Synced data has failed to load. This data will be downloaded again once logged in.";
                 }
 
                 Container.Get<IMetricReporting>().Report(ex, SelveViaSeverity.Warning);
@@ -633,26 +631,26 @@ namespace SelveVia.DataAccess
 
             if (Container.Get<IFileOperations>().FileExists(path))
             {
-                string rawText = null;
+                string encryptedText = null;
 
-                response = Container.Get<IFileOperations>().ReadText(path, out rawText);
+                response = Container.Get<IFileOperations>().ReadText(path, out encryptedText);
 
-                if (response.Succeeded && !string.IsNullOrEmpty(rawText))
+                if (response.Succeeded && !string.IsNullOrEmpty(encryptedText))
                 {
-                    string encryptedJson = Container.Get<IEncrypter>().DecryptString(rawText);
+                    string decryptedText = Container.Get<IEncrypter>().DecryptString(encryptedText);
 
                     // Decrypted text of two characters or fewer leaves loadedData default while
                     // the response still reports the read as successful. Callers only assign the
                     // cache when it is non-null.
-                    if (encryptedJson.Length > 2)
+                    if (decryptedText.Length > 2)
                     {
-                        if (encryptedJson[0] == '<' || encryptedJson[1] == '<')
+                        if (decryptedText[0] == '<' || decryptedText[1] == '<')
                         {
-                            loadedData = Container.Get<IXmlManager>().XmlDeserializeFromString<T>(encryptedJson);
+                            loadedData = Container.Get<IXmlManager>().XmlDeserializeFromString<T>(decryptedText);
                         }
                         else
                         {
-                            loadedData = JsonConvert.DeserializeObject<T>(encryptedJson);
+                            loadedData = JsonConvert.DeserializeObject<T>(decryptedText);
                         }
                     }
                 }

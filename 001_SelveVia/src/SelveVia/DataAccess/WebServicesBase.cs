@@ -71,13 +71,13 @@ namespace SelveVia.DataAccess {
         protected static async Task<GeneralNetworkResponse<T>> GetCompressedAsync<T>(string endpoint, string authenticationHeader,
             string authenticationValue,
             int maxTries = 3) where T : new() {
-            var secondGeneralResponse = await GetAsync(endpoint, authenticationHeader, authenticationValue, maxTries);
+            var plainResponse = await GetAsync(endpoint, authenticationHeader, authenticationValue, maxTries);
             var response = new GeneralNetworkResponse<T>(){ DidAttempt = true };
             // Copies status, message and flags from the plain response before Data is filled, so
             // failures still carry their details.
-            response.SetFrom(secondGeneralResponse);
-            if (secondGeneralResponse.Succeeded) {
-                var wrapper = JsonConvert.DeserializeObject<CompressedJsonWrapper>(secondGeneralResponse.Message);
+            response.SetFrom(plainResponse);
+            if (plainResponse.Succeeded) {
+                var wrapper = JsonConvert.DeserializeObject<CompressedJsonWrapper>(plainResponse.Message);
                 var decompressed = wrapper.GetDecompressed();
                 // Deserializing is done off the calling thread since the decompressed text may be
                 // large.
@@ -255,13 +255,13 @@ namespace SelveVia.DataAccess {
         /// if neither marker is found, the message is left whole.
         /// </summary>
         private static void ProcessOutHtmlFormatting(ref string message) {
-            var numValuesLargerThanNegativeOne = new[] {
+            var markerIndexes = new[] {
                 message.IndexOf("The exception message is"),
                 message.IndexOf("</body>"),
             };
             // IndexOf returns -1 for a missing marker, so Max picks a found marker whenever at
             // least one exists.
-            var largestValueIndex = numValuesLargerThanNegativeOne.Max();
+            var largestValueIndex = markerIndexes.Max();
             if(largestValueIndex != -1)
                 message = message.Substring(largestValueIndex);
         }
@@ -391,12 +391,12 @@ namespace SelveVia.DataAccess {
             // For null or empty content no body is written and no ContentLength is set, which is
             // how GET requests are built.
             if(!string.IsNullOrEmpty(content)) {
-                var byte1 = Encoding.UTF8.GetBytes(content);
+                var bytes = Encoding.UTF8.GetBytes(content);
                 // ContentLength is the UTF-8 byte count, not the character count, so non-ASCII
                 // text is sized correctly.
-                request.ContentLength = byte1.Length;
+                request.ContentLength = bytes.Length;
                 using(Stream str = request.GetRequestStream()) {
-                    str.Write(byte1, 0, byte1.Length);
+                    str.Write(bytes, 0, bytes.Length);
                     str.Flush();
                 }
             }
