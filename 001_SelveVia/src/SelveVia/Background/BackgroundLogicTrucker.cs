@@ -136,9 +136,8 @@ namespace SelveVia.Background
         /// </summary>
         async Task<GeneralNetworkResponse> PerformBackgroundSyncAsync(CancellationToken ct, IPopup popup)
         {
-            var TEST_NAME = "PerformBackgroundSyncAsync";
             var metricReporting = Container.Get<IMetricReporting>();
-            metricReporting.TrackMethod(nameof(BackgroundLogicTrucker), TEST_NAME);
+            metricReporting.TrackMethod(nameof(BackgroundLogicTrucker), nameof(PerformBackgroundSyncAsync));
 
             ct.ThrowIfCancellationRequested();
 

@@ -267,8 +267,7 @@ namespace SelveVia.Interfaces
                 return null;
             }
 
-            var wellId = model.WellId;
-            return finder.GetWellByKey(wellId);
+            return finder.GetWellByKey(model.WellId);
         }
 
         public static IReadOnlyCollection<Well> GetSharedWellFromAnyCompanyToTrucking(this IFinder finder, int toTruckingCompanyId)
@@ -731,12 +730,12 @@ namespace SelveVia.Interfaces
 
         public static IxleRiaModel GetNewestSplitParentEligibleIxleRia(this IFinder finder)
         {
-            var username = GetUserApiKey();
+            var userApiKey = GetUserApiKey();
 
             // Newest valid, non-void ticket of this user without a parent, saved within the last day, with fewer than 4 children
             var last =
                 finder.GetAllIxleRias()
-                    .Where(rt => rt.UserApiKey == username && rt.IsValid == true && rt.IsVoid == false && rt.ParentId <= 0)
+                    .Where(rt => rt.UserApiKey == userApiKey && rt.IsValid == true && rt.IsVoid == false && rt.ParentId <= 0)
                     .ToList();
             // SaveTime is treated as DateTime ticks in UTC and compared in local time. A ticket
             // saved 25 hours ago is dropped, one saved 23 hours ago is kept.

@@ -429,9 +429,9 @@ namespace SelveVia.Managers
 
             if (lastLoginAttempt != null)
             {
-                var timeSinceLastAttempt = TimeSpan.FromMinutes(MinutesUntilBadAttemptCounterRefresh) - (loginAttemptTimeStamp - lastLoginAttempt.SystemTimeStamp);
+                var timeUntilCounterRefresh = TimeSpan.FromMinutes(MinutesUntilBadAttemptCounterRefresh) - (loginAttemptTimeStamp - lastLoginAttempt.SystemTimeStamp);
 
-                if (timeSinceLastAttempt <= TimeSpan.Zero)
+                if (timeUntilCounterRefresh <= TimeSpan.Zero)
                 {
                     localDb.BadLoginAttemptCounter = 0;
                     localDb.LastBadLoginAttempt = null;

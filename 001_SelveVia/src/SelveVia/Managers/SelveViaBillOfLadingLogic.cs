@@ -51,8 +51,8 @@ namespace SelveVia.Managers
                     // Only the digits of the device identifier are kept, and at most the last 7,
                     // e.g. "ab12345678cd9" gives "2345678". With no digits the first part is empty
                     // and the number starts with "-".
-                    var userServerIdToCharArray = Container.Get<IDevice>().GetIdentifier().ToCharArray();
-                    userServerIdString = new string(userServerIdToCharArray.Where(char.IsDigit).ToArray());
+                    var deviceIdentifierChars = Container.Get<IDevice>().GetIdentifier().ToCharArray();
+                    userServerIdString = new string(deviceIdentifierChars.Where(char.IsDigit).ToArray());
 
                     if (!string.IsNullOrEmpty(userServerIdString))
                     {

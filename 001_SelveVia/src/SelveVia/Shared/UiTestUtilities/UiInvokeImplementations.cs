@@ -827,7 +827,7 @@ namespace SelveVia.Shared.UiTestUtilities {
                 throw new ArgumentNullException(nameof(itemsSource));
             }
             return itemsSource.FirstOrDefaultEnum(item
-                          => (item as MaterialListViewModel)is MaterialListViewModel materialListViewModel &&
+                          => item is MaterialListViewModel materialListViewModel &&
                              materialListViewModel.Title?.ToLower().Contains(titleLower) == true &&
                              materialListViewModel.Detail?.ToLower().Contains(detailsLower) == true );
         }
@@ -1234,9 +1234,9 @@ namespace SelveVia.Shared.UiTestUtilities {
                     toggleSwitch.IsToggled = !toggleSwitch.IsToggled;
                     return;
                 }
-                var extendedSwitch = foundElement as Switch;
-                if (extendedSwitch != null) {
-                    extendedSwitch.IsToggled = !extendedSwitch.IsToggled;
+                var switchControl = foundElement as Switch;
+                if (switchControl != null) {
+                    switchControl.IsToggled = !switchControl.IsToggled;
                     return;
                 }
                 var radioButton = foundElement as Plugin.InputKit.Shared.Controls.RadioButton;
@@ -1585,16 +1585,16 @@ namespace SelveVia.Shared.UiTestUtilities {
         /// </summary>
         public static GeneralResponse GetGeneralTextPageMessage() {
             var text = "";
-            var x = new GeneralResponse();
+            var lineResponse = new GeneralResponse();
             var i = 0;
             do {
-                x = GetText($"{GeneralTextPage.Ids.GeneralTextPageMessage}_{i}{MarkedAndTextSeparator}false");
-                text += x.Message;
+                lineResponse = GetText($"{GeneralTextPage.Ids.GeneralTextPageMessage}_{i}{MarkedAndTextSeparator}false");
+                text += lineResponse.Message;
                 i++;
-            } while (x.Succeeded);
-            x.Message = text;
-            x.Succeeded = i > 1;
-            return x;
+            } while (lineResponse.Succeeded);
+            lineResponse.Message = text;
+            lineResponse.Succeeded = i > 1;
+            return lineResponse;
         }
         #endregion CustomInputFunctions
         #endregion Helpers
