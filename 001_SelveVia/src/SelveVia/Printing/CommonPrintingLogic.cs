@@ -15,11 +15,11 @@ namespace SelveVia.Printing
 
             // Sorting by type keeps the printed order stable whatever order the charges arrive in;
             // the index passed on is the sorted position.
-            var charges2 = charges.OrderBy(item => item.Type).ToArray();
+            var sortedCharges = charges.OrderBy(item => item.Type).ToArray();
 
-            for (var i = 0; i < charges2.Length; i++)
+            for (var i = 0; i < sortedCharges.Length; i++)
             {
-                var charge = charges2[i];
+                var charge = sortedCharges[i];
                 AddAdditionalFreightCharge(currentTable, charge, i);
                 // A gap after each charge keeps the rows of one charge apart from the next.
                 currentTable.AddGap(false);
@@ -32,7 +32,7 @@ namespace SelveVia.Printing
         /// </summary>
         private static void AddAdditionalFreightCharge(Table currentTable, AdditionalFreightChargesModel charge, int index)
         {
-            if (charge.Version == 0)
+            if (charge.Version == AdditionalFreightChargesModel.AdditionalFreightChargesVersion.InitialVersion)
             {
                 // A ratio of one fills the whole row, so the charge type and its comments print on
                 // separate lines.

@@ -48,8 +48,7 @@ namespace SelveVia.Printing
                 var x = 0;
                 // Each text line sits one LineHeight below the last: line 4 starts at y = 100.
                 var y = LineHeight * LineCount;
-                var s = GetTextLinePrefix(font, size, x, y);
-                return s;
+                return GetTextLinePrefix(font, size, x, y);
             }
         }
 
@@ -426,15 +425,15 @@ namespace SelveVia.Printing
             {
                 // Value text always takes at least one line, even when null, so an empty value
                 // still gets its height.
-                int numberOfNewLinesInTitle = 1;
+                int numberOfLinesInValue = 1;
 
                 if (cell.ValueText != null)
                 {
-                    numberOfNewLinesInTitle = 1 + cell.ValueText.Count(item => item == '\n');
+                    numberOfLinesInValue = 1 + cell.ValueText.Count(item => item == '\n');
                 }
 
                 // Example: a two-line Medium value adds 2 × 40 = 80 dots.
-                cellHeight += numberOfNewLinesInTitle * NewLineHeightFor(cell.ValueFontSize);
+                cellHeight += numberOfLinesInValue * NewLineHeightFor(cell.ValueFontSize);
             }
 
             return cellHeight;

@@ -97,8 +97,7 @@ namespace SelveVia.Printing
 				}
 			}
 
-			var finalResult = text.ToString();
-			return finalResult;
+			return text.ToString();
 		}
     }
 }

@@ -176,17 +176,17 @@ namespace SelveVia.Printing
         {
             var retVal = new List<List<ProcessedCell>>();
 
-            List<ProcessedCell> rows = null;
+            List<ProcessedCell> currentRow = null;
 
             for (var i = 0; i < cells.Length; ++i)
             {
                 if (i == 0 || cells[i].NewLine)
                 {
-                    rows = new List<ProcessedCell>();
-                    retVal.Add(rows);
+                    currentRow = new List<ProcessedCell>();
+                    retVal.Add(currentRow);
                 }
 
-                rows.Add(cells[i]);
+                currentRow.Add(cells[i]);
             }
 
             return retVal;

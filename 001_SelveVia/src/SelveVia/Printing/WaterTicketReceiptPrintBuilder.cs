@@ -430,7 +430,7 @@ namespace SelveVia.Printing
 
 		private static string GetTruckingCompanyName(WaterTicketModel waterTicket, IFinder finder)
 		{
-			string toReturn = waterTicket.AssetSnapShot?.PrimaryTruckingCompanyName ?? finder.GetCompanyByKey(new int?(waterTicket.CreatorCompanyId))?.CompanyName;
+			string toReturn = waterTicket.AssetSnapShot?.PrimaryTruckingCompanyName ?? finder.GetCompanyByKey(waterTicket.CreatorCompanyId)?.CompanyName;
 			// The logged-in user's company name is used only when that user belongs to the
 			// ticket's creator company. This keeps another company's name off the receipt.
 			if (toReturn == null && Container.Has<IPinLoginManager>() && Container.Get<IPinLoginManager>().User != null)
