@@ -27,8 +27,7 @@ namespace SelveVia.Encryption
 		{
 			for (int i = 0; i < value.Length; i++)
 			{
-				byte pass = (byte)value[i];
-				byteArray[i] = pass;
+				byteArray[i] = (byte)value[i];
 			}
 		}
 

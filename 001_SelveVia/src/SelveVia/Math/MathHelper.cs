@@ -197,11 +197,11 @@ namespace SelveVia.Math
             decimal estimatedBarrels;
 
             // Type 1 is taken as already in barrels. Any other type is divided by 42, so 420 → 10.
-            if (meterMeasure.MeterMeasureTypeId == 1)
+            if (meterMeasure.MeterMeasureTypeId == MeterMeasureType.BARRELS)
                 estimatedBarrels = netBarrels.Value;
             else
             {
-                estimatedBarrels = netBarrels.Value / 42;
+                estimatedBarrels = netBarrels.Value / Meter.GallonsPerBarrel;
             }
 
             return estimatedBarrels;

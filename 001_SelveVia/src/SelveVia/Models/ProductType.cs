@@ -267,7 +267,7 @@ namespace SelveVia.Models
             // Only Oil/Condensate, id 3, has a grindout on a water ticket.
             switch (ProductTypeId)
             {
-                case 3 /* OilCondensate */:
+                case OilCondensateId:
                     return true;
                 default:
                     return false;

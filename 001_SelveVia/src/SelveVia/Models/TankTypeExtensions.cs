@@ -26,7 +26,7 @@ namespace SelveVia.Models
             decimal heightInInchesTotal = (tankType.HeightInFeet * 12);
             if (heightInInchesTotal == 0)
                 return 0m;
-            return tankType.VolumeInBarrels / heightInInchesTotal * (decimal)heightInInches;
+            return tankType.VolumeInBarrels / heightInInchesTotal * heightInInches;
         }
 
         public static double GetDiameterInFeet(this TankType tankType)

@@ -315,13 +315,13 @@ namespace SelveVia.Models
 		[XmlIgnore]
 		public TankMeasure OpenTankMeasure
 		{
-			get => TankMeasures.FirstOrDefault(item => item.TankMeasureTypeId == 1);
+			get => TankMeasures.FirstOrDefault(item => item.TankMeasureTypeId == TankMeasure.OpenTankMeasureType);
 			// Replaces every type 1 entry; assigning null just clears them. The passed object is
 			// retagged to type 1.
 			set
 			{
-				TankMeasures.RemoveAll(item => item.TankMeasureTypeId == 1);
-				if (value != null) value.TankMeasureTypeId = 1;
+				TankMeasures.RemoveAll(item => item.TankMeasureTypeId == TankMeasure.OpenTankMeasureType);
+				if (value != null) value.TankMeasureTypeId = TankMeasure.OpenTankMeasureType;
 				if (value != null) TankMeasures.Add(value);
 			}
 		}
@@ -330,11 +330,11 @@ namespace SelveVia.Models
 		[XmlIgnore]
 		public TankMeasure CloseTankMeasure
 		{
-			get => TankMeasures.FirstOrDefault(item => item.TankMeasureTypeId == 2);
+			get => TankMeasures.FirstOrDefault(item => item.TankMeasureTypeId == TankMeasure.CloseTankMeasureType);
 			set
 			{
-				TankMeasures.RemoveAll(item => item.TankMeasureTypeId == 2);
-				if (value != null) value.TankMeasureTypeId = 2;
+				TankMeasures.RemoveAll(item => item.TankMeasureTypeId == TankMeasure.CloseTankMeasureType);
+				if (value != null) value.TankMeasureTypeId = TankMeasure.CloseTankMeasureType;
 				if (value != null) TankMeasures.Add(value);
 			}
 		}

@@ -38,7 +38,7 @@ namespace SelveVia.Models.CalculationPlans
 		private decimal GetNetVolume(MeterMeasure values)
 		{ 
 			decimal grossMeter = (decimal)(values.CloseMeter - values.OpenMeter) * (decimal)values.MeterFactor;
-			double netGravity = CalculateNetGravity((double)(double)values.ObsGravity, (double)(double)values.ObsTemperature);
+			double netGravity = CalculateNetGravity((double)values.ObsGravity, (double)values.ObsTemperature);
 			decimal decimalNetGravity;
 			if (netGravity > (double)decimal.MaxValue)
 			{
@@ -64,21 +64,21 @@ namespace SelveVia.Models.CalculationPlans
 			decimal observedVolumeCorrectionFactor = (decimal)141360.198 / (roundedGravity + (decimal)131.5);
 			decimal observedVolumeCorrectionFactorSquared = observedVolumeCorrectionFactor * observedVolumeCorrectionFactor;
 			decimal DENOM =  (decimal)341.0957 / observedVolumeCorrectionFactorSquared - 0; 
-			decimal RTX = DENOM * ((decimal)temperature - 60);
+			decimal RTX = DENOM * (temperature - 60);
 			decimal QTP = RTX * (1 + 0.8M * RTX);
 			decimal TCF = (decimal)System.Math.Exp(-1 * (double)QTP);
 			return System.Math.Round(TCF, 4);
 		}
 		public double CalculateNetGravity(double gravity, double temperature)
 		{		
-			double pStpItpFInput = gravity; 
-			double gtInput = temperature;
+			double gravityInput = gravity; 
+			double temperatureInput = temperature;
 
 
-			double cValue = 141360.198 / (pStpItpFInput + 131.5);
+			double cValue = 141360.198 / (gravityInput + 131.5);
 			double DENOM = 341.0957 / (cValue * cValue);
 			cValue = (int)((cValue) * 100.0) / 100.0;
-			double RTX = (gtInput - 60.0);
+			double RTX = (temperatureInput - 60.0);
 			double vpTVal = (1.0 - 0.00001278 * RTX - 0.0000000062 * RTX * RTX);
 			double vCorrFactor = System.Math.Exp(-DENOM * RTX * (1.0 + 0.8 * DENOM * RTX));
 			vCorrFactor = (int)((vCorrFactor) * 1000000.0) / 1000000.0;

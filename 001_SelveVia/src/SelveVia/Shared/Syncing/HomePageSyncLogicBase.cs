@@ -502,7 +502,7 @@ namespace SelveVia.Shared.Syncing
             // saved.
             if (previousAction == null)
             {
-                Container.Get<ILocalDataBase>().RequestedStartupAction = new ServerRequestedStartupAction { RemoteCommandCodeId = 1 };
+                Container.Get<ILocalDataBase>().RequestedStartupAction = new ServerRequestedStartupAction { RemoteCommandCodeId = (int)StartupActionCode.SpinnerAndAnnatation };
             }
 
             if (startupManager.ActionState == StartupActionState.Succeeded && startupManager.RequestedStartupAction != null)
@@ -520,7 +520,7 @@ namespace SelveVia.Shared.Syncing
             }
 
             //The hide data buttons variable
-            viewModel.ShouldShowCreateDataButtons = (Container.Get<ILocalDataBase>().RequestedStartupAction == null || Container.Get<ILocalDataBase>().RequestedStartupAction.RemoteCommandCodeId == 1 || Container.Get<ILocalDataBase>().RequestedStartupAction.RemoteCommandCodeId != 2);
+            viewModel.ShouldShowCreateDataButtons = (Container.Get<ILocalDataBase>().RequestedStartupAction == null || Container.Get<ILocalDataBase>().RequestedStartupAction.RemoteCommandCodeId == (int)StartupActionCode.SpinnerAndAnnatation || Container.Get<ILocalDataBase>().RequestedStartupAction.RemoteCommandCodeId != (int)StartupActionCode.AppVersionRequiresAction);
 
             // Let the view model know that maybe a startup action was performed
             AfterShowStartupAction?.Invoke();
