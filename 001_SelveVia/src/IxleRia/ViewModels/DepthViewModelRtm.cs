@@ -75,17 +75,17 @@ namespace IxleRia.ViewModels
             }
             set
             {
-                const int perfectlyDivides = 12;//this is because there are 12 inches per foot
+                const int inchesPerFoot = 12;
 
                 // The old total is captured before the indexes change, so the change notice fires
                 // only for a real change.
-                var temp = TotalSelectedInches;
+                var previousTotal = TotalSelectedInches;
                 if (value != null)
                 {
                     // Example with denominator 4: 30.75 gives 2 feet, remainder 6.75, 6 inches,
                     // and fraction 3. A fraction finer than the denominator is truncated.
-                    var feet = (int)(value / perfectlyDivides);
-                    var remainder = (decimal)value - (feet * 12);//math, so.....we need to multiply feet by 12, to get back to inches, from which we can compare remainder
+                    var feet = (int)(value / inchesPerFoot);
+                    var remainder = (decimal)value - (feet * inchesPerFoot);//math, so.....we need to multiply feet by 12, to get back to inches, from which we can compare remainder
 
                     var inches = (int)remainder;
 
@@ -104,7 +104,7 @@ namespace IxleRia.ViewModels
                     SelectedFractionInchesIndex = -1;
                 }
 
-                if (temp != value)
+                if (previousTotal != value)
                 {
                     NotifyPropertyChanged(nameof(TotalSelectedInches));
                 }
@@ -237,7 +237,7 @@ namespace IxleRia.ViewModels
             }
             set
             {
-                MaxHeightInQuarterInches = (decimal)value * 4;
+                MaxHeightInQuarterInches = value * 4;
             }
         }
 

@@ -131,7 +131,7 @@ namespace IxleRia.ViewModels
         /// </summary>
         public string GetTicketDateString()
         {
-            var backingData = (TicketBase)BackingData;
+            var backingData = BackingData;
             var ticketTime = new DateTime(backingData.SaveTime, DateTimeKind.Utc);
             if (ticketTime.Year < 2000)
             {
@@ -248,7 +248,7 @@ namespace IxleRia.ViewModels
             else if (BackingData.TicketType == TicketType.MeteredTicket)
             {
                 var meteredTicket = (MeteredTicket)BackingData;
-                var meter = Container.Get<IFinder>().GetMeterByKey(((MeteredTicket)BackingData).MeterId);
+                var meter = Container.Get<IFinder>().GetMeterByKey(meteredTicket.MeterId);
                 var meterMeasure = meteredTicket.MeterMeasure;
                 if (meter == null)
                 {

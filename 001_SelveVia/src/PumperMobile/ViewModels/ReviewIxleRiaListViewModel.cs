@@ -218,8 +218,7 @@ namespace PumperMobile.ViewModels
 
             if (ixleRia != null)
             {
-                var pumperIxleRia = ixleRia;
-                hasReviewBeenSubmittedToServer = pumperIxleRia.HasReviewBeenSent;
+                hasReviewBeenSubmittedToServer = ixleRia.HasReviewBeenSent;
             }           
         }
 
@@ -249,8 +248,7 @@ namespace PumperMobile.ViewModels
                         
             if (meteredTicket != null)
             {
-                var pumperMeteredTicket = meteredTicket;
-                hasReviewBeenSubmittedToServer = pumperMeteredTicket.HasReviewBeenSent;
+                hasReviewBeenSubmittedToServer = meteredTicket.HasReviewBeenSent;
             }
         }
 
@@ -311,8 +309,7 @@ namespace PumperMobile.ViewModels
             pumperAcceptedStatus = ticket.PumperAcceptedStatus;
 
             // SaveTime and LocalTimeOffset are tick counts; their sum gives the local save time.
-            var asDate = new DateTime(ticket.SaveTime + ticket.LocalTimeOffset, DateTimeKind.Local);
-            SaveDateLocal = asDate;
+            SaveDateLocal = new DateTime(ticket.SaveTime + ticket.LocalTimeOffset, DateTimeKind.Local);
         }
 
         private void SetVolumeText()
