@@ -272,22 +272,22 @@ namespace IxleRia.Flows
 		/// </summary>
 		private async void HandleCrudeTypeSelected(ListViewPage<TwoTextCell, CrudeTypeViewModel> crudeListPage, Action afterPop)
 		{
-			var selectedCrudeTypeItem = crudeListPage.ViewModel;
+			var listViewModel = crudeListPage.ViewModel;
 
-			var anyWellCrudeTypesSelected = selectedCrudeTypeItem.AllItems.Any(x => x.IsWellCrudeType);
+			var anyWellCrudeTypesListed = listViewModel.AllItems.Any(x => x.IsWellCrudeType);
 
 			// Picking a crude type that is not one of the well's, when the list offers well crude
 			// types, needs a yes/no confirmation. Yes stores it, pops the list and runs afterPop;
 			// no only deselects, so the list page stays open.
-			if (anyWellCrudeTypesSelected && !selectedCrudeTypeItem.SelectedItem.IsWellCrudeType)
+			if (anyWellCrudeTypesListed && !listViewModel.SelectedItem.IsWellCrudeType)
 			{
 				await Container.Get<IPopup>().ShowYesNoMessage(
 					Strings.Get("T_SelectedCrudeTypeDiffers_ObsBswView"),
 					async () =>
 					{
 						CrudeListViewModel.SelectedItem = crudeListPage.ViewModel.SelectedItem;
-						var cvm = CrudeListViewModel.SelectedItem.BackingData;
-						BswValues.CrudeTypeId = cvm.ServerKey;
+						var confirmedCrudeType = CrudeListViewModel.SelectedItem.BackingData;
+						BswValues.CrudeTypeId = confirmedCrudeType.ServerKey;
 						await Container.Get<INavigation>().PopAsync(false);
 
 						afterPop?.Invoke();
@@ -300,8 +300,8 @@ namespace IxleRia.Flows
 			}
 
 			CrudeListViewModel.SelectedItem = crudeListPage.ViewModel.SelectedItem;
-			var cvm2 = CrudeListViewModel.SelectedItem.BackingData;
-			BswValues.CrudeTypeId = cvm2.ServerKey;
+			var selectedCrudeType = CrudeListViewModel.SelectedItem.BackingData;
+			BswValues.CrudeTypeId = selectedCrudeType.ServerKey;
 			await Container.Get<INavigation>().PopAsync(false);
 
 			afterPop?.Invoke();

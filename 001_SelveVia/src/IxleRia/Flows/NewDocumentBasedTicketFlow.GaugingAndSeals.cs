@@ -39,16 +39,16 @@ namespace IxleRia.Flows
             return GetIncompleteLoadRequestsForSelectedCompanies().FirstOrDefault(delegate(LoadRequestModel request)
             {
                 int? assignedDriverUserId = request.AssignedDriverUserId;
-                int? num = userId;
+                int? currentUserId = userId;
                 // The lifted comparison means a request with no assigned driver never matches,
                 // since userId always has a value.
-                if (assignedDriverUserId.GetValueOrDefault() == num.GetValueOrDefault() && assignedDriverUserId.HasValue == num.HasValue)
+                if (assignedDriverUserId.GetValueOrDefault() == currentUserId.GetValueOrDefault() && assignedDriverUserId.HasValue == currentUserId.HasValue)
                 {
-                    int? wellId = request.WellId;
-                    int? wellId2 = selectedMeter.WellId;
+                    int? requestWellId = request.WellId;
+                    int? meterWellId = selectedMeter.WellId;
                     // Two missing well ids count as equal, so a meter without a well matches
                     // requests without a well.
-                    if ((wellId.GetValueOrDefault() == wellId2.GetValueOrDefault()) & (wellId.HasValue == wellId2.HasValue))
+                    if ((requestWellId.GetValueOrDefault() == meterWellId.GetValueOrDefault()) & (requestWellId.HasValue == meterWellId.HasValue))
                     {
                         int? tankId = request.TankId;
                         // A request bound to a tank is excluded whatever its IsMetered value.
@@ -254,9 +254,9 @@ namespace IxleRia.Flows
         /// This returns true for any type other than the two listed, null included, so on rejection
         /// such comments are removed.
         /// </summary>
-        public bool IsDisagreementAfterObsBsw(string disagreementComment)
+        public bool IsDisagreementAfterObsBsw(string disagreementType)
         {
-            if (!(disagreementComment == "ObsBsw") && !(disagreementComment == "RtmLoadRequestTank"))
+            if (!(disagreementType == "ObsBsw") && !(disagreementType == "RtmLoadRequestTank"))
             {
                 return true;
             }

@@ -258,9 +258,9 @@ namespace IxleRia.Flows
             this.associatedGaugerData = null;
             this.RefreshMainPageViewModel();
 
-            string[] disagreementComments = this.GetGaugerTicketDisagreementLocations().ToArray();
+            string[] gaugerDisagreementLocations = this.GetGaugerTicketDisagreementLocations().ToArray();
 
-            this.currentTicketBase.DisagreementComments.RemoveAll(item => disagreementComments.Contains(item.DisagreementType));
+            this.currentTicketBase.DisagreementComments.RemoveAll(item => gaugerDisagreementLocations.Contains(item.DisagreementType));
         }
 
         /// <summary>

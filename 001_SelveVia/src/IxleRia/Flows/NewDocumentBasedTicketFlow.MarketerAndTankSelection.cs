@@ -342,10 +342,10 @@ namespace IxleRia.Flows
             // who owns the well of the parent ticket's tank, or failing that its meter. The tank
             // is checked first, and if nothing resolves, no producer is required.
             int? requiredProducerId = null; // We need to figure out which producer is required to pick this other well
-            var user = CurrentUserCompany;
-            if (user.CompanyTypeAsEnum == CompanyType.Producer)
+            var userCompany = CurrentUserCompany;
+            if (userCompany.CompanyTypeAsEnum == CompanyType.Producer)
             {
-                requiredProducerId = user.CompanyId;
+                requiredProducerId = userCompany.CompanyId;
             }
             else if (ticket != null)
             {
@@ -366,9 +366,9 @@ namespace IxleRia.Flows
             wellTankSelectionFlow.ProducerCompanyId = requiredProducerId;
             wellTankSelectionFlow.MarketingCompanyId = currentTicketBase.MarketingCompanyId;
             int truckingCompanyId = 0;
-            if (user.CompanyTypeAsEnum == CompanyType.Trucking)
+            if (userCompany.CompanyTypeAsEnum == CompanyType.Trucking)
             {
-                truckingCompanyId = user.CompanyId;
+                truckingCompanyId = userCompany.CompanyId;
             }
             else
             {
@@ -439,10 +439,10 @@ namespace IxleRia.Flows
         /// <param name="incompleteLoadRequest">The incomplete load request.</param>
         private Task ApplyAfterTheFactLoadRequest(LoadRequestModel incompleteLoadRequest)
         {
-            // resetForm is passed by reference, so ApplyLoadRequestValuesToTicket can read and
+            // shouldProceed is passed by reference, so ApplyLoadRequestValuesToTicket can read and
             // change it. It starts as true.
-            var resetForm = true;
-            ApplyLoadRequestValuesToTicket(ref resetForm, incompleteLoadRequest);
+            var shouldProceed = true;
+            ApplyLoadRequestValuesToTicket(ref shouldProceed, incompleteLoadRequest);
             // Defaults are applied after the load request values, so they see what the request has
             // already filled in.
             ApplyDefaultsAfterSplitAndLoadRequest();

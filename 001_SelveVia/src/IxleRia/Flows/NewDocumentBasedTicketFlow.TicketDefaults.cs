@@ -343,7 +343,7 @@ namespace IxleRia.Flows
 		{
 			var finder = Container.Get<IFinder>();
 
-			var page = new WellTankMeterSelectionFlow(finder.GetWellByKey(ParentLoadRequest?.WellId))
+			var leaseInfoFlow = new WellTankMeterSelectionFlow(finder.GetWellByKey(ParentLoadRequest?.WellId))
 			{
 				ShouldShowUserLatLong = Container.Get<IDevice>().SupportsMaps && Container.Get<IAppOptionsManager>().UseDeviceLocation,
 				ParentTicketReference = parentTicketReference
@@ -351,13 +351,13 @@ namespace IxleRia.Flows
 
 
 			// Subscribed before the flow starts so the Next step isn't missed.
-			page.FlowEnded += HandleLeaseInfoNext;
+			leaseInfoFlow.FlowEnded += HandleLeaseInfoNext;
 
-			page.LeaseInfoNextButtonText = Strings.Get("T_Next");
-			page.AssociatedLoadRequest = ParentLoadRequest;
-			page.SelectedTank = finder.GetTankByKey(currentTicketBase.TankId);
+			leaseInfoFlow.LeaseInfoNextButtonText = Strings.Get("T_Next");
+			leaseInfoFlow.AssociatedLoadRequest = ParentLoadRequest;
+			leaseInfoFlow.SelectedTank = finder.GetTankByKey(currentTicketBase.TankId);
 
-			await page.StartFlow(WellTankMeterSelectionStartLocation.LeaseInfoPage, false, currentTicketBase.IxleRiaMeasurementMethod);
+			await leaseInfoFlow.StartFlow(WellTankMeterSelectionStartLocation.LeaseInfoPage, false, currentTicketBase.IxleRiaMeasurementMethod);
 		}
 
 		async Task HandleLeaseInfoNext()

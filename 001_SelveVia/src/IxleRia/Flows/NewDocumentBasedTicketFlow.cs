@@ -466,7 +466,7 @@ namespace IxleRia.Flows
 
 		private async Task HandleAfterDispatchedLoadsFinished(LoadRequestFlow flow)
 		{
-			var goToHomePage = true;
+			var shouldProceed = true;
 			var loadRequestTank = default(Tank);
 			var selectedRequest = flow.SelectedLoadRequest;
 			// Clears tank-dependent data before the selected load request is applied, so nothing
@@ -480,16 +480,16 @@ namespace IxleRia.Flows
 
 			if (flow.SelectedLoadRequest != null)
 			{
-				// Only this path can leave goToHomePage false, which skips both the tank agreement
+				// Only this path can leave shouldProceed false, which skips both the tank agreement
 				// page and the next step.
-				loadRequestTank = ApplyLoadRequestValuesToTicket(ref goToHomePage, selectedRequest);
+				loadRequestTank = ApplyLoadRequestValuesToTicket(ref shouldProceed, selectedRequest);
 			}
 			else
 			{
 				ResetDataReturningFromLoadRequest();
 			}
 
-			if (goToHomePage)
+			if (shouldProceed)
 			{
 				// The agreement prompt needs a linked load request, a tank taken from it, and a
 				// ticket that allows tank selection; failing any of these goes straight on.
