@@ -34,23 +34,21 @@ namespace IxleRia.BusinessLogic
                 }
                 else
                 {
-                    // Despite the name, this holds ticket objects, not ids; the intersect below
-                    // compares them with the window list.
-                    var ticketAndChildrenLocalIds = new List<TicketBase>();
+                    var ticketAndChildren = new List<TicketBase>();
                     if (parentTicket != null)
                     {
-                        ticketAndChildrenLocalIds.Add(parentTicket);
-                        ticketAndChildrenLocalIds.AddRange(parentTicket.ChildTickets);
+                        ticketAndChildren.Add(parentTicket);
+                        ticketAndChildren.AddRange(parentTicket.ChildTickets);
                     }
                     else
                     {
-                        ticketAndChildrenLocalIds.Add(selectedTicket);
-                        ticketAndChildrenLocalIds.AddRange(selectedTicket.ChildTickets);
+                        ticketAndChildren.Add(selectedTicket);
+                        ticketAndChildren.AddRange(selectedTicket.ChildTickets);
                     }
                     // Eligible when any valid, non-void member of the family was saved within the
                     // window, even if the checked ticket itself is older.
                     eligible = GetAllTicketsFromEligibleHours(hoursOfEligibilty)
-                                   .Intersect(ticketAndChildrenLocalIds)
+                                   .Intersect(ticketAndChildren)
                                    .Where(item => item.IsValid == true && !item.IsVoid).Any();
                 }
             }
@@ -104,13 +102,13 @@ namespace IxleRia.BusinessLogic
 
         static IReadOnlyCollection<TicketBase> GetAllTickets()
         {
-            var container = Container.Get<IFinder>();
+            var finder = Container.Get<IFinder>();
             var list = new List<TicketBase>();
 
             // Metered and run tickets are merged, children included, so every search above covers
             // both kinds.
-            list.AddRange(container.GetAllMeteredTicketsRecursively());
-            list.AddRange(container.GetAllIxleRiasRecursively());
+            list.AddRange(finder.GetAllMeteredTicketsRecursively());
+            list.AddRange(finder.GetAllIxleRiasRecursively());
 
             return list;
         }

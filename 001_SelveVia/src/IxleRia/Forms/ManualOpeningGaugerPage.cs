@@ -32,20 +32,20 @@ namespace IxleRia.Forms
 
 		protected void CreateViewAndBindings()
 		{
-			var tankLabel = new StyledLabel
+			var gaugerNameLabel = new StyledLabel
 			{
 				Text = Strings.Get(ResourceKeys.T_OpeningGaugerName_TankPage),
 			};
-			MainStackLayout.Children.Add(tankLabel);
+			MainStackLayout.Children.Add(gaugerNameLabel);
 			AddGap(5);
 
-			var tankEntry = new ExtendedEntry
+			var gaugerNameEntry = new ExtendedEntry
 			{
 				CapitalizeWords = true
 			};
-			tankEntry.SetBinding(Entry.TextProperty, nameof(OpeningGaugerFlowViewModel.ManualOpeningGaugerName));
-			tankEntry.AutomationId = Ids.ManualGaugerEntry;
-			MainStackLayout.Children.Add(tankEntry);
+			gaugerNameEntry.SetBinding(Entry.TextProperty, nameof(OpeningGaugerFlowViewModel.ManualOpeningGaugerName));
+			gaugerNameEntry.AutomationId = Ids.ManualGaugerEntry;
+			MainStackLayout.Children.Add(gaugerNameEntry);
 
 		}
 

@@ -97,14 +97,14 @@ namespace IxleRia.Forms
 
 			stackLayout.Children.Add(titleLabel);
 
-			var temperatureEntry = new ExtendedEntry()
+			var entry = new ExtendedEntry()
 			{
 				HorizontalOptions = LayoutOptions.FillAndExpand,
 				Keyboard = isNumeric ? Keyboard.Numeric : Keyboard.Default,
 				AutomationId = "ID_" + property
 			};
-			temperatureEntry.SetTextAndErrorBinding(property);
-			stackLayout.Children.Add(temperatureEntry);
+			entry.SetTextAndErrorBinding(property);
+			stackLayout.Children.Add(entry);
 		}
 
 		#region Event Handlers

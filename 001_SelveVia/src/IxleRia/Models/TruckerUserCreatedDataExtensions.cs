@@ -110,9 +110,9 @@ namespace IxleRia.Models
         private static List<IImageContainingTicket> GetSentIxleRiasWithUnsentImages(this TruckerUserCreatedDataBase userData)
         {
             var sentTicketsWithUnsentImages = new List<IImageContainingTicket>();
-            var allUnsentIxleRias = userData.GetAllIxleRiasRecursively();
+            var allIxleRias = userData.GetAllIxleRiasRecursively();
 
-            var sentIxleRiasWithImages = allUnsentIxleRias.Where(ticket => ticket.IsSent).ToList();
+            var sentIxleRiasWithImages = allIxleRias.Where(ticket => ticket.IsSent).ToList();
 
             foreach (var sentIxleRia in sentIxleRiasWithImages)
             {
@@ -126,9 +126,9 @@ namespace IxleRia.Models
         private static List<IImageContainingTicket> GetSentMeteredTicketsWithUnsentImages(this TruckerUserCreatedDataBase userData)
         {
             var sentTicketsWithUnsentImages = new List<IImageContainingTicket>();
-            var allUnsentMeteredTickets = userData.GetAllMeteredTicketsRecursively();
+            var allMeteredTickets = userData.GetAllMeteredTicketsRecursively();
 
-            var sentMeteredTicketsWithImages = allUnsentMeteredTickets.Where(ticket => ticket.IsSent).ToList();
+            var sentMeteredTicketsWithImages = allMeteredTickets.Where(ticket => ticket.IsSent).ToList();
 
             foreach (var sentMeteredTicket in sentMeteredTicketsWithImages)
             {
@@ -142,9 +142,9 @@ namespace IxleRia.Models
         private static List<IImageContainingTicket> GetSentWaterTicketsWithUnsentImages(this TruckerUserCreatedDataBase userData)
         {
             var sentTicketsWithUnsentImages = new List<IImageContainingTicket>();
-            var allUnsentWaterTickets = userData.GetAllWaterTicketsRecursively();
+            var allWaterTickets = userData.GetAllWaterTicketsRecursively();
 
-            var sentWaterTicketsWithImages = allUnsentWaterTickets.Where(item => item.IsSent).ToList();
+            var sentWaterTicketsWithImages = allWaterTickets.Where(item => item.IsSent).ToList();
 
             foreach (var sentWaterTicket in sentWaterTicketsWithImages)
             {
@@ -161,10 +161,10 @@ namespace IxleRia.Models
         private static List<IImageContainingTicket> GetSentDeliveryTicketsWithUnsentImages(this TruckerUserCreatedDataBase userData)
         {
             var sentTicketsWithUnsentImages = new List<IImageContainingTicket>();
-            var unsentDeliveryTicketsOnMetered = userData.GetAllMeteredTicketsRecursively().SelectMany(item => item.DeliveryTickets).Where(item => item.IsSent);
-            var unsentDeliveryTicketsOnIxleRias = userData.GetAllIxleRiasRecursively().SelectMany(item => item.DeliveryTickets).Where(item => item.IsSent);
+            var sentDeliveryTicketsOnMetered = userData.GetAllMeteredTicketsRecursively().SelectMany(item => item.DeliveryTickets).Where(item => item.IsSent);
+            var sentDeliveryTicketsOnIxleRias = userData.GetAllIxleRiasRecursively().SelectMany(item => item.DeliveryTickets).Where(item => item.IsSent);
 
-            foreach (var sentDeliveryTicket in unsentDeliveryTicketsOnMetered.Concat(unsentDeliveryTicketsOnIxleRias))
+            foreach (var sentDeliveryTicket in sentDeliveryTicketsOnMetered.Concat(sentDeliveryTicketsOnIxleRias))
             {
                 if (sentDeliveryTicket.AssociatedImages.Any(item => !item.IsSent))
                     sentTicketsWithUnsentImages.Add(sentDeliveryTicket);
@@ -181,9 +181,9 @@ namespace IxleRia.Models
         {
             var sentTicketsWithUnsentImages = new List<IImageContainingTicket>();
             var allWaterTickets = userData.GetAllWaterTicketsRecursively();
-            var unsentWaterDeliveryTicketsOnWaterTickets = allWaterTickets.SelectMany(item => item.DeliveryTickets).Where(item => item.IsSent);
+            var sentWaterDeliveryTicketsOnWaterTickets = allWaterTickets.SelectMany(item => item.DeliveryTickets).Where(item => item.IsSent);
 
-            foreach (var sentDeliveryTicket in unsentWaterDeliveryTicketsOnWaterTickets)
+            foreach (var sentDeliveryTicket in sentWaterDeliveryTicketsOnWaterTickets)
             {
                 if (sentDeliveryTicket.AssociatedImages.Any(item => !item.IsSent))
                     sentTicketsWithUnsentImages.Add(sentDeliveryTicket);

@@ -1518,13 +1518,13 @@ namespace IxleRia.Printing
             // On a lease-meter ticket that is not being built, sales seals are shown only if an
             // off or on seal value exists. While building, they are always shown so they can be
             // entered.
-            var isPrimaryTruck = (measurementMethod == IxleRiaMeasurementMethod.LeaseMeter) &&
-                                 parameters.DisplayMode != DisplayMode.BuildingFullTicket;
+            var isLeaseMeterNotBeingBuilt = (measurementMethod == IxleRiaMeasurementMethod.LeaseMeter) &&
+                                            parameters.DisplayMode != DisplayMode.BuildingFullTicket;
 
             var seals = context.CurrentTicket.Seals;
             var openSeal = seals.FirstOrDefault(s => s.SealType == SealTypes.Open && s.ValveType == ValveTypes.Sales);
             var closeSeal = seals.FirstOrDefault(s => s.SealType == SealTypes.Close && s.ValveType == ValveTypes.Sales);
-            var showSalesSeals = !isPrimaryTruck ||
+            var showSalesSeals = !isLeaseMeterNotBeingBuilt ||
                                  openSeal?.SealValue.IsNullOrEmpty() == false ||
                                  closeSeal?.SealValue.IsNullOrEmpty() == false;
             var showOtherValves = measurementMethod != IxleRiaMeasurementMethod.LeaseMeter;
@@ -1678,7 +1678,7 @@ namespace IxleRia.Printing
                 table.Add("Emergency Phone #", () => truckInfo?.EmergencyNumber, 1M / 3M);
                 table.LineBreak();
 
-                Add(Ids.HazmatClass, ticket => GetMaterialId(ticket, finder), blocks: 2M / 3M).AutomationId = Ids.HazmatClass;
+                Add(Ids.HazmatClass, ticket => GetMaterialDescription(ticket, finder), blocks: 2M / 3M).AutomationId = Ids.HazmatClass;
                 Add(Ids.Cargo, ticket => finder.GetCargoTankByKey(ticket.CargoTanksId)?.Description, blocks: 1M / 3M).AutomationId = Ids.Cargo;
             }
 
@@ -1706,7 +1706,7 @@ namespace IxleRia.Printing
         /// <summary>
         /// Free-text material overrides the stored material description.
         /// </summary>
-        private static string GetMaterialId(TicketBase ticket, IFinder finder)
+        private static string GetMaterialDescription(TicketBase ticket, IFinder finder)
         {
             var materialFromDb = Container.Get<IFinder>().GetMaterialByKey(ticket.MaterialId);
 
@@ -2140,13 +2140,13 @@ namespace IxleRia.Printing
                 denominator += 1;
             }
 
-            var truckPlaceholder = string.Empty;
+            var placeholder = string.Empty;
 
             Add(
                 "Purchaser Lease #",
                 ticket => GetCompanyWellData(ticket)?.PurchaserLeaseNumber,
                 1 / denominator,
-                truckPlaceholder
+                placeholder
             );
 
             if (ixleRia != null)
@@ -2155,7 +2155,7 @@ namespace IxleRia.Printing
                     "Purchaser Tank #",
                     ticket => GetCompanyTankData(ticket)?.PurchaserTankNumber,
                     1 / denominator,
-                    truckPlaceholder
+                    placeholder
                 );
             }
 
@@ -2165,7 +2165,7 @@ namespace IxleRia.Printing
                     "Purchaser Destination #",
                     ticket => GetDeliveryConfiguration(ticket)?.PurchaserDestinationNumber,
                     1 / denominator,
-                    truckPlaceholder
+                    placeholder
                 );
             }
 
@@ -2328,13 +2328,13 @@ namespace IxleRia.Printing
                 {
                     // Delivery comments are numbered only when there is more than one, for example
                     // "Delivery Comment 1".
-                    bool multipleDestinations = ticket.DeliveryComments?.Count > 1;
+                    bool hasMultipleDeliveryComments = ticket.DeliveryComments?.Count > 1;
                     int j = 1;
 
                     foreach (DeliveryComment comment in ticket.DeliveryComments)
                     {
                         var title = "Delivery Comment";
-                        if (multipleDestinations)
+                        if (hasMultipleDeliveryComments)
                         {
                             title = title + " " + j.ToString();
                         }

@@ -610,11 +610,11 @@ namespace IxleRia.ViewModels
 			this.AddRule<decimal?>(nameof(this.NetVolume), (value) =>
 			{
 				// Same limits as gross volume: 1,000,000 with a well, otherwise 15,000.
-				var barrelSupport = WellId != null;
+				var hasWell = WellId != null;
 
 				if (HasNetVolume && NetVolumeEnabled)
 				{
-					decimal headerMaximum = (barrelSupport ? 1000000 : 15000);
+					decimal headerMaximum = (hasWell ? 1000000 : 15000);
 					GeneralResponse response = GetWhyIsntValidEntry(NetVolume, NetVolumeTitle, 0m, headerMaximum);
 
 					if (response.Succeeded)
