@@ -246,9 +246,7 @@ namespace WaterTicket.Flows
 
         private async Task HandleSelectNearbyWellClicked(ManualEntryViewModel viewModel)
         {
-            WellListViewModel viewModelSavedAsWellListViewModel = viewModel.SelectedNearbyWell;
-
-            await this.HandleSelectedWell(viewModelSavedAsWellListViewModel.BackingData);
+            await this.HandleSelectedWell(viewModel.SelectedNearbyWell.BackingData);
         }
 
         #region Well Selection
@@ -835,8 +833,8 @@ namespace WaterTicket.Flows
             FilterableListSelectionViewModel<MeterListViewModel> viewModel =
                 new FilterableListSelectionViewModel<MeterListViewModel>();
             viewModel.FilterPredicate =
-                tankListViewModel => tankListViewModel.Title?.ToLowerInvariant()
-                                                             .Contains(viewModel.FilterText.ToLowerInvariant()) ?? false;
+                meterListViewModel => meterListViewModel.Title?.ToLowerInvariant()
+                                                               .Contains(viewModel.FilterText.ToLowerInvariant()) ?? false;
 
             listPage.ItemSelected += (not, used) => this.HandleSelectedMeter(viewModel);
 
