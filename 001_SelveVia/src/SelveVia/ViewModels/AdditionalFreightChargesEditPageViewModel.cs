@@ -473,7 +473,7 @@ namespace SelveVia.ViewModels
             model.CapturedDateTimeLocal = DateTime.Now;
             // Version 1 marks the per-type demurrage layout, which SetFrom reads apart from the
             // version 0 single-type layout.
-            model.Version = 1;
+            model.Version = AdditionalFreightChargesModel.AdditionalFreightChargesVersion.DemurrageAsIndividualCharges;
 
             model.HasLoadingDemurrage = HasLoadingDemurrage;
             if (HasLoadingDemurrage)
@@ -538,7 +538,7 @@ namespace SelveVia.ViewModels
             // Version 0 records hold a single charge with one Type, NumberOfHours and Comments.
             // Only the matching demurrage type is switched on, and the others keep their current
             // values.
-            if (model.Version == 0)
+            if (model.Version == AdditionalFreightChargesModel.AdditionalFreightChargesVersion.InitialVersion)
             {
                 switch (model.Type)
                 {
