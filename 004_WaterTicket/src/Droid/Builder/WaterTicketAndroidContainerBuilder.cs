@@ -10,13 +10,13 @@ namespace WaterTicket.Droid.Builder
 {
     public class WaterTicketAndroidContainerBuilder : AndroidContainerBuilder
     {
-        private const bool ShowAds = false;
+        private const bool UseOwnPathManager = false;
 
 		public override byte[] EncrypterEncryptionKeyBytes { get { return new byte[32]; } }
 
 		public override byte[] EncrypterInitialVectorBytes { get { return new byte[16]; } }
 
-		public WaterTicketAndroidContainerBuilder() : base(false, ShowAds)
+		public WaterTicketAndroidContainerBuilder() : base(false, UseOwnPathManager)
         {
         }
 

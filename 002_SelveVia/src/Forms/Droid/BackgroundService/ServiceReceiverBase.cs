@@ -180,17 +180,17 @@ namespace SelveVia.Forms.Droid.BackgroundService
                 // through the PIN login if it is registered, otherwise the password login.
                 if (!AndroidApplicationStatus.IsActivityVisible)
                 {
-                    bool isGeletLoggedIn = false;
+                    bool isUserLoggedIn = false;
                     if (Container.Has<IPinLoginManager>())
                     {
-                        isGeletLoggedIn = Container.Get<IPinLoginManager>().IsRegisteredWithCompany || Container.Get<IPinLoginManager>().IsRegisteredAsIndividual;
+                        isUserLoggedIn = Container.Get<IPinLoginManager>().IsRegisteredWithCompany || Container.Get<IPinLoginManager>().IsRegisteredAsIndividual;
                     }
                     else if (Container.Has<IPasswordLoginManager>())
                     {
-                        isGeletLoggedIn = Container.Get<IPasswordLoginManager>().IsAnyUserLoggedIn;
+                        isUserLoggedIn = Container.Get<IPasswordLoginManager>().IsAnyUserLoggedIn;
                     }
 
-                    if (isGeletLoggedIn)
+                    if (isUserLoggedIn)
                     {
                         Container.Get<IMetricReporting>().Track(
                             nameof(ServiceReceiverBase),

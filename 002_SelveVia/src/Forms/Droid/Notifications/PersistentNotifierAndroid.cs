@@ -111,10 +111,10 @@ namespace SelveVia.Forms.Droid.Notifications
             };
             // The notification is sent as XML text in an extra because the intent cannot hold the
             // object itself; the receiver reads it back with the same type.
-            var serializedNotifsCation = SerializeNotification(notification);
+            var serializedNotification = SerializeNotification(notification);
 
             var pendingNotificationIntent = new Intent(ApplicationContext, ServiceReciverType);
-            pendingNotificationIntent.PutExtra("SerializedNotification", serializedNotifsCation);
+            pendingNotificationIntent.PutExtra("SerializedNotification", serializedNotification);
             pendingNotificationIntent.PutExtra("PendingIntentAction", (int)SelveViaPendingIntentRequestCode.DelayedNotification);
 
             // The fixed request code makes every delayed notification share one pending intent, so
