@@ -115,13 +115,13 @@ namespace WaterTicket.Flows
             if (currentTicket.AssociatedImages.Any())
             {
                 // Images are numbered from 1 in list order; three images get 1, 2 and 3.
-                var copyOfI = 1;
+                var imageNumber = 1;
 
                 foreach (var image in currentTicket.AssociatedImages)
                 {
                     image.AssociatedTicketType = TicketImageModel.TicketTypes.Water;
-                    image.TicketImageNumber = copyOfI;
-                    copyOfI++;
+                    image.TicketImageNumber = imageNumber;
+                    imageNumber++;
                 }
             }
             WaterTicketSubmissionViewModel parentImageContainerViewModel = null;

@@ -177,12 +177,12 @@ namespace WaterTicket.Flows
         {
             CreateViewModel(out WaterTicketDetailsPageViewModel viewModel, out WaterTicketModel effectiveParent);
 
-            var pdf = new WaterTicketDetailsPage(new List<string>())
+            var detailsPage = new WaterTicketDetailsPage(new List<string>())
             {
                 BindingContext = viewModel
             };
 
-            pdf.PrintClicked += async () =>
+            detailsPage.PrintClicked += async () =>
             {
                 if (viewModel.CurrentTableIndex == 0)
                 {
@@ -198,9 +198,9 @@ namespace WaterTicket.Flows
                 }
             };
 
-            pdf.Title = Strings.Get("T_TicketDetailsTitle_ViewTickets");
+            detailsPage.Title = Strings.Get("T_TicketDetailsTitle_ViewTickets");
 
-            await PushPageAsync(pdf, true);
+            await PushPageAsync(detailsPage, true);
         }
 
         private void CreateViewModel(out WaterTicketDetailsPageViewModel viewModel, out WaterTicketModel effectiveParent)

@@ -45,10 +45,10 @@ namespace WaterTicket.Pages
         {
             base.CreateLayout();
 
-            var agreeAbortGrid = CreateAgreeDisagreeGrid(HandleAgreeClicked, HandleDisagreeClicked, "IsAgreeDisagreeVisible");
+            var agreeDisagreeGrid = CreateAgreeDisagreeGrid(HandleAgreeClicked, HandleDisagreeClicked, "IsAgreeDisagreeVisible");
             // Fixed height keeps the agree/disagree row from collapsing in the stack.
-            agreeAbortGrid.HeightRequest = 80;
-            MainStackLayout.Children.Add(agreeAbortGrid);
+            agreeDisagreeGrid.HeightRequest = 80;
+            MainStackLayout.Children.Add(agreeDisagreeGrid);
         }
 
         /// <summary>

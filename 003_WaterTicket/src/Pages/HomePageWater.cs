@@ -147,21 +147,21 @@ namespace WaterTicket.Pages
         /// </summary>
         protected override Action GetNavigateAwayAction()
         {
-            Action list;
+            Action navigateAwayAction;
 
             var pinLoginManager = SelveVia.Container.Get<SelveVia.Interfaces.IPinLoginManager>();
             // Comparing to false rather than negating treats a null user as "no action" instead of
             // starting the flow.
             if (pinLoginManager.User?.HasSubmittedSignature == false)
             {
-                list = () => new SelveVia.Flows.SignatureFlow().StartFlow();
+                navigateAwayAction = () => new SelveVia.Flows.SignatureFlow().StartFlow();
             }
             else
             {
-                list = null;
+                navigateAwayAction = null;
             }
 
-            return list;
+            return navigateAwayAction;
         }
 
         protected override HomePageViewModelBase CreateViewModel()

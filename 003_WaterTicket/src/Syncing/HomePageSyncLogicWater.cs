@@ -64,12 +64,12 @@ namespace WaterTicket.Syncing
 				fullSyncDue = true;
 			// With no user, both company checks are false, so the choice rests on timing and data
 			// version alone.
-			var isLoggedOutWithNoCompanyId = Container.Get<IPinLoginManager>().User != null && Container.Get<IPinLoginManager>().User.CompanyId <= 0;
+			var isLoggedInWithNoCompanyId = Container.Get<IPinLoginManager>().User != null && Container.Get<IPinLoginManager>().User.CompanyId <= 0;
 			// A user whose company differs from the one that was last fully synced needs a full
 			// sync.
 			var isDifferentCompany = Container.Get<IPinLoginManager>().User != null && Container.Get<IPinLoginManager>().User.CompanyId != LastFullSyncCompanyId;
 
-			if (fullSyncDue || isLoggedOutWithNoCompanyId || isDifferentCompany)
+			if (fullSyncDue || isLoggedInWithNoCompanyId || isDifferentCompany)
 				return SyncType.Full;
 			else
 				return SyncType.Quick;

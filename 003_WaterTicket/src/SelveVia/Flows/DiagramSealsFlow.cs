@@ -223,7 +223,7 @@ namespace SelveVia.Flows
             {
 	            // Only the start flow pushes a valve selection page before each entry page, so
 	            // only then are there three pages per round to remove.
-	            var isTankGauge = StartOrEnd == StartOrEnd.Start;
+	            var hasValveSelectionPage = StartOrEnd == StartOrEnd.Start;
                 // Remove the previously pushed seal review page and the previous entry page (and the valve selection page when starting).
                 var navigation = Container.Get<INavigation>();
                 var navigationStack = navigation.NavigationStack;
@@ -232,7 +232,7 @@ namespace SelveVia.Flows
                 var indexOfSealReviewPage = navigationStack.ToList().IndexOf(sealReviewPage);
                 navigation.RemovePage(sealReviewPage);
                 navigation.RemovePage(navigationStack[indexOfSealReviewPage - 1]);
-                if (isTankGauge)
+                if (hasValveSelectionPage)
                 {
                     navigation.RemovePage(navigationStack[indexOfSealReviewPage - 2]);
                 }
