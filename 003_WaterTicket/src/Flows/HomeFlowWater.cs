@@ -39,8 +39,7 @@ namespace WaterTicket.Flows
                 Container.Get<IPopup>().ShowMessage(response.Message);
             }
 
-            var homePageWater = CreatHomePage();
-            return homePageWater;
+            return CreatHomePage();
         }
 
         private Page CreatHomePage()
@@ -198,11 +197,11 @@ namespace WaterTicket.Flows
 
         private void AskAboutDeliveryTicketWater(WaterTicketModel latestWaterTicket)
         {
-            Tank closerTank = Container.Get<IFinder>().GetTankByKey(latestWaterTicket.SourceTankId);
+            Tank sourceTank = Container.Get<IFinder>().GetTankByKey(latestWaterTicket.SourceTankId);
             Well wellForTank = null;
-            if (closerTank != null)
+            if (sourceTank != null)
             {
-                wellForTank = Container.Get<IFinder>().GetWellByKey(closerTank.WellId);
+                wellForTank = Container.Get<IFinder>().GetWellByKey(sourceTank.WellId);
             }
 
             // A zero save time means it was never set, so the date shows as unknown instead of
@@ -215,7 +214,7 @@ namespace WaterTicket.Flows
             string message = Strings.Get("T_DeliveryPopUpQuestions_DeliveryTicketPopUp")
                 + "\n" + "Ticket #: " + (latestWaterTicket.SelveViaTicketNumber ?? Strings.Get("T_Unknown_Common"))
                 + "\n" + Strings.Get("T_Well_DeliveryTicketPopUp") + ": " + (wellForTank?.ToString() ?? Strings.Get("T_Unknown_Common"))
-                + "\n" + Strings.Get("T_Tank_DeliveryTicketPopUp") + ": " + (closerTank?.ToString() ?? Strings.Get("T_Unknown_Common"))
+                + "\n" + Strings.Get("T_Tank_DeliveryTicketPopUp") + ": " + (sourceTank?.ToString() ?? Strings.Get("T_Unknown_Common"))
                 + "\n" + Strings.Get("T_TicketDateTime_WaterDetails") + ": " + dateCreated;
 
             var buttonTextYes = Strings.Get("T_DeliveryTicketReminder_AddDelivery_ButtonText");
@@ -279,16 +278,16 @@ namespace WaterTicket.Flows
         private async Task GoToArrivedAtShopFlow()
         {
             // Picks the newest non-void ticket across all tickets, not only the current user's.
-            var charge = (((IFinder)Container.Get<IFinder>() as FinderWater).GetAllWaterTickets())
+            var latestTicket = ((Container.Get<IFinder>() as FinderWater).GetAllWaterTickets())
                 .Where(tkt => !tkt.IsVoid).OrderByDescending(tkt => tkt.TicketSaveTimeUtcTicks).FirstOrDefault();
             WaterDeliveryTicket deliveryItem = null;
-            if (charge.DeliveryTickets.Count > 0)
+            if (latestTicket.DeliveryTickets.Count > 0)
             {
                 // With several delivery tickets the most recently saved one is passed on; with
                 // none it stays null.
-                deliveryItem = charge.DeliveryTickets.OrderByDescending(item => item.SaveTimeUtc).FirstOrDefault();
+                deliveryItem = latestTicket.DeliveryTickets.OrderByDescending(item => item.SaveTimeUtc).FirstOrDefault();
             }
-            await new ArrivedAtShopFlow(charge, deliveryItem).StartFlow();
+            await new ArrivedAtShopFlow(latestTicket, deliveryItem).StartFlow();
         }
 
         private async Task GoToSettingsPage()

@@ -508,8 +508,7 @@ public async Task<GeneralNetworkResponse> SendArrivedAtShopAsync(
 		// throws here. Inside SendSingleTicketInternalAsync that exception is not caught.
 		var company = finder.GetAllCompanies().FirstOrDefault(item => item.CompanyId == well.CompanyId);
 		
-		var dto = Container.Get<ModelToDtoConverter>().ToDto(ticket, parentTicket, company);
-		return dto;
+		return Container.Get<ModelToDtoConverter>().ToDto(ticket, parentTicket, company);
 	}
 
 	public async Task<GeneralNetworkResponse> SendTicketAsync(WaterTicketModel ticket,
@@ -662,9 +661,9 @@ public async Task<GeneralNetworkResponse> SendArrivedAtShopAsync(
 		// True only when the attached charge types match every enum value and the counts are
 		// equal. For example, with 3 types attached as A, B, C this is true, while A, A, B gives a
 		// count of 3 but misses C, so add-ons stay allowed.
-		var additonalFreigthAttchedChargesState = (allAdditionalFreightChargesTypes.Count == attachedFreightChargesTypes.Count && allAdditionalFreightChargesTypes.All(attachedFreightChargesTypes.Contains));
+		var allChargeTypesAttached = (allAdditionalFreightChargesTypes.Count == attachedFreightChargesTypes.Count && allAdditionalFreightChargesTypes.All(attachedFreightChargesTypes.Contains));
 		
-		return isNotOlderThanFortyEightHours && !additonalFreigthAttchedChargesState; 
+		return isNotOlderThanFortyEightHours && !allChargeTypesAttached; 
 	}
 
 	private IEnumerable<WaterTicketModel> GetAllTicketsFromLastFortyEightHours()

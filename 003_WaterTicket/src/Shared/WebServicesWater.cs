@@ -242,7 +242,7 @@ namespace WaterTicket.Shared
 			{
 				// Starts as a success without an attempt, so an empty sync list, or one where
 				// every sync succeeds, gives an overall success.
-				GeneralNetworkResponse indiviudalSyncResponse = GeneralNetworkResponse.SuccessfulWithoutAttempt;
+				GeneralNetworkResponse lastFailedSyncResponse = GeneralNetworkResponse.SuccessfulWithoutAttempt;
 				List<GeneralNetworkResponse> sendFailures = new List<GeneralNetworkResponse>();
 
 				foreach (var syncTask in individualSyncs)
@@ -259,17 +259,17 @@ namespace WaterTicket.Shared
 						sendFailures.Add(individualSyncResponse);
 						// Only the last failure decides the overall status. With two failures, the
 						// second one's status code, message and ids are what the caller sees.
-						indiviudalSyncResponse = individualSyncResponse;
+						lastFailedSyncResponse = individualSyncResponse;
 					}
 				}
 
-				allSyncsResponse.StatusCode = indiviudalSyncResponse.StatusCode;
-				allSyncsResponse.ServerExceptionResponse = indiviudalSyncResponse.ServerExceptionResponse;
-				allSyncsResponse.IsConnectivityFailure = indiviudalSyncResponse.IsConnectivityFailure;
-				allSyncsResponse.Identifier = indiviudalSyncResponse.Identifier;
-				allSyncsResponse.Succeeded = indiviudalSyncResponse.Succeeded;
-				allSyncsResponse.Message = indiviudalSyncResponse.Message;
-				allSyncsResponse.ContextualId = indiviudalSyncResponse.ContextualId;
+				allSyncsResponse.StatusCode = lastFailedSyncResponse.StatusCode;
+				allSyncsResponse.ServerExceptionResponse = lastFailedSyncResponse.ServerExceptionResponse;
+				allSyncsResponse.IsConnectivityFailure = lastFailedSyncResponse.IsConnectivityFailure;
+				allSyncsResponse.Identifier = lastFailedSyncResponse.Identifier;
+				allSyncsResponse.Succeeded = lastFailedSyncResponse.Succeeded;
+				allSyncsResponse.Message = lastFailedSyncResponse.Message;
+				allSyncsResponse.ContextualId = lastFailedSyncResponse.ContextualId;
 			}
 			catch (Exception e)
 			{
@@ -342,14 +342,12 @@ namespace WaterTicket.Shared
 
 				if (WebRequestType == WebRequestType.GET)
 				{
-					var tempResponse = await GetWebResponseForArbitraryUserAsync(Name, UserApiKey);
-					response = tempResponse;
+					response = await GetWebResponseForArbitraryUserAsync(Name, UserApiKey);
 				}
 				else
 				{
 					// The POST sends PostDto with the headers for UserApiKey, as the GET path does.
-					var tempResponse = await PostAsync(true, Name, PostDto, "application/json; charset=utf-8", UserApiKey);
-					response = tempResponse;
+					response = await PostAsync(true, Name, PostDto, "application/json; charset=utf-8", UserApiKey);
 				}
 
 				// The timing covers only the network call, not deserialization or assignment.
