@@ -11,8 +11,8 @@ namespace WaterTicket.Extensions
         /// </summary>
         public static bool IsEligibleForArrivedAtShopEvent(this SelveVia.Models.WaterTicketModel waterTicket)
         {
-            long twelveHourTicks = new TimeSpan(12, 0, 0).Ticks;
-            long SecondstimeSinceTicketTicks = (DateTime.UtcNow.Ticks - waterTicket.TicketSaveTimeUtcTicks);
+            long twelveHourTicks = new TimeSpan(GlobalConstants.ElapsedHoursAllowedForEntryArrivedAtShopEvent, 0, 0).Ticks;
+            long timeSinceTicketTicks = (DateTime.UtcNow.Ticks - waterTicket.TicketSaveTimeUtcTicks);
             long? timeSinceRelevantDeliveryDocumentTicks = null;
             if (waterTicket.DeliveryTickets.Count > 0)
             {
@@ -27,7 +27,7 @@ namespace WaterTicket.Extensions
                 }
             }
             // A null delivery age compares as false, so it never qualifies a ticket on its own.
-            if ((SecondstimeSinceTicketTicks < twelveHourTicks || timeSinceRelevantDeliveryDocumentTicks < twelveHourTicks) &&
+            if ((timeSinceTicketTicks < twelveHourTicks || timeSinceRelevantDeliveryDocumentTicks < twelveHourTicks) &&
                 waterTicket.RecordedTimedEvents?.Any(rte => rte.EventType == SelveVia.Models.TimedEventType.ArrivedAtShop) != true)
             {
                 return true;

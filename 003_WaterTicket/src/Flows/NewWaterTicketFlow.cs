@@ -387,7 +387,7 @@ namespace WaterTicket.Flows
         private async Task DecideEnterDestination()
         {
             //REJECTED: no destinations
-            if (currentTicket.IsRejected || (currentTicket.ProductTypeId == 12))
+            if (currentTicket.IsRejected || (currentTicket.ProductTypeId == ProductType.NoProductProductType))
             {
                 DestinationFlowWater.ResetAllDestinationValues(currentTicket);
                 await ProceedAfterDestination();
@@ -430,7 +430,7 @@ namespace WaterTicket.Flows
             viewModel.FlowPageTitle = Strings.Get("T_OrderDestination_LoadRequestDetails");
             // The "no destination" option exists only for product type 12. Any other product that
             // still holds NoDestination falls back to a well site so a valid option is selected.
-            ticketViewModel.DestinationViewModel.ShowNoDestinationOption = currentTicket.ProductTypeId == 12;
+            ticketViewModel.DestinationViewModel.ShowNoDestinationOption = currentTicket.ProductTypeId == ProductType.NoProductProductType;
             if (!ticketViewModel.DestinationViewModel.ShowNoDestinationOption
                 && ticketViewModel.DestinationViewModel.SelectedOption == ExpenseTicketLocationType.NoDestination)
             {

@@ -58,9 +58,7 @@ namespace WaterTicket.Pages
         {
             if (ViewModel != null)
             {
-                // The cast makes sure the BindableObject BindingContext is set.
-                var bindableObject = (BindableObject)listView;
-                bindableObject.BindingContext = ViewModel.WaterTicketViewModels;
+                listView.BindingContext = ViewModel.WaterTicketViewModels;
             }
         }
     }

@@ -344,7 +344,7 @@ namespace SelveVia.Forms.ContainerModels.Droid
                 {
                     reason += cex.Reason.ToString("g");
                 }
-                Container.Get<IMetricReporting>().Report(cex as Exception, $"{nameof(HasRearFacingCamera)}()", $"Failure: {reason}");
+                Container.Get<IMetricReporting>().Report(cex, $"{nameof(HasRearFacingCamera)}()", $"Failure: {reason}");
             }// end:catch
             return toReturn;
         }// end:method
