@@ -269,8 +269,7 @@ namespace WaterTicket.DataAccess
 
         public override void CreateNewUserSpecificSettings()
         {
-            var specificUserSpeficicSettings = new WaterTicket.Models.UserSpecificSettingsModel();
-            SetUserSpecificSettings(specificUserSpeficicSettings);
+            SetUserSpecificSettings(new WaterTicket.Models.UserSpecificSettingsModel());
         }
 
         public override void SetUserSpecificSettings(UserSpecificSettingsModelBase userSpecificSettings)

@@ -32,8 +32,7 @@ namespace WaterTicket.DataAccess
         /// </summary>
         public async Task<GeneralNetworkResponse> PerformQuickSyncAsync(System.Threading.CancellationToken ct, IPopup popup = null)
         {
-            var toReturn = await PerformSyncInternalAsync(SyncType.Quick, ct, popup);
-            return toReturn;
+            return await PerformSyncInternalAsync(SyncType.Quick, ct, popup);
         }
 
         /// <summary>
@@ -41,8 +40,7 @@ namespace WaterTicket.DataAccess
         /// </summary>
         public async Task<GeneralNetworkResponse> PerformFullSyncAsync(System.Threading.CancellationToken ct, IPopup popup = null)
         {
-            var toReturn = await PerformSyncInternalAsync(SyncType.Full, ct, popup);
-            return toReturn;
+            return await PerformSyncInternalAsync(SyncType.Full, ct, popup);
         }
         #endregion
         #region Private Methods

@@ -21,9 +21,7 @@ namespace WaterTicket.Flows
     {
         protected override MultiPinUserLoginPageBase CreateMultiUserPinLoginPage()
         {
-            MultiPinUserLoginPageBase devicePage = base.CreateMultiUserPinLoginPage();
-
-            return devicePage;
+            return base.CreateMultiUserPinLoginPage();
         }
         
         protected override PinLoginFlowBase CreatePinLoginFlow()

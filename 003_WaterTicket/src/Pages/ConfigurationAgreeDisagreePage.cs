@@ -50,12 +50,11 @@ namespace WaterTicket.Pages
 
         View CreateTopLabel()
         {
-            var stack = new StyledLabel
+            return new StyledLabel
             {
                 Text = Strings.Get("T_DoYouAgreeWithWaterTicketConfig_AgreeDisagree"),
                 HorizontalOptions = LayoutOptions.Center
             };
-            return stack;
         }
 
         View CreateConfigurationDisplay()
