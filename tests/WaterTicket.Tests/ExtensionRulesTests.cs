@@ -18,7 +18,7 @@ namespace WaterTicket.Tests
         }
 
         [Fact]
-        public void WordWrapBreaksAtTheLastSpaceWithinTheWidthAndKeepsParagraphs()
+        public async Task WordWrapBreaksAtTheLastSpaceWithinTheWidthAndKeepsParagraphs()
         {
             string nl = Environment.NewLine;
             string wrapped = ("Tank one is full" + nl + nl + "ok").ToWordWrapped(10);
@@ -27,8 +27,8 @@ namespace WaterTicket.Tests
             Assert.Equal("abc", "abc".ToWordWrapped(0));
             // A part that starts at a slash and has no break within the width is cut at the width.
             var slashed = Task.Run(() => "ab/cdefghijk".ToWordWrapped(7));
-            Assert.True(slashed.Wait(TimeSpan.FromSeconds(10)));
-            Assert.Equal("ab" + nl + "/cdefgh" + nl + "ijk", slashed.Result);
+            Assert.Same(slashed, await Task.WhenAny(slashed, Task.Delay(TimeSpan.FromSeconds(10))));
+            Assert.Equal("ab" + nl + "/cdefgh" + nl + "ijk", await slashed);
         }
 
         [Fact]
