@@ -303,6 +303,12 @@ namespace WaterTicket.Tests
             AddDeliveryTicketThenAskForANewTicket();
             app.TapButton("No");
 
+            // A well chosen first and left with Back gives way to the well of the tank scanned next.
+            app.TapCustomUi("FindNearbyWellsRadio", true);
+            app.SelectCellTextContains("WellForWaterTickets");
+            Assert.True(app.WaitForElementContaining("TankForWaterTicket2 (WellForWaterTickets)", true));
+            app.TapButton("Back");
+
             // The second: the tank of well 30890 scanned beside it, condensate with its grind-out, rejected with a broken seal and a volume.
             HostDevice.Latitude = 35.8502;
             HostDevice.Longitude = -97.9201;
