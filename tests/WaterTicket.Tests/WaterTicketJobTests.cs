@@ -422,6 +422,14 @@ namespace WaterTicket.Tests
                 Assert.Equal("No internet connection. A connection is needed to send the ticket.", FirstDocument().ErrorMessage);
                 Assert.False(AppTickets().Single().IsSent);
                 Assert.Empty(ServerState()["Tickets"]);
+                // A delivery comment waits for its ticket to be sent.
+                app.TapButton("AddDeliveryCommentButton");
+                app.EnterText("CommentEditor", "gate was locked");
+                app.TapButton("Next_Button");
+                app.EnterText("EnteredPin_Entry", "1111");
+                app.TapButton("Accept_Button");
+                Assert.True(app.WaitForElementExact("The original ticket has not been submitted yet. Send it first."));
+                app.TapButton("Next_Button");
                 app.TapButton("OK_Button");
                 Assert.True(app.WaitForElementExact("1 unsent ticket"));
             }
