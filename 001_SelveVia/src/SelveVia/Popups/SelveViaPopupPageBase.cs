@@ -237,24 +237,7 @@ namespace SelveVia.Popups
                                           return;
                                       }
 
-                                      // Pages shown through normal navigation pop from the modal
-                                      // or regular stack according to IsModal; otherwise the page
-                                      // removes itself from the popup stack.
-                                      if (actsAsNonPopupPage)
-                                      {
-                                          if (IsModal)
-                                          {
-                                              await Container.Get<INavigation>().PopModalAsync();
-                                          }
-                                          else
-                                          {
-                                              await Container.Get<INavigation>().PopAsync();
-                                          }
-                                      }
-                                      else
-                                      {
-                                          PopThis();
-                                      }
+                                      await DefaultBackClickedAsync();
                                   };
             return backButton;
         }
@@ -284,6 +267,10 @@ namespace SelveVia.Popups
             return backButton;
         }
 
+        /// <summary>
+        /// Pages shown through normal navigation pop from the modal or regular stack according to
+        /// IsModal; otherwise the page removes itself from the popup stack.
+        /// </summary>
         private async Task DefaultBackClickedAsync()
         {
             if (!actsAsNonPopupPage)
