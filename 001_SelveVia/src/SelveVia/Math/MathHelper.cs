@@ -41,11 +41,7 @@ namespace SelveVia.Math
         {
             // Example: a 20 ft tank holding 400 bbl gives 240 inches and 400/240 ≈ 1.667 bbl per
             // inch. A zero height gives 0.
-            decimal inchesInTheTank = tankType.HeightInFeet*12;
-            if (inchesInTheTank == 0)
-                return 0m;
-            decimal barrelsForEachInchOnTank = tankType.VolumeInBarrels/inchesInTheTank;
-            return inches*barrelsForEachInchOnTank;
+            return tankType.HeightToBarrelsVolume(inches);
         }
         
         [Obsolete("Use the extension method for decimals")]
