@@ -34,12 +34,7 @@ namespace SelveVia.Views
             // points changes.
             for (int i = 0, count = points.Count - 1; i < count; i++)
             {
-                var boxView = new BoxView();
-                boxView.Color = Color.Black;
-
-                linePieces.Add(boxView);
-
-                AbsoluteLayout.Children.Add(boxView);
+                AddLinePiece();
             }
 
             if (ShouldDisplayCircle)
@@ -50,6 +45,16 @@ namespace SelveVia.Views
 
                 AbsoluteLayout.Children.Add(circleImage);
             }
+        }
+
+        private void AddLinePiece()
+        {
+            var boxView = new BoxView();
+            boxView.Color = Color.Black;
+
+            linePieces.Add(boxView);
+
+            AbsoluteLayout.Children.Add(boxView);
         }
 
         private void HandleCircleSizeChanged(object sender, System.EventArgs e)
@@ -120,10 +125,7 @@ namespace SelveVia.Views
 
             while (linePieces.Count < linePoints.Count - 1)
             {
-                var boxView = new BoxView();
-                boxView.Color = Color.Black;
-                linePieces.Add(boxView);
-                AbsoluteLayout.Children.Add(boxView);
+                AddLinePiece();
             }
             while (linePieces.Count > linePoints.Count - 1)
             {
