@@ -838,12 +838,7 @@ namespace SelveVia.Views
             }
         }
 
-        protected void AddDestination(ReadonlyDisplayAdder adder, string automationId)
-        {
-            AddDestination(ViewModel, adder, automationId);
-        }
-
-        private void AddDestination(TicketDetailViewModel viewModel, ReadonlyDisplayAdder adder, string automationId)
+        protected void AddDestination(TicketDetailViewModel viewModel, ReadonlyDisplayAdder adder, string automationId)
         {
             // Destination fields are editable only on an editable ticket that has no parent. On
             // child tickets they are read-only and show the values as they stood when the view was
