@@ -36,6 +36,6 @@ namespace SelveVia.Models
 
         [XmlIgnore]
         [JsonIgnore]
-        public string PasswordHash => Password;
+        public string PasswordHash => Container.Get<SelveVia.Interfaces.IEncrypter>().EncryptStringToSha1(Password);
     }
 }
