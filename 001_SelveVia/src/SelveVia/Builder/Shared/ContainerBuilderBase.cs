@@ -47,8 +47,10 @@ namespace SelveVia.Builder.Shared
                 InitializeMetricReporting();
             }
 
-            // Objects supplied by the caller are registered before the shared set, so a shared
-            // registration for the same type comes later and is the one that stays.
+            SetSharedContainers();
+
+            // Objects supplied by the caller are registered after the shared set, so they replace
+            // a shared registration for the same type.
             if (premadeObjects != null)
             {
                 foreach (var item in premadeObjects)
@@ -56,8 +58,6 @@ namespace SelveVia.Builder.Shared
                     Container.Set(item.Key, item.Value);
                 }
             }
-
-            SetSharedContainers();
             // This runs last, so an application can replace any shared service by registering the
             // same type again.
             SetApplicationSpecificContainers();
