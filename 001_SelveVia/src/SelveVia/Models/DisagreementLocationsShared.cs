@@ -134,6 +134,12 @@ namespace SelveVia.Models
                     return Managers.Strings.Get("T_TruckerOpenLeftEqualizingOverflowRecyclingValveSealName", forcedLanguage);
                 case EqualizingOverflowRightValveOpeningSeal:
                     return Managers.Strings.Get("T_TruckerOpenRightEqualizingOverflowRecyclingValveSealName", forcedLanguage);
+                case RecycleValveExistingSeal:
+                    return Managers.Strings.Get("T_TruckerExistingRecycleValveSealName", forcedLanguage);
+                case RecycleValveClosingSeal:
+                    return Managers.Strings.Get("T_TruckerClosingRecycleValveSealName", forcedLanguage);
+                case RecycleValveOpeningSeal:
+                    return Managers.Strings.Get("T_TruckerOpenRecycleValveSealName", forcedLanguage);
                 case DeliveryLocation:
                     return Managers.Strings.Get("T_DeliveryLocation_DestinationUi", forcedLanguage);
                 case RtmLoadRequestTank:
