@@ -239,10 +239,8 @@ namespace SelveVia.ViewModels
             if (response.Succeeded)
             {
                 // The valves are checked in order: production, then left, then right, then
-                // recycle. A later valve is only examined when every earlier valve has its ending
-                // Open seal set, so each run reports at most one reopen problem. Example: if
-                // production has no ending seal but a starting Close, the left, right and recycle
-                // checks are skipped.
+                // recycle. A later valve is examined while no earlier valve has failed, so each
+                // run reports at most one reopen problem.
                 if (!IsSealSet(endingProductionOpenSealValue))
                 {
                     if (IsSealSet(startingProductionCloseSealValue))
@@ -256,7 +254,8 @@ namespace SelveVia.ViewModels
                         response.Succeeded = false;
                     }
                 }
-                else if (!IsSealSet(endingLeftOpenSealValue))
+
+                if (response.Succeeded && !IsSealSet(endingLeftOpenSealValue))
                 {
                     if (IsSealSet(startingLeftCloseSealValue))
                     {
@@ -269,7 +268,8 @@ namespace SelveVia.ViewModels
                         response.Succeeded = false;
                     }
                 }
-                else if (!IsSealSet(endingRightOpenSealValue))
+
+                if (response.Succeeded && !IsSealSet(endingRightOpenSealValue))
                 {
                     if (IsSealSet(startingRightCloseSealValue))
                     {
@@ -282,7 +282,8 @@ namespace SelveVia.ViewModels
                         response.Succeeded = false;
                     }
                 }
-                else if (!IsSealSet(endingRecycleOpenSealValue))
+
+                if (response.Succeeded && !IsSealSet(endingRecycleOpenSealValue))
                 {
                     if (IsSealSet(startingRecycleCloseSealValue))
                     {
