@@ -10,7 +10,9 @@ namespace SelveVia.ViewModels
     /// </summary>
     public abstract class ListViewCustomViewModel : ViewModel
     {
-        public string MessageShownIfNoItems { get; set; }
+        private string messageShownIfNoItems;
+
+        public string MessageShownIfNoItems { get => messageShownIfNoItems; set => SetProperty(ref messageShownIfNoItems, value); }
 
         /// <summary>
         /// Gets the number of items in the <see cref="AllItems"/> collection.  This Include any items that are currently filtered out.
@@ -37,11 +39,16 @@ namespace SelveVia.ViewModels
         public ObservableCollection<TViewModel> AllItems => allItems;
 
         /// <summary>
-        /// AllItems is the same collection instance throughout, so changes to its contents do not
-        /// by themselves raise a change for this count.
+        /// AllItems is the same collection instance throughout, so a change to its contents raises
+        /// a change for this count, and through it for ShowNoItemsMessage.
         /// </summary>
         [DependsOn(nameof(AllItems))]
         public override int AllItemCount => AllItems?.Count ?? 0;
+
+        public ListViewCustomViewModel()
+        {
+            allItems.CollectionChanged += (sender, args) => NotifyPropertyChanged(nameof(AllItemCount));
+        }
 
         protected TViewModel selectedItem
             = new TViewModel();
