@@ -6,6 +6,7 @@ using System.Text.Json.Nodes;
 using System.Threading;
 using Android.App;
 using Android.Content;
+using Android.OS;
 using Rg.Plugins.Popup.Services;
 using SelveVia;
 using SelveVia.Enums;
@@ -83,8 +84,12 @@ namespace WaterTicket.Tests
             try
             {
                 session.Phone.FireAlarms();
+                var power = (PowerManager)Android.App.Application.Context.GetSystemService(Context.PowerService);
+                // The wake lock keeps the phone awake for as long as the sync runs.
+                Assert.True(session.Phone.OnMain(() => !Container.Get<IBackgroundLogic>().SyncInProgress || power.HeldWakeLocks == 1));
                 SyncJobTests.WaitFor(() => SyncJobTests.State(session)["Syncs"].AsArray().Count == syncs + 1);
                 SyncJobTests.WaitFor(() => !session.Phone.OnMain(() => Container.Get<IBackgroundLogic>().SyncInProgress));
+                SyncJobTests.WaitFor(() => power.HeldWakeLocks == 0);
             }
             finally
             {

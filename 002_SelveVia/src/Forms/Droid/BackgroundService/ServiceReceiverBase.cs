@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Threading;
+using System.Threading.Tasks;
 using System.Xml;
 using System.Xml.Serialization;
 
@@ -124,7 +125,7 @@ namespace SelveVia.Forms.Droid.BackgroundService
         /// while another is still running is dropped rather than queued.
         /// </summary>
         SemaphoreSlim semaphoreSlim = new SemaphoreSlim(1, 1);
-        private void HandleBackgroundSyncIntent(Context context)
+        private async void HandleBackgroundSyncIntent(Context context)
         {
             bool lockTaken = false;
             try
@@ -140,11 +141,11 @@ namespace SelveVia.Forms.Droid.BackgroundService
                     try
                     {
                         // do the work!
-                        PerformBackgroundAction(context);
+                        await PerformBackgroundAction(context);
                     }
                     finally
                     {
-                        // The wake lock is released even when PerformBackgroundAction throws.
+                        // The wake lock is released once the sync has finished, even when it throws.
                         wl.Release();
                     }
                 }
@@ -172,7 +173,7 @@ namespace SelveVia.Forms.Droid.BackgroundService
             }
         }
 
-        private void PerformBackgroundAction(Context context)
+        private async Task PerformBackgroundAction(Context context)
         {
             try
             {
@@ -206,9 +207,8 @@ namespace SelveVia.Forms.Droid.BackgroundService
                         if (!backgroundLogic.SyncInProgress)
                         {
                             Container.Get<IMetricReporting>().TrackMethod();
-                            // Not awaited: the semaphore and wake lock are released once the call
-                            // returns, which can be before the async sync finishes.
-                            backgroundLogic.PerformBackgroundLogicAsync(nameof(PerformBackgroundAction));
+                            // Awaited, so the semaphore and wake lock are held until the sync finishes.
+                            await backgroundLogic.PerformBackgroundLogicAsync(nameof(PerformBackgroundAction));
                         }
                     }
                 }
