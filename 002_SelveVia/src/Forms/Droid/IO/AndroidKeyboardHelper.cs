@@ -10,9 +10,9 @@ namespace SelveVia.Forms.Droid.IO
     {
         public void HideKeyboard()
         {
-            var context = Application.Context;
+            var context = AndroidApplicationStatus.CurrentActivity ?? Application.Context;
             var inputMethodManager = context.GetSystemService(Context.InputMethodService) as InputMethodManager;
-            // Nothing is hidden unless the context is an Activity.
+            // The keyboard belongs to the current activity's window; without one nothing is hidden.
             if (inputMethodManager != null && context is Activity)
             {
                 var activity = context as Activity;
