@@ -290,7 +290,7 @@ namespace SelveVia.Shared.Syncing
             {
                 // Two minutes after creation the token cancels itself. Any subclass step that
                 // honours the token then throws OperationCanceledException, which the catch below
-                // swallows without showing a message or calling AfterSendAndSync.
+                // ends as an unsuccessful sync.
                 cts = new CancellationTokenSource(2 * 60 * 1000); // Two minutes timeout exception for all syncing after awaits
                 var ticketSendResponse = GeneralNetworkResponse.SuccessfulWithoutAttempt;
                 var databaseSyncResponse = GeneralNetworkResponse.SuccessfulWithoutAttempt;
@@ -362,6 +362,7 @@ namespace SelveVia.Shared.Syncing
             }
             catch (OperationCanceledException)
             {
+                AfterSendAndSync(false);
             }
             catch (Exception ex)
             {
