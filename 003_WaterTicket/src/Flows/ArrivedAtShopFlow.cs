@@ -205,11 +205,8 @@ namespace WaterTicket.Flows
 
 		private async Task RemoveFailedArrivalEventFromTicket ()
 		{
-			// Removes the first arrival event of that type, which may be an older one than the
-			// event just added.
-			var arrivalEvent = currentTicket.RecordedTimedEvents.FirstOrDefault (
-				item => item.EventType == TimedEventType.ArrivedAtShop);
-			currentTicket.RecordedTimedEvents.Remove (arrivalEvent);
+			// Removes the event just added, not an older arrival event of the same type.
+			currentTicket.RecordedTimedEvents.Remove (arrivalEventModel.RecordedTimedEvent);
 
 			await Container.Get<LocalDataWater> ().SaveUserCreatedData ();
 		}
