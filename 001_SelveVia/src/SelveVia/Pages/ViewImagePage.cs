@@ -54,8 +54,8 @@ namespace SelveVia.Pages {
 			var outterGrid = new Grid { RowDefinitions = { new RowDefinition { Height = GridLength.Star }, new RowDefinition { Height = GridLength.Auto } } };
 			outterGrid.VerticalOptions = LayoutOptions.FillAndExpand;
 
-			// The grid is added here and again by CreateLayout, so it is added to MainStackLayout
-			// twice.
+			// CreateLayout adds the grid again; the children collection ignores a child it already
+			// holds, so the grid stands once in MainStackLayout.
 			MainStackLayout.Children.Add( outterGrid );
 
 			// The factory makes a new stream from the same bytes each time, so the image can be
