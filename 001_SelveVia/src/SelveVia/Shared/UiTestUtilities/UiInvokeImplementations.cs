@@ -139,14 +139,12 @@ namespace SelveVia.Shared.UiTestUtilities {
             Func<Element, bool> isMatch = possibleMatch => {
                 ExtendedPicker extendedPicker = possibleMatch as ExtendedPicker;
                 if (extendedPicker != null) {
-                    // SelectedItem is dereferenced without a null check; a picker with no
-                    // selection and a different AutomationId throws inside isMatch, and that stops
-                    // the search with an error.
-                    return extendedPicker.IsVisible && (extendedPicker.AutomationId == markedOrText || extendedPicker.SelectedItem.ToString() == markedOrText);
+                    // A picker with no selection can match only by its AutomationId.
+                    return extendedPicker.IsVisible && (extendedPicker.AutomationId == markedOrText || extendedPicker.SelectedItem?.ToString() == markedOrText);
                 }
                 FullPagePickerStandard fullPagePickerStandard = possibleMatch as FullPagePickerStandard;
                 if (fullPagePickerStandard != null) {
-                    return fullPagePickerStandard.IsVisible && (fullPagePickerStandard.AutomationId == markedOrText || fullPagePickerStandard.SelectedItem.ToString() == markedOrText);
+                    return fullPagePickerStandard.IsVisible && (fullPagePickerStandard.AutomationId == markedOrText || fullPagePickerStandard.SelectedItem?.ToString() == markedOrText);
                 }
                 return false;
             };
@@ -213,17 +211,16 @@ namespace SelveVia.Shared.UiTestUtilities {
             Func<Element, bool> isMatch = possibleMatch => {
                 Switch switchControl = possibleMatch as Switch;
                 if (switchControl != null) {
-                    // A switch whose AutomationId is null throws here, and that ends the search
-                    // with an error.
-                    return switchControl.AutomationId.ToLower().Contains(textLower);
+                    // A switch whose AutomationId is null never matches.
+                    return switchControl.AutomationId?.ToLower().Contains(textLower) == true;
                 }
                 SwitchWithLabel switchWithLabel = possibleMatch as SwitchWithLabel;
                 if (switchWithLabel != null) {
-                    return switchWithLabel.AutomationId.ToLower().Contains(textLower);
+                    return switchWithLabel.AutomationId?.ToLower().Contains(textLower) == true;
                 }
                 ExtendedToggleSwitch extendedToggleSwitch = possibleMatch as ExtendedToggleSwitch;
                 if (extendedToggleSwitch != null) {
-                    return extendedToggleSwitch.AutomationId.ToLower().Contains(textLower);
+                    return extendedToggleSwitch.AutomationId?.ToLower().Contains(textLower) == true;
                 }
                 return false;
             };
@@ -259,7 +256,8 @@ namespace SelveVia.Shared.UiTestUtilities {
 
         /// <summary>
         /// Same matching as GetSwitchStatus, but it reports IsVisible instead of the toggle state.
-        /// Hidden layouts are never searched, so only a switch hidden by itself can report False.
+        /// Hidden controls are searched too, but the children of a hidden layout are not, so only a
+        /// switch hidden by itself can report False.
         /// </summary>
         public static GeneralResponse GetSwitchvisibility(string text) {
             bool? isSwitchVisible = null;
@@ -267,11 +265,11 @@ namespace SelveVia.Shared.UiTestUtilities {
             Func<Element, bool> isMatch = possibleMatch => {
                 Switch switchControl = possibleMatch as Switch;
                 if (switchControl != null) {
-                    return switchControl.AutomationId.ToLower().Contains(textLower);
+                    return switchControl.AutomationId?.ToLower().Contains(textLower) == true;
                 }
                 SwitchWithLabel switchWithLabel = possibleMatch as SwitchWithLabel;
                 if (switchWithLabel != null) {
-                    return switchWithLabel.AutomationId.ToLower().Contains(textLower);
+                    return switchWithLabel.AutomationId?.ToLower().Contains(textLower) == true;
                 }
                 return false;
             };
@@ -291,7 +289,7 @@ namespace SelveVia.Shared.UiTestUtilities {
                 }
             };
 
-            GeneralResponse generalResponse = TryPerformOperation(isMatch, operation, stopOnFound: true, lookInLists: true);
+            GeneralResponse generalResponse = TryPerformOperation(isMatch, operation, stopOnFound: true, lookInLists: true, includeHidden: true);
 
             if (generalResponse.Succeeded) {
                 generalResponse.Message = isSwitchVisible.ToString();
@@ -599,14 +597,14 @@ namespace SelveVia.Shared.UiTestUtilities {
             return TryPerformOperation(isMatch, operation, lookInLists: true, stopOnFound: true);
         }
         /// <summary>
-        /// Every ListView matches, but found is set only when the first list visited has this
-        /// AutomationId (compared case-insensitively), so a later list with the right id is not
-        /// reached. Cast throws if any row does not implement IFourTextViewModel.
+        /// Only a ListView with this AutomationId (compared case-insensitively) matches, so the
+        /// search moves past other lists. Cast throws if any row does not implement
+        /// IFourTextViewModel.
         /// </summary>
         public static GeneralResponse GetFourTextCellList(string text) {
             string textLower = text.ToLower();
 
-            Func<Element, bool> isMatch = possibleMatch => possibleMatch is Xamarin.Forms.ListView;
+            Func<Element, bool> isMatch = possibleMatch => possibleMatch is Xamarin.Forms.ListView listView && listView.AutomationId?.ToLower() == textLower;
 
             bool found = false;
             IEnumerable itemSource = null;
@@ -634,7 +632,7 @@ namespace SelveVia.Shared.UiTestUtilities {
         }
 
         /// <summary>
-        /// As in GetFourTextCellList, only the first list visited is checked against the
+        /// Every list matches, and only the first one visited is checked against the
         /// AutomationId. The ItemsSource must be an IEnumerable&lt;object&gt;; a list of value
         /// types fails the cast.
         /// </summary>
@@ -902,7 +900,7 @@ namespace SelveVia.Shared.UiTestUtilities {
         /// first success ends the search. Only then is the top modal or navigation page searched.
         /// Any exception becomes an unsuccessful response whose Message holds the exception text.
         /// </summary>
-        public static GeneralResponse TryPerformOperation(Func<Element, bool> isMatch, Action<Element> operation, bool stopOnFound, bool lookInLists, bool allowNullBindingContext = false) {
+        public static GeneralResponse TryPerformOperation(Func<Element, bool> isMatch, Action<Element> operation, bool stopOnFound, bool lookInLists, bool allowNullBindingContext = false, bool includeHidden = false) {
             try {
                 var response = GeneralResponse.UnsuccessfulResponse;
 
@@ -918,7 +916,7 @@ namespace SelveVia.Shared.UiTestUtilities {
                     if (pageContent != null) {
                         // Popups are always searched with stopOnFound true, whatever the caller
                         // passed.
-                        response = TryPerformOperation(pageContent, isMatch, operation, true, lookInLists: lookInLists);
+                        response = TryPerformOperation(pageContent, isMatch, operation, true, lookInLists: lookInLists, includeHidden: includeHidden);
                     }
                     if (response.Succeeded) {
                         break;
@@ -933,7 +931,7 @@ namespace SelveVia.Shared.UiTestUtilities {
                     if (top?.BindingContext != null || allowNullBindingContext || top is SignaturePadPage ) {
                         var content = top.Content;
                         if (content != null) {
-                            response = TryPerformOperation(content, isMatch, operation, stopOnFound: stopOnFound, lookInLists: lookInLists);
+                            response = TryPerformOperation(content, isMatch, operation, stopOnFound: stopOnFound, lookInLists: lookInLists, includeHidden: includeHidden);
                         }
                     } else {
                         response.Message = "No view model set on the page.";
@@ -1001,7 +999,7 @@ namespace SelveVia.Shared.UiTestUtilities {
         /// error message from isMatch or the operation stops the descent, so exceptions surface
         /// instead of being masked by later misses.
         /// </summary>
-        private static GeneralResponse TryPerformOperation(Element element, Func<Element, bool> isMatch, Action<Element> operation, bool stopOnFound = true, bool lookInLists = false) {
+        private static GeneralResponse TryPerformOperation(Element element, Func<Element, bool> isMatch, Action<Element> operation, bool stopOnFound = true, bool lookInLists = false, bool includeHidden = false) {
             var response = GeneralResponse.UnsuccessfulResponse;
             var match = false;
             try {
@@ -1032,12 +1030,12 @@ namespace SelveVia.Shared.UiTestUtilities {
                             var view = child as View;
                             if (view != null) {
                                 // Only View children carry IsVisible; other Element children are
-                                // always searched.
-                                skipNotVisible = !view.IsVisible;
+                                // always searched, and hidden ones too when includeHidden is set.
+                                skipNotVisible = !view.IsVisible && !includeHidden;
                             }
                             var operationResponse = GeneralResponse.UnsuccessfulResponse;
                             if (!skipNotVisible) {
-                                operationResponse = TryPerformOperation(child, isMatch, operation, stopOnFound, lookInLists: lookInLists);
+                                operationResponse = TryPerformOperation(child, isMatch, operation, stopOnFound, lookInLists: lookInLists, includeHidden: includeHidden);
                             }
                             var operationResponseHasMessage = !operationResponse.Succeeded && !operationResponse.Message.IsNullOrWhiteSpace();
                             var responseHasMessage = !response.Succeeded && !response.Message.IsNullOrWhiteSpace();
@@ -1062,7 +1060,7 @@ namespace SelveVia.Shared.UiTestUtilities {
                     if (viewCell != null) {
                         // A ViewCell is not a Layout, so its View is searched explicitly; its
                         // result replaces the cell's own.
-                        response = TryPerformOperation(viewCell.View, isMatch, operation, stopOnFound: stopOnFound, lookInLists: lookInLists);
+                        response = TryPerformOperation(viewCell.View, isMatch, operation, stopOnFound: stopOnFound, lookInLists: lookInLists, includeHidden: includeHidden);
                     } else if (lookInLists) {
                         ListView listView = null;
                         FilterableListSelectionView filterableListSelectionView = element as FilterableListSelectionView;
@@ -1077,12 +1075,20 @@ namespace SelveVia.Shared.UiTestUtilities {
                             var templateCellProperty = listView.GetType().GetRuntimeProperties().FirstOrDefault(info => info.Name == "TemplatedItems");
                             if (templateCellProperty is PropertyInfo) {
                                 var enumerable = templateCellProperty.GetValue(listView) as ITemplatedItemsList<Cell>;
-                                // Each cell's result overwrites the previous one, so for a
-                                // ListView the last row's outcome is what is returned, even after
-                                // an earlier row matched. The foreach cast also assumes every
-                                // templated cell is a ViewCell.
+                                // Rows are taken as a layout's children are: a row's error, or its
+                                // success when no error is held, replaces the running result, and
+                                // an error, or a success with stopOnFound, ends the loop. The
+                                // foreach cast assumes every templated cell is a ViewCell.
                                 foreach (ViewCell cell in enumerable) {
-                                    response = TryPerformOperation(cell, isMatch, operation, stopOnFound, lookInLists: lookInLists);
+                                    var cellResponse = TryPerformOperation(cell, isMatch, operation, stopOnFound, lookInLists: lookInLists, includeHidden: includeHidden);
+                                    var cellResponseHasMessage = !cellResponse.Succeeded && !cellResponse.Message.IsNullOrWhiteSpace();
+                                    var responseHasMessage = !response.Succeeded && !response.Message.IsNullOrWhiteSpace();
+                                    if ((!responseHasMessage && cellResponse.Succeeded) || cellResponseHasMessage) {
+                                        response = cellResponse;
+                                    }
+                                    if (!response.Message.IsNullOrEmpty() || (response.Succeeded && stopOnFound)) {
+                                        break;
+                                    }
                                 }
                             }
                         }
@@ -1352,7 +1358,7 @@ namespace SelveVia.Shared.UiTestUtilities {
                 response.Message = count.ToString();
             } else if (string.IsNullOrEmpty(response.Message)) {
                 response.Succeeded = true;
-                response.Message = 0.ToString();
+                response.Message = count.ToString();
             }
             return response;
         }
@@ -1439,9 +1445,8 @@ namespace SelveVia.Shared.UiTestUtilities {
                 var sKiaView = element as TableSkiaSharpView;
                 if (sKiaView != null) {
                     var processedCells = sKiaView.ProcessedCells;
-                    // A processed cell with a null ValueText throws here, and that ends the search
-                    // with an error.
-                    return processedCells?.FirstOrDefault(item => item.ValueText.Contains(marked)) != null;
+                    // A processed cell with a null ValueText never matches.
+                    return processedCells?.FirstOrDefault(item => item.ValueText?.Contains(marked) == true) != null;
                 }
                 textListForFillCall.Clear();
                 FillWithElementText(element, textListForFillCall);
@@ -1452,7 +1457,7 @@ namespace SelveVia.Shared.UiTestUtilities {
                 if (sKiaView != null) {
                     var processedCells = sKiaView.ProcessedCells;
                     if (processedCells != null) {
-                        var cell = processedCells.FirstOrDefault(item => item.ValueText.Contains(marked));
+                        var cell = processedCells.FirstOrDefault(item => item.ValueText?.Contains(marked) == true);
                         text = cell?.ValueText;
                     }
                 } else {
