@@ -52,6 +52,7 @@ namespace WaterTicket.Tests
             public string AutomationId => TopLeftText;
             public GridLength FirstTextColumnWidth => GridLength.Star;
             public GridLength SecondTextColumnWidth => GridLength.Star;
+            public override string ToString() => TopLeftText;
         }
 
         [Fact]
@@ -114,7 +115,7 @@ namespace WaterTicket.Tests
         }
 
         [Fact]
-        public async Task AFourTextListIsFoundByItsIdPastOtherListsAndAListWithoutAnId()
+        public async Task TextListsAreFoundByTheirIdPastOtherListsAndAListWithoutAnId()
         {
             await TestApp.Start();
             Func<View> label = () => new Label();
@@ -127,6 +128,10 @@ namespace WaterTicket.Tests
             Assert.True(response.Succeeded, response.Message);
             Assert.Contains("wanted row", response.Message);
             Assert.DoesNotContain("first row", response.Message);
+
+            var oneText = UiInvokeImplementations.GetOneTextCellList("wanted");
+            Assert.True(oneText.Succeeded, oneText.Message);
+            Assert.Equal("[\"wanted row\"]", oneText.Message);
         }
 
         [Fact]

@@ -632,20 +632,19 @@ namespace SelveVia.Shared.UiTestUtilities {
         }
 
         /// <summary>
-        /// Every list matches, and only the first one visited is checked against the
-        /// AutomationId. The ItemsSource must be an IEnumerable&lt;object&gt;; a list of value
-        /// types fails the cast.
+        /// As in GetFourTextCellList, only a list with this AutomationId matches. The ItemsSource
+        /// must be an IEnumerable&lt;object&gt;; a list of value types fails the cast.
         /// </summary>
         public static GeneralResponse GetOneTextCellList(string text) {
             string textLower = text.ToLower();
             Func<Element, bool> isMatch = possibleMatch => {
-                if( possibleMatch is ListView )
+                if( possibleMatch is ListView matchingListView )
                 {
-                    return true; 
+                    return matchingListView.AutomationId?.ToLower() == textLower;
                 }
-                if( possibleMatch is FilterableListSelectionView)
+                if( possibleMatch is FilterableListSelectionView matchingSelectionView)
                 {
-                    return true;
+                    return matchingSelectionView.AutomationId?.ToLower() == textLower;
                 }
                 return false;
             };
