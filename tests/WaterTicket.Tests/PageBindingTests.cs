@@ -1,4 +1,3 @@
-using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SelveVia;
@@ -16,16 +15,6 @@ namespace WaterTicket.Tests
     /// <summary>The shared pages: what their bindings follow.</summary>
     public class PageBindingTests
     {
-        static IEnumerable<Element> Tree(Element element)
-        {
-            yield return element;
-            var children = element is ContentPage page ? new[] { page.Content }
-                : element is Layout<View> layout ? layout.Children.ToArray() : new View[0];
-            foreach (var child in children.Where(child => child != null))
-                foreach (var descendant in Tree(child))
-                    yield return descendant;
-        }
-
         [Fact]
         public async Task TheNoItemsMessageFollowsItemsAddedOrClearedAfterBinding()
         {
@@ -34,7 +23,7 @@ namespace WaterTicket.Tests
             var viewModel = new FilterableListSelectionViewModel<ToStringToDescriptionViewModel>();
             var page = new FilterableListViewPage<BasicTextCell>(true) { BindingContext = viewModel };
             viewModel.MessageShownIfNoItems = "No tanks found";
-            var message = Assert.Single(Tree(page).OfType<Label>().Where(label => label.Text == "No tanks found"));
+            var message = Assert.Single(page.Descendants().OfType<Label>().Where(label => label.Text == "No tanks found"));
             Assert.True(message.IsVisible);
 
             viewModel.Add(new ToStringToDescriptionViewModel("Tank 1"));
